@@ -18,6 +18,8 @@ namespace Microsoft.Xna.Framework
         public Game()
         {
             mComponents = new GameComponentCollection(this);
+            IsFixedTimeStep = true;
+            TargetElapsedTime = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60);
             Content = new ContentManager(new GameServices(this));
             mWindow.Form.FormClosing += delegate { mExit = true; };
         }
@@ -60,6 +62,11 @@ namespace Microsoft.Xna.Framework
                 {
                     Draw(time);
                     EndDraw();
+                }
+                if (graphicsManager != null && graphicsManager.SynchronizeWithVerticalRetrace && !IsFixedTimeStep)
+                {
+                    TimeSpan rest = TimeSpan.FromTicks(TimeSpan.TicksPerSecond / 60) - (clock.Elapsed - now);
+                    if (rest > TimeSpan.Zero) Thread.Sleep(rest);
                 }
             }
             OnExiting(this, EventArgs.Empty);
