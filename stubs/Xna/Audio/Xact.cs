@@ -1,4 +1,4 @@
-// Stands in for XNA Framework 3.1 (part): XACT audio, silent; banks must exist on disk, cues keep their play state.
+// Stands in for XNA Framework 3.1 (part): XACT audio, silent; banks must exist on disk, cues keep their stopped state.
 using System;
 using System.IO;
 
@@ -56,31 +56,25 @@ namespace Microsoft.Xna.Framework.Audio
         public void Dispose() { IsDisposed = true; }
     }
 
-    public class Cue : IDisposable
+    public class Cue
     {
-        enum PlayState { Prepared, Playing, Paused, Stopped }
-        PlayState mState;
+        bool mStopped;
 
         internal Cue(string name) { Name = name; }
 
         public string Name { get; private set; }
-        public bool IsPrepared { get { return mState == PlayState.Prepared; } }
-        public bool IsPlaying { get { return mState == PlayState.Playing || mState == PlayState.Paused; } }
-        public bool IsPaused { get { return mState == PlayState.Paused; } }
-        public bool IsStopped { get { return mState == PlayState.Stopped; } }
-        public bool IsDisposed { get; private set; }
+        public bool IsStopped { get { return mStopped; } }
 
-        public void Play() { mState = PlayState.Playing; }
-        public void Pause() { if (mState == PlayState.Playing) mState = PlayState.Paused; }
-        public void Resume() { if (mState == PlayState.Paused) mState = PlayState.Playing; }
-        public void Stop(AudioStopOptions options) { mState = PlayState.Stopped; }
+        public void Play() { mStopped = false; }
+        public void Stop(AudioStopOptions options) { mStopped = true; }
+
         public void Apply3D(AudioListener listener, AudioEmitter emitter)
         {
             if (listener == null) throw new ArgumentNullException("listener");
             if (emitter == null) throw new ArgumentNullException("emitter");
         }
+
         public void SetVariable(string name, float value) { if (name == null) throw new ArgumentNullException("name"); }
-        public void Dispose() { IsDisposed = true; mState = PlayState.Stopped; }
     }
 
     public class AudioEmitter

@@ -12,8 +12,6 @@ namespace Microsoft.Xna.Framework.Graphics
         public Color(byte r, byte g, byte b, byte a) { R = r; G = g; B = b; A = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public Color(float r, float g, float b, float a) { R = Pack(r); G = Pack(g); B = Pack(b); A = Pack(a); }
-        public Color(Vector3 v) : this(v.X, v.Y, v.Z, 1f) { }
-        public Color(Vector4 v) : this(v.X, v.Y, v.Z, v.W) { }
         public Color(Color rgb, byte a) { R = rgb.R; G = rgb.G; B = rgb.B; A = a; }
         public Color(Color rgb, float a) { R = rgb.R; G = rgb.G; B = rgb.B; A = Pack(a); }
 
@@ -22,21 +20,6 @@ namespace Microsoft.Xna.Framework.Graphics
             if (v <= 0f) return 0;
             if (v >= 1f) return 255;
             return (byte)(v * 255f + 0.5f);
-        }
-
-        public uint PackedValue
-        {
-            get { return ((uint)A << 24) | ((uint)R << 16) | ((uint)G << 8) | B; }
-            set { A = (byte)(value >> 24); R = (byte)(value >> 16); G = (byte)(value >> 8); B = (byte)value; }
-        }
-
-        public Vector3 ToVector3() { return new Vector3(R / 255f, G / 255f, B / 255f); }
-        public Vector4 ToVector4() { return new Vector4(R / 255f, G / 255f, B / 255f, A / 255f); }
-
-        public static Color Lerp(Color a, Color b, float amount)
-        {
-            return new Color((byte)(a.R + (b.R - a.R) * amount), (byte)(a.G + (b.G - a.G) * amount),
-                             (byte)(a.B + (b.B - a.B) * amount), (byte)(a.A + (b.A - a.A) * amount));
         }
 
         public static Color White { get { return new Color(255, 255, 255, 255); } }
@@ -54,7 +37,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public bool Equals(Color other) { return this == other; }
         public override bool Equals(object obj) { return obj is Color && this == (Color)obj; }
-        public override int GetHashCode() { return (int)PackedValue; }
+        public override int GetHashCode() { return (A << 24) | (R << 16) | (G << 8) | B; }
         public override string ToString() { return "{R:" + R + " G:" + G + " B:" + B + " A:" + A + "}"; }
     }
 }

@@ -4,7 +4,7 @@ using System;
 namespace Microsoft.Xna.Framework
 {
     [Serializable]
-    public struct Matrix : IEquatable<Matrix>
+    public struct Matrix
     {
         public float M11, M12, M13, M14;
         public float M21, M22, M23, M24;
@@ -21,12 +21,6 @@ namespace Microsoft.Xna.Framework
         }
 
         public static Matrix Identity { get { return new Matrix(1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1); } }
-
-        public Vector3 Translation
-        {
-            get { return new Vector3(M41, M42, M43); }
-            set { M41 = value.X; M42 = value.Y; M43 = value.Z; }
-        }
 
         public static Matrix CreateRotationZ(float radians)
         {
@@ -53,7 +47,6 @@ namespace Microsoft.Xna.Framework
         }
 
         public static Matrix CreateScale(float scale) { return CreateScale(scale, scale, scale); }
-        public static Matrix CreateScale(Vector3 scales) { return CreateScale(scales.X, scales.Y, scales.Z); }
 
         public static Matrix Multiply(Matrix a, Matrix b)
         {
@@ -117,19 +110,6 @@ namespace Microsoft.Xna.Framework
             result = new Matrix(inv[0], inv[1], inv[2], inv[3], inv[4], inv[5], inv[6], inv[7],
                                 inv[8], inv[9], inv[10], inv[11], inv[12], inv[13], inv[14], inv[15]);
         }
-
-        public static bool operator ==(Matrix a, Matrix b)
-        {
-            return a.M11 == b.M11 && a.M12 == b.M12 && a.M13 == b.M13 && a.M14 == b.M14 &&
-                   a.M21 == b.M21 && a.M22 == b.M22 && a.M23 == b.M23 && a.M24 == b.M24 &&
-                   a.M31 == b.M31 && a.M32 == b.M32 && a.M33 == b.M33 && a.M34 == b.M34 &&
-                   a.M41 == b.M41 && a.M42 == b.M42 && a.M43 == b.M43 && a.M44 == b.M44;
-        }
-
-        public static bool operator !=(Matrix a, Matrix b) { return !(a == b); }
-        public bool Equals(Matrix other) { return this == other; }
-        public override bool Equals(object obj) { return obj is Matrix && this == (Matrix)obj; }
-        public override int GetHashCode() { return M11.GetHashCode() ^ M22.GetHashCode() ^ M41.GetHashCode() ^ M42.GetHashCode() ^ M12.GetHashCode(); }
     }
 
     public static class MathHelper
@@ -152,17 +132,6 @@ namespace Microsoft.Xna.Framework
             float s = amount, s2 = s * s, s3 = s2 * s;
             return value1 * (2f * s3 - 3f * s2 + 1f) + tangent1 * (s3 - 2f * s2 + s)
                  + value2 * (3f * s2 - 2f * s3) + tangent2 * (s3 - s2);
-        }
-
-        public static float ToRadians(float degrees) { return degrees * (Pi / 180f); }
-        public static float ToDegrees(float radians) { return radians * (180f / Pi); }
-
-        public static float WrapAngle(float angle)
-        {
-            angle = (float)Math.IEEERemainder(angle, Math.PI * 2.0);
-            if (angle <= -Pi) angle += TwoPi;
-            else if (angle > Pi) angle -= TwoPi;
-            return angle;
         }
     }
 }

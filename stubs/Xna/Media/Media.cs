@@ -5,11 +5,10 @@ namespace Microsoft.Xna.Framework.Media
 {
     public enum MediaState { Stopped, Playing, Paused }
 
-    public sealed class Song : IDisposable
+    public sealed class Song
     {
         internal Song(string name) { Name = name; }
         public string Name { get; private set; }
-        public void Dispose() { }
     }
 
     public static class MediaPlayer
@@ -17,8 +16,6 @@ namespace Microsoft.Xna.Framework.Media
         static float sVolume = 1f;
 
         public static MediaState State { get; private set; }
-        public static bool IsMuted { get; set; }
-        public static bool IsRepeating { get; set; }
 
         public static float Volume
         {
@@ -32,8 +29,6 @@ namespace Microsoft.Xna.Framework.Media
             State = MediaState.Playing;
         }
 
-        public static void Pause() { if (State == MediaState.Playing) State = MediaState.Paused; }
-        public static void Resume() { if (State == MediaState.Paused) State = MediaState.Playing; }
         public static void Stop() { State = MediaState.Stopped; }
     }
 }
