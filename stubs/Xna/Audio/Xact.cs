@@ -9,7 +9,7 @@ namespace Microsoft.Xna.Framework.Audio
     public class AudioEngine : IDisposable
     {
         public AudioEngine(string settingsFile) { Xact.Open(settingsFile); }
-        public bool IsDisposed { get; private set; }
+        internal bool IsDisposed { get; private set; }
         public void Update() { }
         public void Dispose() { IsDisposed = true; }
     }
@@ -25,8 +25,7 @@ namespace Microsoft.Xna.Framework.Audio
         public WaveBank(AudioEngine audioEngine, string streamingWaveBankFilename, int offset, short packetsize)
             : this(audioEngine, streamingWaveBankFilename) { }
 
-        public bool IsDisposed { get; private set; }
-        public void Dispose() { IsDisposed = true; }
+        public void Dispose() { }
     }
 
     public class SoundBank : IDisposable
@@ -37,7 +36,7 @@ namespace Microsoft.Xna.Framework.Audio
             Xact.Open(filename);
         }
 
-        public bool IsDisposed { get; private set; }
+        internal bool IsDisposed { get; private set; }
 
         public Cue GetCue(string name)
         {
