@@ -80,6 +80,7 @@ namespace Lidgren.Network
         internal bool m_hasRtt;
         internal Dictionary<int, int> m_sendSeq = new Dictionary<int, int>();
         internal Dictionary<int, int> m_recvSeq = new Dictionary<int, int>();
+        internal Dictionary<int, byte[]> m_fragments = new Dictionary<int, byte[]>();
 
         internal NetConnection(NetPeer peer, IPEndPoint remote, NetConnectionStatus status)
         {
@@ -109,7 +110,9 @@ namespace Lidgren.Network
     public class NetPeer
     {
         internal const byte PacketConnect = 1, PacketAccept = 2, PacketDisconnect = 3, PacketPing = 4,
-            PacketPong = 5, PacketData = 6, PacketDiscoveryRequest = 7, PacketDiscoveryResponse = 8;
+            PacketPong = 5, PacketData = 6, PacketDiscoveryRequest = 7, PacketDiscoveryResponse = 8, PacketFragment = 9;
+        const int FragmentSize = 60000;
+        int m_fragmentId;
         static readonly Stopwatch s_clock = Stopwatch.StartNew();
         internal static double Now { get { return s_clock.Elapsed.TotalSeconds; } }
 
@@ -216,7 +219,26 @@ namespace Lidgren.Network
             p.Write(seq);
             p.Write(msg.LengthBits);
             p.Write(msg.ToArray());
-            SendPacket(p, recipient.RemoteEndpoint);
+            if (p.LengthBytes <= FragmentSize)
+            {
+                SendPacket(p, recipient.RemoteEndpoint);
+                return;
+            }
+            // Too big for one datagram: sent in pieces, joined again by the receiver.
+            byte[] whole = p.ToArray();
+            int id = Interlocked.Increment(ref m_fragmentId);
+            for (int offset = 0; offset < whole.Length; offset += FragmentSize)
+            {
+                byte[] chunk = new byte[Math.Min(FragmentSize, whole.Length - offset)];
+                Buffer.BlockCopy(whole, offset, chunk, 0, chunk.Length);
+                NetOutgoingMessage f = new NetOutgoingMessage();
+                f.Write(PacketFragment);
+                f.Write(id);
+                f.Write(whole.Length);
+                f.Write(offset);
+                f.Write(chunk);
+                SendPacket(f, recipient.RemoteEndpoint);
+            }
         }
 
         public void DiscoverLocalPeers(int serverPort)
@@ -435,6 +457,23 @@ namespace Lidgren.Network
                         NetIncomingMessage msg = ReadPayload(packet, NetIncomingMessageType.Data, sender);
                         msg.SenderConnection = conn;
                         Enqueue(msg);
+                    }
+                    break;
+                case PacketFragment:
+                    {
+                        if (conn == null)
+                            break;
+                        int id = packet.ReadInt32(), total = packet.ReadInt32(), offset = packet.ReadInt32();
+                        byte[] chunk = packet.ReadBytes(packet.LengthBytes - packet.PositionInBytes);
+                        byte[] whole;
+                        if (!conn.m_fragments.TryGetValue(id, out whole))
+                            conn.m_fragments[id] = whole = new byte[total];
+                        Buffer.BlockCopy(chunk, 0, whole, offset, chunk.Length);
+                        if (offset + chunk.Length == total)
+                        {
+                            conn.m_fragments.Remove(id);
+                            Receive(new NetIncomingMessage(NetIncomingMessageType.Data, whole, total * 8), sender);
+                        }
                     }
                     break;
                 case PacketDiscoveryRequest:
