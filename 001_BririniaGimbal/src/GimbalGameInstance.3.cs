@@ -319,7 +319,7 @@ namespace Bririnia.Gimbal
 
         private void SendHeartBeat()
         {
-            ServerEntry entry = new ServerEntry();
+            Bririnia.MasterService.Dependencies.ServerEntry entry = new Bririnia.MasterService.Dependencies.ServerEntry();
             entry.Port = ServerOptions.NetPort;
             entry.Name = ServerOptions.Name;
             entry.Version = GimbalGameManager.GameVersion;

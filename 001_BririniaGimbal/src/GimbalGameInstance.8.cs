@@ -16,8 +16,6 @@ namespace Bririnia.Gimbal {
 	/// </summary>
 	public sealed partial class GimbalGameInstance : IScreen
 	{
-		public static float MaxUpdateRatePerSecond = 30f;
-		public static float MinUpdateRatePerSecond = 1f;
 		private static int WORKCHUNKSIZE = 20;
 		private static int WORKCHUNKSIZE2 = 20;
 

@@ -47,17 +47,14 @@ namespace Bririnia.Gimbal
 		
 		private World mTheWorld;
 		private List<Player> mPlayers;
-		public List<VehicleTransfer> OutstandingVehicleTransfers { get; set; }
 		
 		private GameLogicHandler mGameLogicHandler;
 		
 		//net
 		private ServerOptions mServerOptions;
 		private GimbalNetHandler mNetHandler;
-		public bool IsGameHost { get; set; }
 		private CrudeServer mNetServer;
 		private CrudeClient mNetClient;
-		public string NetIP { get; set; }
 		/// <summary>
 		/// A delta damping factor below 1, so each step keeps 80% of the previous delta.
 		/// </summary>

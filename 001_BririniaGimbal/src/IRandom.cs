@@ -4,14 +4,6 @@ using System.Threading;
 
 namespace Bririnia.Gimbal
 {
-    public interface IRandom
-    {
-        int Next_i();
-        int Next_i(int min, int max);
-        float Next_f();
-        float Next_f(float min, float max);
-    }
-
     public sealed class SystemRandomSeparate : IRandom
     {
         List<Random> mRandoms;

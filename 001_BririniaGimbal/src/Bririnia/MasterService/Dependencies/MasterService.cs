@@ -1,3 +1,4 @@
+#if DUPLICATE_SERVERENTRY // repeat of ServerEntry in Bririnia.MasterService.Dependencies.cs, kept out of the build
 namespace Bririnia.MasterService.Dependencies {
     using System.Runtime.Serialization;
     using System;
@@ -192,6 +193,7 @@ namespace Bririnia.MasterService.Dependencies {
         }
     }
 }
+#endif
 
 
 [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "3.0.0.0")]
