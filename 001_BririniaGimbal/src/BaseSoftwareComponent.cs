@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 
-using Crude;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
-using Ini;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 

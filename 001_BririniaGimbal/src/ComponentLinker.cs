@@ -3,7 +3,6 @@ namespace Bririnia.Gimbal
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using Bririnia.Xna;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;

@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 
-using Bririnia.Gimbal.ServerCalls;
 using Bririnia.Gimbal.Parts;
 
 namespace Bririnia.Gimbal

@@ -18,7 +18,6 @@ namespace Bririnia.Gimbal
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
-    using Microsoft.Xna.Framework.Net;
 
     using Lidgren.Network;
 

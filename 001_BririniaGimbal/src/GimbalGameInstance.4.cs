@@ -2,13 +2,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Net;
 
 using Bririnia.Gimbal.Parts;
 using System.ServiceModel.Syndication;
-using Bririnia.Gimbal.Configurables;
-using Bririnia.Gimbal.Machinima;
-using Masterserver;
 using Lidgren.Network;
 using System.Windows.Forms;
 

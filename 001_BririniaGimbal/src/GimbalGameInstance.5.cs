@@ -4,15 +4,11 @@ using System.Collections.Generic;
 
 using Bririnia;
 using Bririnia.Crude;
-using Bririnia.Xna;
-using Bririnia.Xna.Gui;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
-using Microsoft.Xna.Framework.GamerServices;
 
 namespace Bririnia.Gimbal {
 	public sealed partial class GimbalGameInstance : IScreen {

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Bririnia.Crude;
-using Bririnia.Gimbal.Messages;
 using Bririnia.Gimbal.Parts;
 using Lidgren.Network;
 #endregion

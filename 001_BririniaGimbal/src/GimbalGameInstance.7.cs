@@ -3,13 +3,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Lidgren.Network;
 using Bririnia.Gimbal.Parts;
-using Bririnia.Core;
-using Bririnia.UI;
 
 namespace Bririnia.Gimbal
 {

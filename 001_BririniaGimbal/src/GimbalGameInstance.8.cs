@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Lidgren.Network;
 
-using Bririnia.Gimbal.Net;
 
 namespace Bririnia.Gimbal {
 	/// <summary>

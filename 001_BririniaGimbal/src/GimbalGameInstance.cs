@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Xml.Serialization;
 using System.Diagnostics;
-using BririniaUtilities;
 using Bririnia.Crude;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Bririnia.Gimbal.Parts;
-using Bririnia.GUI;
 
 namespace Bririnia.Gimbal
 {

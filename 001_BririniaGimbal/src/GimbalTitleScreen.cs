@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Bririnia.Gimbal.Parts;
 using System.Net;
-using Microsoft.Xna.Framework.Storage;
 using UpdateGimbal;
 using System.Threading;
 

@@ -1,6 +1,5 @@
 namespace Bririnia.Gimbal
 {
-	using Bririnia.Core;
 	using Bririnia.Gimbal.Parts;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;

@@ -1,7 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Bririnia.Gimbal.Gamma;
-using Bririnia.Gimbal.Menu;
 using System.Windows.Forms;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.DirectX.DirectInput;

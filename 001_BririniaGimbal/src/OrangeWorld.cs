@@ -1,5 +1,4 @@
 using System;
-using Crud;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Bririnia.Gimbal.Parts;

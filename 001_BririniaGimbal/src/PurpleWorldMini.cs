@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Lib;
 using Microsoft.Xna.Framework.Graphics;
 using Bririnia.Gimbal.Parts;
 

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Crude;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 

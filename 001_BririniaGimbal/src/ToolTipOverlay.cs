@@ -5,8 +5,6 @@ using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using Microsoft.Xna.Framework.GamerServices;
-using Bririnia.Gimbal.Layers.Menu;
 
 namespace Bririnia.Gimbal
 {

@@ -6,15 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using Bririnia.Gimbal.Audio;
-using Bririnia.Gimbal.Control;
-using Bririnia.Gimbal.ForSerialization;
 using Bririnia.Gimbal.Parts;
-using Bririnia.Gimbal.Particle;
-using Bririnia.Gimbal.Telemetry;
-using Bririnia.Gimbal.Util;
-using Bririnia.Gimbal.Visuals;
-using Gimbal;
 
 namespace Bririnia.Gimbal
 {

@@ -1,7 +1,6 @@
 namespace Bririnia.Gimbal.Parts
 {
     using System;
-    using Bririnia.Xna;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
 	using Microsoft.Xna.Framework.Input;

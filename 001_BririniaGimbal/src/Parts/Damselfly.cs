@@ -1,8 +1,6 @@
 using System;
-using Crude;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Ini;
 
 namespace Bririnia.Gimbal.Parts
 {

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using Bririnia.Gimbal.Events;
 
 
 namespace Bririnia.Gimbal.Parts

@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Bririnia.Gimbal.ParticleEngine;
 
 namespace Bririnia.Gimbal.Parts
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Crude;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Ini;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
 

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Bririnia.Gimbal.Client;
 using Bririnia.Crude;
 
 namespace Bririnia.Gimbal.Parts

@@ -4,7 +4,6 @@ using System.Linq;
 
 using System.Xml.Serialization;
 
-using Bririnia.Gimbal.ServerCalls;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
