@@ -19,6 +19,7 @@ namespace Bririnia.Gimbal {
 
     public enum GameScreenState {
         Off,
+        NotReady = Off,
         Opening,
         Playing,
         Closing
@@ -64,6 +65,7 @@ namespace Bririnia.Gimbal {
 
     public enum MouseCursorImage {
         Pointer,
+        Default = Pointer,
         Grabber,
         Crosshair
     }
@@ -89,6 +91,7 @@ namespace Bririnia.Gimbal {
 
     public enum AmmoType {
         None,
+        NotApplicable = None,
         Bullet38mm,
         Bullet41mm,
         Flak,
@@ -281,7 +284,12 @@ namespace Bririnia.Gimbal {
         Commander,
         Commodore,
         Captain,
-        Admiral
+        Admiral,
+        Recruit = Ensign,
+        Rookie = Commander,
+        Ace = Commodore,
+        Legend = Captain,
+        Hero = Admiral
     }
 
     /// <summary>
@@ -299,6 +307,7 @@ namespace Bririnia.Gimbal {
 
     public enum ClippingType {
         ActiveVehicle,
+        Vehicle = ActiveVehicle,
         HugeObject,
         Mothership,
         NoClip,

@@ -21,6 +21,8 @@ namespace Bririnia.Gimbal
 
     using Lidgren.Network;
 
+    using GimbalScreenManager = ScreenManager;
+
     #endregion
 
     //Gimbal Counter Assault

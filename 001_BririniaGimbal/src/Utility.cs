@@ -3869,5 +3869,17 @@ namespace Bririnia.Gimbal
         private static readonly object mLoadLock = new object();
         #endregion
         #endregion
+
+        public const float FancyPi = (float)Math.PI;
+        public const float FancyDoublePi = (float)(Math.PI * 2.0);
+
+        /// <summary>
+        /// Sound cue names; ToString gives the name the sound bank plays.
+        /// </summary>
+        public enum GameSound
+        {
+            missile_drop,
+            shell_hit,
+        }
     }
 }
