@@ -18,7 +18,6 @@ namespace Bririnia.Gimbal
     using Microsoft.Xna.Framework.Content;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
-    using Microsoft.Xna.Framework.Net;
 
     using Lidgren.Network;
 
@@ -319,7 +318,7 @@ namespace Bririnia.Gimbal
 
         private void SendHeartBeat()
         {
-            ServerEntry entry = new ServerEntry();
+            Bririnia.MasterService.Dependencies.ServerEntry entry = new Bririnia.MasterService.Dependencies.ServerEntry();
             entry.Port = ServerOptions.NetPort;
             entry.Name = ServerOptions.Name;
             entry.Version = GimbalGameManager.GameVersion;

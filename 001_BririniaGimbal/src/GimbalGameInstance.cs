@@ -3,17 +3,14 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Xml.Serialization;
 using System.Diagnostics;
-using BririniaUtilities;
 using Bririnia.Crude;
 using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Bririnia.Gimbal.Parts;
-using Bririnia.GUI;
 
 namespace Bririnia.Gimbal
 {
@@ -47,17 +44,14 @@ namespace Bririnia.Gimbal
 		
 		private World mTheWorld;
 		private List<Player> mPlayers;
-		public List<VehicleTransfer> OutstandingVehicleTransfers { get; set; }
 		
 		private GameLogicHandler mGameLogicHandler;
 		
 		//net
 		private ServerOptions mServerOptions;
 		private GimbalNetHandler mNetHandler;
-		public bool IsGameHost { get; set; }
 		private CrudeServer mNetServer;
 		private CrudeClient mNetClient;
-		public string NetIP { get; set; }
 		/// <summary>
 		/// A delta damping factor below 1, so each step keeps 80% of the previous delta.
 		/// </summary>
