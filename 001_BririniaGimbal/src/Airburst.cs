@@ -237,9 +237,9 @@ namespace Bririnia.Gimbal
                 SpriteProperties sce = new SpriteProperties();
                 sce.Color = new Color(255, 255, 200, 0);
                 sce.Scale = new Vector2(1f, 1f) * 1.0f * factorAdjust;
-                TransitionSprite s = new TransitionSprite(worldImpactPosition, "engine_flare", 0.2f, scs, sce);
-                s.IsGlowy = true;
-                World.IntroduceNewParticle(s);
+                TransitionSprite glare = new TransitionSprite(worldImpactPosition, "engine_flare", 0.2f, scs, sce);
+                glare.IsGlowy = true;
+                World.IntroduceNewParticle(glare);
             }
         }
     }

@@ -297,7 +297,7 @@ namespace Bririnia.Gimbal
 			}
 		}
 
-		public virtual void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration, bool isGlowyDraw)
+		public virtual void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration = 0, bool isGlowyDraw = true)
 		{
 			if (mBaseTexture != null)
 			{

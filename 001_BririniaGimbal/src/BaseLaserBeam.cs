@@ -401,7 +401,7 @@ namespace Bririnia.Gimbal
             set;
         }
 
-        public void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration, bool isGlowyDraw)
+        public void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration = 0, bool isGlowyDraw = true)
         {
             // Nothing is drawn until a collision pass has set the end point for this frame.
             if (mAlive && CollisionCalculated && IsInViewFrustum)

@@ -257,7 +257,7 @@ namespace Bririnia.Gimbal
         { 
             // Damage scales with the fade. Flak's 16 at mAlpha 0.5 deals 8, and a fully faded
             // shell deals none.
-            target.TryDoDamage(mStandardDamage * mAlpha, Owner, worldPosition, MurderWeapon, allowBurstingArmor: false);
+            target.TryDoDamage(mStandardDamage * mAlpha, Owner, worldPosition, MurderWeapon, false);
         }
 
         // called by things that derive from this, to get direction etc
@@ -341,7 +341,7 @@ namespace Bririnia.Gimbal
                 mIsInViewFrustumCached = value;
             }
         }
-        public void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration, bool isGlowyDraw)
+        public void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration = 0, bool isGlowyDraw = true)
         {
             // Nothing is drawn until the first Update has stamped mTimeMarker and the appear delay
             // has passed.

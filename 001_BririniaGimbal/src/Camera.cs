@@ -825,7 +825,7 @@ namespace Bririnia.Gimbal
         /// angle, then shift to the screen centre. The cache holds one depth only, so calls that
         /// alternate depths rebuild it each time. Update marks it dirty every frame.
         /// </summary>
-        public Matrix GetCameraTransform(float zdist)
+        public Matrix GetCameraTransform(float zdist = 0)
         {
             if (mCachedTransformDirty || zdist != mCachedTransformZ)
             {
@@ -849,7 +849,7 @@ namespace Bririnia.Gimbal
             return mCachedTransform;
         }
 
-        public Matrix GetInvertedCameraTransform(float zdist)
+        public Matrix GetInvertedCameraTransform(float zdist = 0)
         {
             // Builds both matrices through the forward getter so the inverse is never older than
             // the forward one.

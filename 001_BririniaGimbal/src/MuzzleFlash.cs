@@ -129,7 +129,7 @@ namespace Bririnia.Gimbal
       TimeSpan elapsedSinceLastFlashed = timeNow - mLastFlashedTime;
       // Dividing by TimeMultiplier keeps the flash the same length in game time; for example 0.1 s
       // at multiplier 2 lasts 0.05 s.
-      TimeSpan adjustedTimeToBeFlashed = new TimeSpan((int)(mFlashDuration.Ticks / this.Camera.TimeMultiplier));
+      TimeSpan adjustedTimeToBeFlashed = new TimeSpan((int)(mFlashDuration.Ticks / Camera.TimeMultiplier));
       float elapsedInSecSinceFlasedRatio = MathHelper.Clamp(((float)elapsedSinceLastFlashed.Ticks / (float)adjustedTimeToBeFlashed.Ticks), 0, 1);
 
       //Start widder than it ends.

@@ -204,7 +204,7 @@ namespace Bririnia.Gimbal
 
 		//------------------------------------------------------------------------------------------------------
 		//draw only what can fit on one line, return what was actually drawn
-		public Rectangle Draw(SpriteBatch spriteBatch, string text, Vector2 pos, int cursorPos, string cursorString)
+		public Rectangle Draw(SpriteBatch spriteBatch, string text, Vector2 pos, int cursorPos = 0, string cursorString = "")
 		{
 			List<int> ignoreFromCursorList;
 			string drawText = TrimToWindow(text, cursorPos, out ignoreFromCursorList);

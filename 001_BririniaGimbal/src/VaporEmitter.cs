@@ -42,6 +42,18 @@ namespace Bririnia.Gimbal
             mPeriodMultiplier = periodMultiplier;
         }
 
+        public Color ColorA
+        {
+            get { return mColorA; }
+            set { mColorA = value; }
+        }
+
+        public Color ColorB
+        {
+            get { return mColorB; }
+            set { mColorB = value; }
+        }
+
         public float EjectVelocity
         {
             get { return mEjectVelocity; }

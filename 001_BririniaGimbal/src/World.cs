@@ -3388,7 +3388,7 @@ namespace Bririnia.Gimbal
 			}
 		}
 
-		internal void MakeSmallFireBall(Vector2 worldImpactPosition, float scale)
+		internal void MakeSmallFireBall(Vector2 worldImpactPosition, float scale = 1f)
 		{
 			// This is the fire spray
 			for (int i = 0; i <= 3; i++)

@@ -889,7 +889,7 @@ namespace Bririnia.Gimbal
         /// temporarily with the 3d cam visibility to render other stuff like 
         /// damage indicators.</param>
         /// <param name="iteration">The iteration.</param>
-        public void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration, bool isGlowyDraw)
+        public void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration = 0, bool isGlowyDraw = false)
         {
             CoreComponent.Draw(gameTime, spriteBatch, iteration, isGlowyDraw);
         }

@@ -168,21 +168,21 @@ namespace Bririnia.Gimbal.Parts
                 // Scaling by 1 - |angle|/pi fades the bend toward pi. For example, pi/2 becomes
                 // pi/4 and pi becomes 0.
                 angle *= MathHelper.Lerp(1f, 0f, Math.Abs(angle) / 3.14159274f);
-                this.mForThrust.Physics.Angle = angle * base.ThrustSpriteFollowAngleFactor;
+                this.mForThrust.Physics.Angle = angle * ThrustSpriteFollowAngleFactor;
                 // The rear plume uses the reversed velocity, and +pi below turns its sprite to
                 // face backward.
                 totalVelocity = totalVelocity * -1f;
                 vector2 = -mPhysics.Forward * this.mIonTrail.EjectVelocity;
                 angle = Utility.GetAngle(totalVelocity - vector2);
                 angle *= MathHelper.Lerp(1f, 0f, Math.Abs(angle) / 3.14159274f);
-                this.mBackThrust.Physics.Angle = (angle * base.ThrustSpriteFollowAngleFactor) + 3.14159274f;
+                this.mBackThrust.Physics.Angle = (angle * ThrustSpriteFollowAngleFactor) + 3.14159274f;
                 // Random jitter every frame: width 0.72–0.8 and length 0.9–1.1 times |output|. At
                 // zero output the sprites collapse to nothing.
                 this.mForThrust.ScaleV = new Vector2(Utility.Random.Next_f(0.72f, 0.8f) * Math.Abs(base.mSpooler.SpoolOutput), Utility.Random.Next_f(0.9f, 1.1f) * Math.Abs(base.mSpooler.SpoolOutput));
                 this.mBackThrust.ScaleV = new Vector2(Utility.Random.Next_f(0.72f, 0.8f) * Math.Abs(base.mSpooler.SpoolOutput), Utility.Random.Next_f(0.9f, 1.1f) * Math.Abs(base.mSpooler.SpoolOutput));
                 // Clamping to 0–1 lets only the trail on the active side show. The forward trail
                 // scales by ThrustSpriteFollowAngleFactor and the rear by 0.6 of negative output.
-                this.mIonTrail.Alpha = MathHelper.Clamp((base.ThrustSpriteFollowAngleFactor * base.mSpooler.SpoolOutput), 0f, 1f);
+                this.mIonTrail.Alpha = MathHelper.Clamp((ThrustSpriteFollowAngleFactor * base.mSpooler.SpoolOutput), 0f, 1f);
                 this.mIonTrailBack.Alpha = MathHelper.Clamp((-0.6f * base.mSpooler.SpoolOutput), 0f, 1f);
                 // New objects are built every frame from the team colours and shared by both
                 // trails.
@@ -192,11 +192,11 @@ namespace Bririnia.Gimbal.Parts
                 this.mIonTrail.EndProperties = properties2;
                 this.mIonTrailBack.StartProperties = properties;
                 this.mIonTrailBack.EndProperties = properties2;
-                Microsoft.Xna.Framework.Graphics.Color c = Utility.MultiplyColorBrightness(base.OwnerPlayer.Team.GetColor(TeamColorType.BaseColor), base.ThrustSpriteFollowAngleFactor);
+                Microsoft.Xna.Framework.Graphics.Color c = Utility.MultiplyColorBrightness(base.OwnerPlayer.Team.GetColor(TeamColorType.BaseColor), ThrustSpriteFollowAngleFactor);
                 this.mForThrust.Color = c;
                 this.mBackThrust.Color = c;
-                this.mForThrust.Alpha = Utility.Random.Next_f(base.ThrustSpriteFollowAngleFactor, 0.7f);
-                this.mBackThrust.Alpha = Utility.Random.Next_f(base.ThrustSpriteFollowAngleFactor, 0.7f);
+                this.mForThrust.Alpha = Utility.Random.Next_f(ThrustSpriteFollowAngleFactor, 0.7f);
+                this.mBackThrust.Alpha = Utility.Random.Next_f(ThrustSpriteFollowAngleFactor, 0.7f);
                 this.mFlareForward.Color = c;
                 this.mFlareBack.Color = c;
                 // Flare alpha is 0.06 times |output|. For example, output ±0.5 gives 0.03.

@@ -242,7 +242,7 @@ namespace Bririnia.Gimbal.Parts
         {
             if (!InputMappingA.IsBound && !InputMappingB.IsBound)
             {
-                this.GimbalGameManager.ScreenManager.PushNotification(
+                GimbalGameManager.ScreenManager.PushNotification(
                     new Notification(("Warning: " +
                         this.StaticData.DisplayName) +
                         " has no controls bound."));
@@ -250,7 +250,7 @@ namespace Bririnia.Gimbal.Parts
 
             if (SteeringThrusters.Count == 0)
             {
-                this.GimbalGameManager.ScreenManager.PushNotification(
+                GimbalGameManager.ScreenManager.PushNotification(
                     new Notification(
                         ("Warning: " + 
                         this.StaticData.DisplayName) + 
@@ -262,12 +262,12 @@ namespace Bririnia.Gimbal.Parts
         {
             if (!String.IsNullOrEmpty(this.StaticData.DescFunctionA))
             {
-                InputMappingA.Bind(this.GimbalGameManager.ClientOptions.InputMappings.DesignerDefaultTurnA.Bindings[0], true);
+                InputMappingA.Bind(GimbalGameManager.ClientOptions.InputMappings.DesignerDefaultTurnA.Bindings[0], true);
             }
 
             if (!String.IsNullOrEmpty(this.StaticData.DescFunctionB))
             {
-                InputMappingB.Bind(this.GimbalGameManager.ClientOptions.InputMappings.DesignerDefaultTurnB.Bindings[0], true);
+                InputMappingB.Bind(GimbalGameManager.ClientOptions.InputMappings.DesignerDefaultTurnB.Bindings[0], true);
             }
         }
 
