@@ -203,7 +203,7 @@ namespace Bririnia.Gimbal
 			return v;
 		}
 		
-		public static Vehicle SaveVehicle(Vehicle vehicle, bool forceNewGuid)
+		public static Vehicle SaveVehicle(Vehicle vehicle, bool CreateImageFromRealBitmap)
 		{
 			string filename = Utility.SanitizeFilename(vehicle.VehicleName);
 			string dir = HangarDir;
@@ -220,7 +220,7 @@ namespace Bririnia.Gimbal
 			
 			// We will try this like 15 times in case the file is held open by another thread for reading briefly.
 			// This is not as bad as file locking because if our access fails, we can just report and continue.
-			return TrySaveVehicle(vehicle, fullPath, forceNewGuid);
+			return TrySaveVehicle(vehicle, fullPath, CreateImageFromRealBitmap);
 		}
 
 		private static Vehicle TrySaveVehicle(Vehicle vehicle, string fullPath, bool forceNewGuid)

@@ -196,7 +196,7 @@ namespace Bririnia.Gimbal {
 				GimbalGameManager.Console.Push("Kicked player " + player.Name + " [" + player.Soul.SerialNumber + "]" + " ip=" + player.Soul.Connection.RemoteEndpoint.Address.ToString());
 			}
 
-			ChatSay(new ChatMessage(World.ClientPlayer, player.Name + " has been kicked.", ChatMessage.MessageType.AdminChat));
+			ChatSay(new ChatMessage(World.ClientPlayer, player.Name + " has been kicked.", MessageType.AdminChat));
 		}
 
 		internal void BanPlayer(Player player, Ban banParams)
@@ -209,7 +209,7 @@ namespace Bririnia.Gimbal {
 				GimbalGameManager.Console.Push("Banned player " + player.Name + " [" + player.Soul.SerialNumber + "]" + " ip=" + player.Soul.Connection.RemoteEndpoint.Address.ToString());
 			}
 
-			ChatSay(new ChatMessage(World.ClientPlayer, player.Name + " has been banned.", ChatMessage.MessageType.AdminChat));
+			ChatSay(new ChatMessage(World.ClientPlayer, player.Name + " has been banned.", MessageType.AdminChat));
 			BanList.AddBan(banParams);
 		}
 

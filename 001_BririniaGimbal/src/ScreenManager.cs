@@ -364,6 +364,11 @@ namespace Bririnia.Gimbal
                 mScreens.Push(PushList.Pop());
         }
 
+        public void RelinquishControl(IScreen screen)
+        {
+            RelinquishControl(screen, false);
+        }
+
         /// <summary>
         /// A dirty fix 'cause I'm in a pinch.  Pass in true if it's the LoadingScreen
         /// so that I don't loop infinitely adding loaders on top of loaders.

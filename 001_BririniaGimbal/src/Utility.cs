@@ -256,7 +256,7 @@ namespace Bririnia.Gimbal
         /// <param name="inColor"></param>
         /// <param name="amount"></param>
         /// <returns></returns>
-        public static Color MultiplyAlpha(Color inColor, float amount)
+        public static Color MultiplyAlpha(this Color inColor, float amount)
         {
             return new Color(inColor, ((inColor.A / 255.0f) * amount));
         }
@@ -1037,6 +1037,11 @@ namespace Bririnia.Gimbal
 
         #region Vector Generation
 
+        internal static Vector2 CenterText(SpriteFont font, Vector2 centerPos, string text)
+        {
+            return CenterText(font, centerPos, text, 1f);
+        }
+
         internal static Vector2 CenterText(SpriteFont font, Vector2 centerPos, string text, float size)
         {
             return new Vector2((int)(centerPos.X - font.MeasureString(text).X / 2f * size), (int)(centerPos.Y - font.MeasureString(text).Y / 2f * size));
@@ -1115,7 +1120,7 @@ namespace Bririnia.Gimbal
             return new Color((byte)(color.R * multiplier), (byte)(color.G * multiplier), (byte)(color.B * multiplier), color.A);
         }
 
-        internal static Color Brighten(Color color, float amount)
+        internal static Color Brighten(this Color color, float amount)
         {
             float r = (float)color.R / 255f;
             float g = (float)color.G / 255f;
@@ -1165,7 +1170,7 @@ namespace Bririnia.Gimbal
             return inputValue;
         }
 
-        internal static Vector2 Snap(Vector2 inPos)
+        internal static Vector2 Snap(this Vector2 inPos)
         {
             return new Vector2((float)Math.Round(inPos.X), (float)Math.Round(inPos.Y));
         }
@@ -2625,7 +2630,7 @@ namespace Bririnia.Gimbal
         /// <param name="vector"></param>
         /// <param name="amt"></param>
         /// <returns></returns>
-        internal static Vector2 Rotate(Vector2 vector, float amt)
+        internal static Vector2 Rotate(this Vector2 vector, float amt)
         {
             return Vector2.Transform(vector, Matrix.CreateRotationZ(amt));
         }
@@ -2768,7 +2773,7 @@ namespace Bririnia.Gimbal
             return input * input * input;
         }
 
-        internal static float Curve_BoostUp(float input)
+        internal static float Curve_BoostUp(this float input)
         {
             return MathHelper.Hermite(0f, 1f, 1f, 0f, input);
         }

@@ -36,7 +36,7 @@ namespace Bririnia.Gimbal.Parts {
     protected override void InstantiateMembers() {
       base.InstantiateMembers();
       // ROF is used both as the fire rate and as the last argument; the burst is four shots.
-      mFireControl = new Parts.BurstFireControl(ROF, 1.2f, 4, ROF, false);
+      mFireControl = new BurstFireControl(ROF, 1.2f, 4, ROF, false);
       mMuzzlePoint = new Vector2(1, 0f);
     }
 
