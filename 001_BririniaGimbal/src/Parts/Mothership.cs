@@ -94,10 +94,10 @@ namespace Bririnia.Gimbal.Parts
 
 			// Port and starboard thrusters come in pairs pointing opposite ways (plus and minus
 			// pi/2), so the spin controller can turn the ship either way.
-			BaseThruster thrusterPort1 = new MothershipThruster(new Vector2(250, 236) + imageCenterOfMass, MathHelper.PiOverTwo);
-			BaseThruster thrusterPort2 = new MothershipThruster(new Vector2(555, 185) + imageCenterOfMass, -MathHelper.PiOverTwo);
-			BaseThruster thrusterStarboard1 = new MothershipThruster(new Vector2(174, 1184) + imageCenterOfMass, MathHelper.PiOverTwo);
-			BaseThruster thrusterStarboard2 = new MothershipThruster(new Vector2(534, 1224) + imageCenterOfMass, -MathHelper.PiOverTwo);
+			BaseThruster thrusterPort1 = new MothershipThruster(new Vector2(250, 236) + imageCenterOfMass, MathHelper.PiOver2);
+			BaseThruster thrusterPort2 = new MothershipThruster(new Vector2(555, 185) + imageCenterOfMass, -MathHelper.PiOver2);
+			BaseThruster thrusterStarboard1 = new MothershipThruster(new Vector2(174, 1184) + imageCenterOfMass, MathHelper.PiOver2);
+			BaseThruster thrusterStarboard2 = new MothershipThruster(new Vector2(534, 1224) + imageCenterOfMass, -MathHelper.PiOver2);
 
 			AddAttachmentToThis(thrusterPort1);
 			AddAttachmentToThis(thrusterPort2);
