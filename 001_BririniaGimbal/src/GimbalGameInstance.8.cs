@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using Lidgren.Network;
 
-using Bririnia.Gimbal.Net;
 
 namespace Bririnia.Gimbal {
 	/// <summary>
@@ -16,8 +15,6 @@ namespace Bririnia.Gimbal {
 	/// </summary>
 	public sealed partial class GimbalGameInstance : IScreen
 	{
-		public static float MaxUpdateRatePerSecond = 30f;
-		public static float MinUpdateRatePerSecond = 1f;
 		private static int WORKCHUNKSIZE = 20;
 		private static int WORKCHUNKSIZE2 = 20;
 
@@ -199,7 +196,7 @@ namespace Bririnia.Gimbal {
 				GimbalGameManager.Console.Push("Kicked player " + player.Name + " [" + player.Soul.SerialNumber + "]" + " ip=" + player.Soul.Connection.RemoteEndpoint.Address.ToString());
 			}
 
-			ChatSay(new ChatMessage(World.ClientPlayer, player.Name + " has been kicked.", ChatMessage.MessageType.AdminChat));
+			ChatSay(new ChatMessage(World.ClientPlayer, player.Name + " has been kicked.", MessageType.AdminChat));
 		}
 
 		internal void BanPlayer(Player player, Ban banParams)
@@ -212,7 +209,7 @@ namespace Bririnia.Gimbal {
 				GimbalGameManager.Console.Push("Banned player " + player.Name + " [" + player.Soul.SerialNumber + "]" + " ip=" + player.Soul.Connection.RemoteEndpoint.Address.ToString());
 			}
 
-			ChatSay(new ChatMessage(World.ClientPlayer, player.Name + " has been banned.", ChatMessage.MessageType.AdminChat));
+			ChatSay(new ChatMessage(World.ClientPlayer, player.Name + " has been banned.", MessageType.AdminChat));
 			BanList.AddBan(banParams);
 		}
 

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.Windows.Forms;
-using Crude;
 using System.Reflection;
 
 namespace Bririnia.Gimbal
@@ -363,6 +362,11 @@ namespace Bririnia.Gimbal
             }
             while (PushList.Count > 0)
                 mScreens.Push(PushList.Pop());
+        }
+
+        public void RelinquishControl(IScreen screen)
+        {
+            RelinquishControl(screen, false);
         }
 
         /// <summary>

@@ -6,15 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using Bririnia.Gimbal.Audio;
-using Bririnia.Gimbal.Control;
-using Bririnia.Gimbal.ForSerialization;
 using Bririnia.Gimbal.Parts;
-using Bririnia.Gimbal.Particle;
-using Bririnia.Gimbal.Telemetry;
-using Bririnia.Gimbal.Util;
-using Bririnia.Gimbal.Visuals;
-using Gimbal;
 
 namespace Bririnia.Gimbal
 {
@@ -897,7 +889,7 @@ namespace Bririnia.Gimbal
         /// temporarily with the 3d cam visibility to render other stuff like 
         /// damage indicators.</param>
         /// <param name="iteration">The iteration.</param>
-        public void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration, bool isGlowyDraw)
+        public void Draw(GameTime gameTime, SpriteBatch spriteBatch, int iteration = 0, bool isGlowyDraw = false)
         {
             CoreComponent.Draw(gameTime, spriteBatch, iteration, isGlowyDraw);
         }
