@@ -43,12 +43,12 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void Draw(Texture2D texture, Vector2 position, Color color)
         {
-            Draw(texture, position, null, color, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+            Draw(texture, position, null, color, 0f, Vector2.Zero, new Vector2(1f, 1f), SpriteEffects.None, 0f);
         }
 
         public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color)
         {
-            Draw(texture, position, sourceRectangle, color, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+            Draw(texture, position, sourceRectangle, color, 0f, Vector2.Zero, new Vector2(1f, 1f), SpriteEffects.None, 0f);
         }
 
         public void Draw(Texture2D texture, Vector2 position, Rectangle? sourceRectangle, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
@@ -63,7 +63,7 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color)
         {
-            DrawString(spriteFont, text, position, color, 0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
+            DrawString(spriteFont, text, position, color, 0f, Vector2.Zero, new Vector2(1f, 1f), SpriteEffects.None, 0f);
         }
 
         public void DrawString(SpriteFont spriteFont, string text, Vector2 position, Color color, float rotation, Vector2 origin, float scale, SpriteEffects effects, float layerDepth)
