@@ -11,7 +11,7 @@ namespace Bririnia.Gimbal
     public sealed class RailShot : BaseProjectile
     {
         public const float MuzzleVelocity = 17600f;
-        public new const float Mass = 2f;
+        public const float Mass = 2f;
 
         public RailShot(World containingWorld, Vector2 inPos, Vector2 inVel, Vector2 inDir, Player inOwner, Component inMurderWeapon) :
             base(containingWorld, inPos, inVel, inDir, inOwner, inMurderWeapon)
