@@ -62,6 +62,8 @@ namespace Bririnia.Gimbal
     /// </summary>
     public void UnloadSound()
     {
+      if (mAudioEngine == null)
+        return;
       //Dispose of the two sound banks. MUST BE FIRST.
       this.mSoundBank.Dispose();
       // Each sound bank is disposed before the wave bank it plays from, and the engine is disposed
@@ -156,8 +158,9 @@ namespace Bririnia.Gimbal
 
         this.mDelayedSounds.RemoveAll(item => { return item.Played; });
 
-        //Update.
-        mAudioEngine.Update();
+        //Update. There is no engine when sound failed to start.
+        if (mAudioEngine != null)
+          mAudioEngine.Update();
       }
     }
 
