@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Bririnia.Tests.Gimbal
 {
+    [Collection("Game")]
     public class OptionsTests
     {
         static string TempFile(string name)
