@@ -1,0 +1,139 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using Bririnia.Gimbal;
+using Bririnia.MasterService.Dependencies;
+using Xunit;
+
+namespace Bririnia.Tests.Gimbal
+{
+    /// <summary>The master server and error-report stand-in, run from its own folder on a test port.</summary>
+    public sealed class ServicesRun : IDisposable
+    {
+        public readonly string Folder;
+        public readonly string Uri;
+        readonly Process mProcess;
+
+        public ServicesRun(int port)
+        {
+            Folder = Path.Combine(Path.GetTempPath(), "gimbal-services-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(Folder);
+            string built = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/Services/bin/Services/Debug");
+            foreach (string file in Directory.GetFiles(built))
+                File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
+            Uri = "http://127.0.0.1:" + port + "/";
+            mProcess = Process.Start(new ProcessStartInfo("mono", "GimbalServices.exe 127.0.0.1 " + port)
+            {
+                WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardOutput = true
+            });
+            mProcess.StandardOutput.ReadLine(); // "Master server at ..." once the host is open
+        }
+
+        public void Dispose()
+        {
+            mProcess.Kill();
+            mProcess.WaitForExit();
+            mProcess.Dispose();
+        }
+    }
+
+    [Collection("Game")]
+    public class ServicesTests
+    {
+        const int DownPort = 15399;
+
+        static void PointOptionsAt(string uri)
+        {
+            GimbalGameManager.ClientOptions = new ClientOptions();
+            GimbalGameManager.ClientOptions.MasterServerUri = uri + "MasterService";
+            GimbalGameManager.ClientOptions.ErrKeeperUri = uri + "ErrKeeperService";
+            GimbalGameManager.ClientOptions.TcpTimeoutInSeconds = 5f;
+            ClientOptions.Save(GimbalGameManager.ClientOptions); // GameRun.Start loads them again
+        }
+
+        static MasterServiceClient Master()
+        {
+            var binding = new BasicHttpBinding();
+            binding.UseDefaultWebProxy = false;
+            return new MasterServiceClient(binding, new EndpointAddress(GimbalGameManager.ClientOptions.MasterServerUri));
+        }
+
+        [Fact]
+        public void HeartbeatListsTheServerInTheServerListUntilRemoveMe()
+        {
+            GameRun.NewFolder();
+            using (var services = new ServicesRun(15300))
+            {
+                PointOptionsAt(services.Uri);
+                var entry = new MasterService.Dependencies.ServerEntry
+                {
+                    Name = "Published", Port = 15301, Version = GimbalGameManager.GameVersion,
+                    SerialNumber = 4242, MapName = "Desert", NumPlayers = 3, MaxPlayers = 8, Cap = 900
+                };
+                Master().Heartbeat(entry);
+
+                GameRun.Start(game =>
+                {
+                    var list = new ServerList();
+                    list.RenewListingAsyncJob(null);
+                    var listed = list.Servers.Single(s => s.Port == 15301);
+                    Assert.Equal("127.0.0.1", listed.IP);
+                    Assert.Equal("Published", listed.Name);
+                    Assert.Equal("Desert", listed.MapName);
+                    Assert.Equal(3, listed.NumPlayers);
+                    Assert.Equal(8, listed.MaxPlayers);
+                    Assert.Equal(GimbalGameManager.GameVersion, listed.Version);
+
+                    Master().RemoveMe(4242);
+                    list = new ServerList();
+                    list.RenewListingAsyncJob(null);
+                    Assert.DoesNotContain(list.Servers, s => s.Port == 15301);
+                });
+            }
+        }
+
+        [Fact]
+        public void ServerListReportsAnErrorWhenTheMasterServerIsDown()
+        {
+            GameRun.NewFolder();
+            PointOptionsAt("http://127.0.0.1:" + DownPort + "/");
+            GameRun.Start(game =>
+            {
+                var list = new ServerList();
+                Exception error = null;
+                list.OnError += (sender, e) => error = ((ErrorEventArgs)e).GetException();
+                list.RenewListingAsyncJob(null);
+                Assert.Equal("Server list is unavailable.", error.Message);
+            });
+        }
+
+        [Fact]
+        public void SilentCrashReportIsWrittenByTheService()
+        {
+            GameRun.NewFolder();
+            using (var services = new ServicesRun(15302))
+            {
+                PointOptionsAt(services.Uri);
+                GimbalGameManager.ClientOptions.SerialNumber = 777;
+                GimbalLauncher.HandleError(new InvalidOperationException("crash for the report"), true);
+
+                string report = File.ReadAllText(Directory.GetFiles(Path.Combine(services.Folder, "ErrorReports")).Single());
+                Assert.Contains("Sender: 777", report);
+                Assert.Contains("crash for the report", report);
+                Assert.Single(Directory.GetFiles("Errors"));
+            }
+        }
+
+        [Fact]
+        public void CrashReportWithTheServiceDownStillLogsLocally()
+        {
+            GameRun.NewFolder();
+            PointOptionsAt("http://127.0.0.1:" + DownPort + "/");
+            GimbalLauncher.HandleError(new InvalidOperationException("nobody listens"), true);
+            Assert.Contains("nobody listens", File.ReadAllText(Directory.GetFiles("Errors").Single()));
+        }
+    }
+}
