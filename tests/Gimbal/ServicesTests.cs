@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Threading;
 using Bririnia.Gimbal;
@@ -92,6 +93,97 @@ namespace Bririnia.Tests.Gimbal
                     list.RenewListingAsyncJob(null);
                     Assert.DoesNotContain(list.Servers, s => s.Port == 15301);
                 });
+            }
+        }
+
+        /// <summary>
+        /// Hosts a game as HostGameScreen does once the licence screen is gone, runs whileHosting on
+        /// its own thread while the game loop goes on, then closes the game as EscapeScreen does.
+        /// </summary>
+        static void Host(ServerOptions options, Action<GimbalGameInstance> whileHosting)
+        {
+            GimbalGameManager.ClientOptions = ClientOptions.Load();
+            GimbalGameManager.ServerOptions = options;
+            Exception failure = null;
+            using (GimbalGameManager game = new GimbalGameManager())
+            {
+                GimbalGameInstance host = null;
+                Thread worker = null;
+                var timer = new System.Windows.Forms.Timer { Interval = 300 };
+                timer.Tick += delegate
+                {
+                    if (host == null)
+                    {
+                        GimbalGameManager.ScreenManager.RelinquishControl(GimbalGameManager.ScreenManager.TopScreen);
+                        host = GimbalGameInstance.LaunchGameServer();
+                        GimbalGameManager.ScreenManager.PushScreen(host);
+                        worker = new Thread(() => { try { whileHosting(host); } catch (Exception e) { failure = e; } });
+                        worker.Start();
+                    }
+                    else if (!worker.IsAlive)
+                    {
+                        timer.Stop();
+                        host.CloseGameInstance();
+                        game.Exit();
+                    }
+                };
+                timer.Start();
+                game.Run();
+                timer.Dispose();
+            }
+            if (failure != null)
+                throw new Exception("Check beside the hosted game failed", failure);
+        }
+
+        static T WaitFor<T>(Func<T> poll) where T : class
+        {
+            for (int i = 0; i < 100; i++)
+            {
+                T found = poll();
+                if (found != null)
+                    return found;
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException();
+        }
+
+        static MasterService.Dependencies.ServerEntry Listed(int port)
+        {
+            return Master().GetMasterServerList().FirstOrDefault(e => e.Port == port);
+        }
+
+        [Fact]
+        public void PublishedHostIsListedAppliesTheMasterBanListAndLeavesTheListOnClose()
+        {
+            GameRun.NewFolder();
+            using (var services = new ServicesRun(15310))
+            {
+                using (var file = File.Create(Path.Combine(services.Folder, "BanList.xml")))
+                    new DataContractSerializer(typeof(BanEntry[])).WriteObject(file, new[] {
+                        new BanEntry { SerialNumber = 111, Severity = MasterService.Dependencies.BanSeverity.Hard },
+                        new BanEntry { SerialNumber = 222, Severity = MasterService.Dependencies.BanSeverity.Soft } });
+                PointOptionsAt(services.Uri);
+                uint hostSerial = GimbalGameManager.ClientOptions.SerialNumber;
+                var options = new ServerOptions { Name = "Published Host", NetPort = 15311, Publish = true };
+
+                Host(options, host =>
+                {
+                    var entry = WaitFor(() => Listed(15311));
+                    Assert.Equal("Published Host", entry.Name);
+                    Assert.Equal(hostSerial, entry.SerialNumber);
+                    Assert.Equal(GimbalGameManager.GameVersion, entry.Version);
+                    Assert.False(String.IsNullOrEmpty(entry.MapName));
+
+                    WaitFor(() => host.LoadIsComplete ? "" : null);
+                    GimbalGameManager.ClientOptions.SerialNumber = 111;
+                    var refused = Assert.Throws<Exception>(() => GimbalGameInstance.LaunchGameClient("127.0.0.1", 15311));
+                    Assert.Equal("Banned", refused.Message);
+                    GimbalGameManager.ClientOptions.SerialNumber = 222;
+                    GimbalGameInstance.LaunchGameClient("127.0.0.1", 15311);
+                    GimbalGameManager.ClientOptions.SerialNumber = hostSerial;
+                    Assert.True(WaitFor(() => host.Players.FirstOrDefault(p => p.Soul != null && p.Soul.SerialNumber == 222)).Bojangles);
+                });
+                WaitFor(() => Listed(15311) == null ? "" : null);
             }
         }
 
