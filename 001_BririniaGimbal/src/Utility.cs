@@ -2388,7 +2388,7 @@ namespace Bririnia.Gimbal
                             outData.Write(buffer, 0, len);
                             len = unzipStream.Read(buffer, 0, buffer.Length);
                         }
-                        output = outData.GetBuffer();
+                        output = outData.ToArray();
                         unzipStream.Close();
                     }
                     inFile.Close();
