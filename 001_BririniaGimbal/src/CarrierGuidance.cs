@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Bririnia.Gimbal.Parts;
 
-namespace Bririnia.Gimbal
+namespace Bririnia.Gimbal.Parts
 {
    /// <summary>
    /// Carrier AI that picks targets from team sensor data and steers with a state machine over
