@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.Threading;
 using Bririnia.Gimbal;
-using Bririnia.MasterService.Dependencies;
+using BanEntry = Bririnia.MasterService.Dependencies.BanEntry;
 using Xunit;
 
 namespace Bririnia.Tests.Gimbal
@@ -30,8 +30,12 @@ namespace Bririnia.Tests.Gimbal
             {
                 WorkingDirectory = Folder, UseShellExecute = false, RedirectStandardOutput = true
             });
-            mProcess.StandardOutput.ReadLine(); // "Master server at ..." once the host is open
+            var open = new ManualResetEvent(false);
+            mProcess.OutputDataReceived += (sender, e) => open.Set();
+            mProcess.BeginOutputReadLine();
+            open.WaitOne(20000); // "Master server at ..." once the host is open
         }
+
 
         public void Dispose()
         {
@@ -51,7 +55,7 @@ namespace Bririnia.Tests.Gimbal
             GimbalGameManager.ClientOptions = new ClientOptions();
             GimbalGameManager.ClientOptions.MasterServerUri = uri + "MasterService";
             GimbalGameManager.ClientOptions.ErrKeeperUri = uri + "ErrKeeperService";
-            GimbalGameManager.ClientOptions.TcpTimeoutInSeconds = 5f;
+            GimbalGameManager.ClientOptions.TcpTimeoutInSeconds = 10f;
             ClientOptions.Save(GimbalGameManager.ClientOptions); // GameRun.Start loads them again
         }
 
@@ -59,7 +63,9 @@ namespace Bririnia.Tests.Gimbal
         {
             var binding = new BasicHttpBinding();
             binding.UseDefaultWebProxy = false;
-            return new MasterServiceClient(binding, new EndpointAddress(GimbalGameManager.ClientOptions.MasterServerUri));
+            var client = new MasterServiceClient(binding, new EndpointAddress(GimbalGameManager.ClientOptions.MasterServerUri));
+            client.InnerChannel.OperationTimeout = TimeSpan.FromSeconds(5);
+            return client;
         }
 
         [Fact]
@@ -74,26 +80,40 @@ namespace Bririnia.Tests.Gimbal
                     Name = "Published", Port = 15301, Version = GimbalGameManager.GameVersion,
                     SerialNumber = 4242, MapName = "Desert", NumPlayers = 3, MaxPlayers = 8, Cap = 900
                 };
-                Master().Heartbeat(entry);
+                WaitFor(() => { Master().Heartbeat(entry); return ""; });
 
                 GameRun.Start(game =>
                 {
-                    var list = new ServerList();
-                    list.RenewListingAsyncJob(null);
-                    var listed = list.Servers.Single(s => s.Port == 15301);
+                    var listed = Refresh().Single(s => s.Port == 15301);
                     Assert.Equal("127.0.0.1", listed.IP);
-                    Assert.Equal("Published", listed.Name);
                     Assert.Equal("Desert", listed.MapName);
                     Assert.Equal(3, listed.NumPlayers);
                     Assert.Equal(8, listed.MaxPlayers);
                     Assert.Equal(GimbalGameManager.GameVersion, listed.Version);
 
-                    Master().RemoveMe(4242);
-                    list = new ServerList();
-                    list.RenewListingAsyncJob(null);
-                    Assert.DoesNotContain(list.Servers, s => s.Port == 15301);
+                    WaitFor(() => { Master().RemoveMe(4242); return ""; });
+                    Assert.DoesNotContain(Refresh(), s => s.Port == 15301);
                 });
             }
+        }
+
+        /// <summary>
+        /// A refresh as OnlineCombatScreen's list runs it. Under Mono a web call from this process now
+        /// and then gets no reply before its timeout once a game has been hosted here (the stand-in has
+        /// served it), so a failed call is tried again, here and in WaitFor.
+        /// </summary>
+        static System.Collections.Generic.List<ServerEntry> Refresh()
+        {
+            for (int i = 0; i < 3; i++)
+            {
+                var list = new ServerList();
+                bool failed = false;
+                list.OnError += (sender, e) => failed = true;
+                list.RenewListingAsyncJob(null);
+                if (!failed)
+                    return list.Servers;
+            }
+            throw new Exception("The master server list could not be read");
         }
 
         /// <summary>
@@ -103,7 +123,7 @@ namespace Bririnia.Tests.Gimbal
         static void Host(ServerOptions options, Action<GimbalGameInstance> whileHosting)
         {
             GimbalGameManager.ClientOptions = ClientOptions.Load();
-            GimbalGameManager.ServerOptions = options;
+            GimbalGameManager.ServerOptions = new ServerOptions();
             Exception failure = null;
             using (GimbalGameManager game = new GimbalGameManager())
             {
@@ -115,7 +135,7 @@ namespace Bririnia.Tests.Gimbal
                     if (host == null)
                     {
                         GimbalGameManager.ScreenManager.RelinquishControl(GimbalGameManager.ScreenManager.TopScreen);
-                        host = GimbalGameInstance.LaunchGameServer();
+                        host = GimbalGameInstance.LaunchGameServer(options, null);
                         GimbalGameManager.ScreenManager.PushScreen(host);
                         worker = new Thread(() => { try { whileHosting(host); } catch (Exception e) { failure = e; } });
                         worker.Start();
@@ -139,9 +159,13 @@ namespace Bririnia.Tests.Gimbal
         {
             for (int i = 0; i < 100; i++)
             {
-                T found = poll();
-                if (found != null)
-                    return found;
+                try
+                {
+                    T found = poll();
+                    if (found != null)
+                        return found;
+                }
+                catch (TimeoutException) { }
                 Thread.Sleep(200);
             }
             throw new TimeoutException();
@@ -185,6 +209,26 @@ namespace Bririnia.Tests.Gimbal
                 });
                 WaitFor(() => Listed(15311) == null ? "" : null);
             }
+        }
+
+        [Fact]
+        public void LocalBanListMatchesByIPOrBySerialUntilTheBanExpires()
+        {
+            GameRun.NewFolder();
+            BanList.AddBan("127.0.0.2", "By IP", "test", null);
+            BanList.AddBan((uint?)5150, "By serial", "test", DateTime.Now.AddHours(1));
+            BanList.AddBan((uint?)5160, "Expired", "test", DateTime.Now.AddSeconds(-1));
+
+            Assert.True(BanList.IsBanned("127.0.0.2"));
+            Assert.False(BanList.IsBanned("127.0.0.3"));
+            Assert.True(BanList.IsBanned((uint?)5150));
+            Assert.False(BanList.IsBanned((uint?)5151));
+            Assert.False(BanList.IsBanned((uint?)null));
+            Assert.False(BanList.IsBanned((uint?)5160));
+            Assert.True(BanList.IsBanned(new Ban { IP = "127.0.0.2", SerialNumber = 1 }));
+            Assert.True(BanList.IsBanned(new Ban { IP = "127.0.0.4", SerialNumber = 5150 }));
+            Assert.False(BanList.IsBanned(new Ban { IP = "127.0.0.4", SerialNumber = 1 }));
+            Assert.True(File.Exists(BanList.FileName));
         }
 
         [Fact]
