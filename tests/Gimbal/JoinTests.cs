@@ -1,37 +1,59 @@
 using System;
 using System.Reflection;
 using System.Threading;
+using Bririnia.Crude;
 using Bririnia.Gimbal;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Bririnia.Tests.Gimbal
 {
+    /// <summary>
+    /// A host and a joining client in one process: the host is the game's screen, the client is
+    /// launched and loaded on a worker thread as JoinerScreen and HeavyLoadingScreen do, then
+    /// updated beside it. Each side reads its own ClientOptions (own serial and name).
+    /// </summary>
     [Collection("Game")]
     public class JoinTests
     {
-        ITestOutputHelper mOut;
-        public JoinTests(ITestOutputHelper o) { mOut = o; }
+        ClientOptions mHostOptions, mJoinerOptions;
 
-        /// <summary>Runs the game, calling step from its loop each tick until step returns true.</summary>
-        static void Run(Func<int, bool> step, int timeoutMs)
+        /// <summary>Starts the game, hosts a match on port, then calls step each tick until it returns true.</summary>
+        void RunWithHost(int port, Action<ServerOptions> setup, Func<GimbalGameInstance, int, bool> step)
         {
+            GameRun.NewFolder();
             GimbalGameManager.ClientOptions = ClientOptions.Load();
             GimbalGameManager.ServerOptions = ServerOptions.Load();
             Exception failure = null;
+            GimbalGameInstance host = null;
             using (GimbalGameManager game = new GimbalGameManager())
             {
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+                var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 int n = 0;
-                DateTime end = DateTime.Now.AddMilliseconds(timeoutMs);
+                DateTime end = DateTime.Now.AddSeconds(60);
                 timer.Tick += delegate
                 {
                     try
                     {
-                        if (step(n++)) { timer.Stop(); game.Exit(); }
-                        else if (DateTime.Now > end) throw new TimeoutException("step " + n);
+                        ScreenManager screens = GimbalGameManager.ScreenManager;
+                        if (host == null)
+                        {
+                            while (!(screens.TopScreen is GimbalTitleScreen)) screens.RelinquishControl(screens.TopScreen);
+                            mHostOptions = GimbalGameManager.ClientOptions;
+                            mHostOptions.Multithreading = false;
+                            mJoinerOptions = new ClientOptions(mHostOptions) { SerialNumber = mHostOptions.SerialNumber + 1, PlayerName = "Joiner" };
+                            Vehicle v = new Vehicle("Stabby", null, ClippingType.ActiveVehicle);
+                            v.AssignCoreComponent(new Bririnia.Gimbal.Parts.AirStabber());
+                            GimbalGameManager.VehicleCache.AddVehicle(v);
+                            mJoinerOptions.VehicleID = v.VehicleGuid;
+                            ServerOptions so = GimbalGameManager.ServerOptions;
+                            so.NetPort = port; so.Map = Maps.RiftMini; so.Publish = false; so.NumBotsA = 0; so.NumBotsB = 0;
+                            setup(so);
+                            host = GimbalGameInstance.LaunchGameServer();
+                            screens.PushScreen(host);
+                        }
+                        else if (host.LoadIsComplete && step(host, n++)) { timer.Stop(); game.Exit(); }
+                        if (DateTime.Now > end) throw new TimeoutException();
                     }
                     catch (Exception e) { failure = e; timer.Stop(); game.Exit(); }
                 };
@@ -50,37 +72,17 @@ namespace Bririnia.Tests.Gimbal
         }
 
         [Fact]
-        public void ClientJoinsHost()
+        public void ClientJoinsHostSeesPlayersChatAndShips()
         {
-            GameRun.NewFolder();
-            GimbalGameInstance host = null, client = null;
-            ClientOptions hostOptions = null, joinerOptions = null;
+            GimbalGameInstance client = null;
             Exception joinFailure = null;
             Thread joiner = null;
-            int phase = 0;
-            Run(n =>
+            RunWithHost(15201, so => so.Password = "sesame", (host, n) =>
             {
-                ScreenManager screens = GimbalGameManager.ScreenManager;
-                GimbalGameManager.Console.Update();
-                if (phase == 0)
+                if (joiner == null)
                 {
-                    while (!(screens.TopScreen is GimbalTitleScreen)) screens.RelinquishControl(screens.TopScreen);
-                    hostOptions = GimbalGameManager.ClientOptions;
-                    hostOptions.Multithreading = false;
-                    joinerOptions = new ClientOptions(hostOptions) { SerialNumber = hostOptions.SerialNumber + 1, PlayerName = "Joiner" };
-                    Vehicle v = new Vehicle("Stabby", null, ClippingType.ActiveVehicle);
-                    v.AssignCoreComponent(new Bririnia.Gimbal.Parts.AirStabber());
-                    GimbalGameManager.VehicleCache.AddVehicle(v);
-                    joinerOptions.VehicleID = v.VehicleGuid;
-                    ServerOptions so = GimbalGameManager.ServerOptions;
-                    so.NetPort = 15201; so.Map = Maps.RiftMini; so.Publish = false; so.NumBotsA = 0; so.NumBotsB = 0; so.RespawnDurationInSeconds = 1;
-                    host = GimbalGameInstance.LaunchGameServer();
-                    screens.PushScreen(host);
-                    phase = 1;
-                }
-                else if (phase == 1 && host.LoadIsComplete)
-                {
-                    GimbalGameManager.ClientOptions = joinerOptions;
+                    mJoinerOptions.SavedPassword = "sesame";
+                    GimbalGameManager.ClientOptions = mJoinerOptions;
                     joiner = new Thread(() =>
                     {
                         try
@@ -91,31 +93,74 @@ namespace Bririnia.Tests.Gimbal
                         catch (Exception e) { joinFailure = e; }
                     });
                     joiner.Start();
-                    phase = 2;
+                    return false;
                 }
-                else if (phase == 2 && !joiner.IsAlive)
+                if (joiner.IsAlive) return false;
+                if (joinFailure != null) throw joinFailure;
+                if (client.Chat.Messages.Count == 0)
                 {
-                    if (joinFailure != null) throw joinFailure;
                     Assert.Equal(2, host.Players.Count);
                     Assert.Equal(2, client.Players.Count);
+                    Assert.Equal("", client.ServerOptions.Password);
                     client.ChatSay(new ChatMessage(client.World.ClientPlayer, "hello host", MessageType.GameChat, true));
                     host.ChatSay(new ChatMessage(host.World.ClientPlayer, "hello joiner", MessageType.GameChat, true));
                     typeof(GameLogicHandler).GetMethod("RequestTeamChange", BindingFlags.NonPublic | BindingFlags.Instance)
                         .Invoke(client.GameLogicHandler, new object[] { client.World.ClientPlayer, client.World.TeamA });
-                    phase = 3;
                 }
-                else if (phase == 3)
+                client.ScreenUpdate(Utility.TempGameTime);
+                if (!(Said(host, "hello host") && Said(client, "hello joiner") && n > 60)) return false;
+                Player joinerOnHost = host.GetPlayerByIDFromPlayers(client.World.ClientPlayer.PlayerID);
+                Assert.Equal("Joiner", joinerOnHost.Name);
+                Assert.Equal(host.World.TeamA.Num, joinerOnHost.Team.Num);
+                Assert.Equal(host.World.TeamA.Num, client.World.ClientPlayer.Team.Num);
+                Vector2 there = host.World.TeamA.Mothership.CoreComponent.Physics.Position;
+                Vector2 here = client.World.TeamA.Mothership.CoreComponent.Physics.Position;
+                Assert.True((there - here).Length() < 20, there + " on the host, " + here + " on the client");
+                return true;
+            });
+        }
+
+        [Fact]
+        public void HostRefusesWrongPasswordVersionBannedAndFull()
+        {
+            string launch = null;
+            AuthMessageResponseData version = null, banned = null, full = null;
+            Thread asker = null;
+            RunWithHost(15202, so => { so.Password = "sesame"; so.MaxPlayers = 1; }, (host, n) =>
+            {
+                if (asker == null)
                 {
-                    client.ScreenUpdate(Utility.TempGameTime);
-                    if (!(Said(host, "hello host") && Said(client, "hello joiner") && n > 60)) return false;
-                    Vector2 there = host.World.TeamA.Mothership.CoreComponent.Physics.Position;
-                    Vector2 here = client.World.TeamA.Mothership.CoreComponent.Physics.Position;
-                    mOut.WriteLine(there + " " + here);
-                    Assert.Equal(host.World.TeamA.Num, client.World.ClientPlayer.Team.Num);
-                    return true;
+                    BanList.AddBan((uint?)777, "Rotten", "testing", null);
+                    mJoinerOptions.SavedPassword = "wrong";
+                    GimbalGameManager.ClientOptions = mJoinerOptions;
+                    asker = new Thread(() =>
+                    {
+                        try { GimbalGameInstance.LaunchGameClient("127.0.0.1", 15202); }
+                        catch (Exception e) { launch = e.Message; }
+                        Func<int, uint, AuthMessageResponseData> ask = (v, serial) =>
+                        {
+                            CrudeClient raw = new CrudeClient(GimbalGameManager.GameName, 15202);
+                            raw.Connect("127.0.0.1", 5);
+                            object answer = raw.SendBlockingRequest(new AuthMessageRequest(
+                                new AuthMessageRequestData(v, serial, "", true, "sesame", "Raw")), 20);
+                            raw.Disconnect();
+                            return (AuthMessageResponseData)answer;
+                        };
+                        version = ask(GimbalGameManager.GameVersion + 1, 1000);
+                        banned = ask(GimbalGameManager.GameVersion, 777);
+                        full = ask(GimbalGameManager.GameVersion, 1000);
+                    });
+                    asker.Start();
                 }
-                return false;
-            }, 60000);
+                if (asker.IsAlive) return false;
+                Assert.Equal("Incorrect Password", launch);
+                Assert.False(version.Success);
+                Assert.StartsWith("Game server is a different version.", version.Message);
+                Assert.Equal("Banned", banned.Message);
+                Assert.Equal("Server is full", full.Message);
+                Assert.Single(host.Players);
+                return true;
+            });
         }
     }
 }
