@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Threading;
 using Bririnia.Crude;
 using Bririnia.Gimbal;
+using Lidgren.Network;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -161,6 +162,67 @@ namespace Bririnia.Tests.Gimbal
                 Assert.Single(host.Players);
                 return true;
             });
+        }
+    }
+
+    /// <summary>The sync messages and DataJew's quantised fields as the other side reads them.</summary>
+    public class SyncMessageTests
+    {
+        static NetIncomingMessage Arrive(NetOutgoingMessage sent)
+        {
+            byte[] bytes = (byte[])typeof(NetOutgoingMessage).GetMethod("ToArray", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sent, null);
+            return (NetIncomingMessage)Activator.CreateInstance(typeof(NetIncomingMessage), BindingFlags.NonPublic | BindingFlags.Instance, null,
+                new object[] { NetIncomingMessageType.Data, bytes, sent.LengthBits }, null);
+        }
+
+        static object RoundTrip(CrudeDataMessage sent, CrudeDataMessage reader)
+        {
+            NetOutgoingMessage msg = new NetOutgoingMessage();
+            sent.Serialize(msg);
+            return reader.Deserialize(Arrive(msg));
+        }
+
+        [Fact]
+        public void MessagesReadBackAsSent()
+        {
+            var chat = (ChatNetMessageData)RoundTrip(new ChatNetMessage(new ChatNetMessageData { SourcePlayerID = 7, SourceTeamNum = TeamNum.Spectators, MessageType = MessageType.TeamChat, Message = "on me" }), new ChatNetMessage(0));
+            Assert.Equal(7, chat.SourcePlayerID);
+            Assert.Equal(TeamNum.Spectators, chat.SourceTeamNum);
+            Assert.Equal(MessageType.TeamChat, chat.MessageType);
+            Assert.Equal("on me", chat.Message);
+            Assert.Equal(12, ((PlayerDropData)RoundTrip(new PlayerDropMessage(new PlayerDropData(12)), new PlayerDropMessage(0))).PlayerID);
+            Assert.Equal(-250, ((MoneyData)RoundTrip(new MoneyMessage(new MoneyData(-250)), new MoneyMessage(0))).Amount);
+            var boom = (DestructionData)RoundTrip(new DestructionMessage(new DestructionData
+            {
+                DestructionType = DestructionType.DetachWithTrajectory, VehicleID = 40000, ComponentID = 3, TrajectoryNewVehicleID = 41,
+                TrajectoryPosition = new Vector2(1234.5f, -99.25f), TrajectoryVelocity = new Vector2(300, -20), TrajectoryAngle = 1.5f, TrajectoryAngularVelocity = -2f
+            }), new DestructionMessage(0));
+            Assert.Equal(DestructionType.DetachWithTrajectory, boom.DestructionType);
+            Assert.Equal(40000, boom.VehicleID);
+            Assert.Equal(41, boom.TrajectoryNewVehicleID);
+            Assert.True((boom.TrajectoryPosition - new Vector2(1234.5f, -99.25f)).Length() < 0.05f);
+            Assert.Equal(1.5f, boom.TrajectoryAngle);
+        }
+
+        [Fact]
+        public void QuantisedFieldsKeepTheirStepAndClampAtTheirSpan()
+        {
+            NetOutgoingMessage msg = new NetOutgoingMessage();
+            DataJew.WritePosition(msg, new Vector2(54321.123f, -7.5f), 0);
+            DataJew.WritePosition(msg, new Vector2(250000, -250000), 0);
+            DataJew.WriteVelocity(msg, new Vector2(123.4f, -5000), 0);
+            DataJew.WriteAngularVelocity(msg, 100, 0);
+            DataJew.WriteAngularVelocity(msg, 0.5f, 4);
+            NetIncomingMessage read = Arrive(msg);
+            Vector2 pos = DataJew.ReadPosition(read, 0);
+            Assert.InRange(pos.X, 54321.123f - 0.012f, 54321.123f + 0.012f);
+            Assert.InRange(pos.Y, -7.5f - 0.012f, -7.5f + 0.012f);
+            Assert.Equal(new Vector2(DataJew.PositionMaxSpan, -DataJew.PositionMaxSpan), DataJew.ReadPosition(read, 0));
+            Vector2 vel = DataJew.ReadVelocity(read, 0);
+            Assert.InRange(vel.X, 123.4f - 0.61f, 123.4f + 0.61f);
+            Assert.InRange(vel.Y, -5000 - 0.61f, -5000 + 0.61f);
+            Assert.Equal(DataJew.AngularVelocityMaxSpan, DataJew.ReadAngularVelocity(read, 0), 3);
+            Assert.InRange(DataJew.ReadAngularVelocity(read, 4), 0.5f - 0.0001f, 0.5f + 0.0001f);
         }
     }
 }
