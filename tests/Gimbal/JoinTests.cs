@@ -122,10 +122,12 @@ namespace Bririnia.Tests.Gimbal
         }
 
         [Fact]
-        public void HostRefusesWrongPasswordVersionBannedAndFull()
+        public void HostAnswersDetailsAndRefusesBadJoins()
         {
             string launch = null;
             AuthMessageResponseData version = null, banned = null, full = null;
+            ServerOptions details = null;
+            System.Collections.Generic.List<string> names = null;
             Thread asker = null;
             RunWithHost(15202, so => { so.Password = "sesame"; so.MaxPlayers = 1; }, (host, n) =>
             {
@@ -136,6 +138,11 @@ namespace Bririnia.Tests.Gimbal
                     GimbalGameManager.ClientOptions = mJoinerOptions;
                     asker = new Thread(() =>
                     {
+                        CrudeClient c = new CrudeClient(GimbalGameManager.GameName, 15202);
+                        c.Connect("127.0.0.1", 2);
+                        details = c.SendBlockingRequest(new ServerOptionsRequest(), 2) as ServerOptions;
+                        names = c.SendBlockingRequest(new PlayerListRequest(), 2) as System.Collections.Generic.List<string>;
+                        c.Disconnect();
                         try { GimbalGameInstance.LaunchGameClient("127.0.0.1", 15202); }
                         catch (Exception e) { launch = e.Message; }
                         Func<int, uint, AuthMessageResponseData> ask = (v, serial) =>
@@ -154,6 +161,9 @@ namespace Bririnia.Tests.Gimbal
                     asker.Start();
                 }
                 if (asker.IsAlive) return false;
+                Assert.Equal(1, details.MaxPlayers);
+                Assert.Equal("", details.Password);
+                Assert.Equal(new[] { mHostOptions.PlayerName }, names);
                 Assert.Equal("Incorrect Password", launch);
                 Assert.False(version.Success);
                 Assert.StartsWith("Game server is a different version.", version.Message);
