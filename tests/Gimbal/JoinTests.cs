@@ -121,6 +121,80 @@ namespace Bririnia.Tests.Gimbal
             });
         }
 
+        static object Field(object o, string name)
+        {
+            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        static void Press(object o, string callback)
+        {
+            o.GetType().GetMethod(callback, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(o, new object[] { null, null });
+        }
+
+        [Fact]
+        public void OnlineCombatFindsHostByIPShowsDetailsAndAsksForPassword()
+        {
+            OnlineCombatScreen online = null;
+            ServerTable table = null;
+            ServerDetailsScreen details = null;
+            int stage = 0;
+            RunWithHost(15203, so => { so.Password = "sesame"; so.Name = "Join Me"; }, (host, n) =>
+            {
+                ScreenManager screens = GimbalGameManager.ScreenManager;
+                switch (stage)
+                {
+                    case 0:
+                        GimbalGameManager.ClientOptions = mJoinerOptions;
+                        screens.PushScreen(online = new OnlineCombatScreen());
+                        stage++;
+                        break;
+                    case 1:
+                        if (screens.TopScreen != online) break;
+                        table = (ServerTable)Field(online, "mServerTable");
+                        Press(table, "AddByIPCallback");
+                        IPPicker picker = (IPPicker)screens.TopScreen;
+                        ((TextBox)Field(picker, "mIPTextBox")).Text = "localhost";
+                        ((TextBox)Field(picker, "mPortTextBox")).Text = "15203";
+                        picker.OkayButtonCallback(null, null);
+                        Assert.Same(online, screens.TopScreen);
+                        stage++;
+                        break;
+                    case 2:
+                        ServerEntry entry = table.CurrentSelection;
+                        if (entry == null || entry.Name != "Join Me") break;
+                        Assert.Equal("127.0.0.1", entry.IP);
+                        Assert.Equal(15203, entry.Port);
+                        Assert.True(entry.PingInMS < 9999);
+                        Assert.Equal(1, entry.NumPlayers);
+                        Assert.Contains("15203", System.IO.File.ReadAllText(ServerList.FavoritesFileName));
+                        online.DetailsButtonCallback(null, null);
+                        stage++;
+                        break;
+                    case 3:
+                        if ((details = screens.TopScreen as ServerDetailsScreen) == null) break;
+                        var players = (SimpleTable)Field(details, "mPlayersTable");
+                        if (!players.Data.Contains(mHostOptions.PlayerName)) break;
+                        Assert.Contains("Name: Join Me", ((SimpleTable)Field(details, "mServerOptionsTable")).Data);
+                        screens.RelinquishControl(details);
+                        mJoinerOptions.SavedPassword = "wrong";
+                        online.OnLaunchButton(null, null);
+                        stage++;
+                        break;
+                    case 4:
+                        if (!(screens.TopScreen is PasswordScreen)) break;
+                        ((TextBox)Field(screens.TopScreen, "mPasswordTextBox")).Text = "sesame";
+                        ((PasswordScreen)screens.TopScreen).OkayButtonCallback(null, null);
+                        Assert.Equal("sesame", mJoinerOptions.SavedPassword);
+                        stage++;
+                        break;
+                    case 5:
+                        return host.Players.Count == 2;
+                }
+                return false;
+            });
+        }
+
         [Fact]
         public void HostAnswersDetailsAndRefusesBadJoins()
         {
