@@ -78,6 +78,7 @@ namespace Bririnia.Tests.Gimbal
             GimbalGameInstance client = null;
             Exception joinFailure = null;
             Thread joiner = null;
+            bool left = false;
             RunWithHost(15201, so => so.Password = "sesame", (host, n) =>
             {
                 if (joiner == null)
@@ -98,6 +99,7 @@ namespace Bririnia.Tests.Gimbal
                 }
                 if (joiner.IsAlive) return false;
                 if (joinFailure != null) throw joinFailure;
+                if (left) return Said(host, "Joiner disconnected.") && host.Players.Count == 1;
                 if (client.Chat.Messages.Count == 0)
                 {
                     Assert.Equal(2, host.Players.Count);
@@ -117,7 +119,9 @@ namespace Bririnia.Tests.Gimbal
                 Vector2 there = host.World.TeamA.Mothership.CoreComponent.Physics.Position;
                 Vector2 here = client.World.TeamA.Mothership.CoreComponent.Physics.Position;
                 Assert.True((there - here).Length() < 20, there + " on the host, " + here + " on the client");
-                return true;
+                client.CloseGameInstance();
+                left = true;
+                return false;
             });
         }
 
