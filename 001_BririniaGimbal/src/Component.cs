@@ -5394,13 +5394,13 @@ namespace Bririnia.Gimbal
                         {
                             csd.InnerBoundingRectangle.Bottom = diff.Y;
                         }
-
-                        if (csd.InnerBoundingRectangle.IsZero)
-                        {
-                            throw new Exception("WHY is this bounding rectangle zero?");
-                        }
                     }
                 }
+            }
+
+            if (csd.InnerBoundingRectangle.IsZero)
+            {
+                throw new Exception("WHY is this bounding rectangle zero?");
             }
             // Outer radius is raised to cover at least the inner radius.
             if (csd.InnerRadius > this.mOuterRadius) //in case there is something bigger than an engine.. it happens.
