@@ -21,7 +21,8 @@ namespace Bririnia.Tests.Gimbal
             for (int i = 0; i < seconds * 30; i++)
             {
                 sClock += step;
-                GimbalGameManager.ScreenManager.ScreenUpdate(new GameTime(sClock, step, sClock, step));
+                Utility.TempGameTime = new GameTime(sClock, step, sClock, step);
+                GimbalGameManager.ScreenManager.ScreenUpdate(Utility.TempGameTime);
             }
         }
 
@@ -123,16 +124,37 @@ namespace Bririnia.Tests.Gimbal
             GameRun.Start(game =>
             {
                 PastActivationWithShip();
-                HostGameScreen host = new HostGameScreen();
-                GimbalGameManager.ScreenManager.PushScreen(host);
-                PumpUntil<HostGameScreen>();
-                ((TextBox)Field(host, "mPortTextBox")).Text = "15101";
-                host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("3", "0"));
-                host.OnStartButton(host, EventArgs.Empty);
-                GimbalGameInstance match = PumpUntil<GimbalGameInstance>();
+                GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
+                GimbalGameInstance match = HostFromScreen(host =>
+                {
+                    ((TextBox)Field(host, "mPortTextBox")).Text = "15101";
+                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
+                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "3"));
+                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
+                });
                 Assert.IsType<WelcomeScreen>(GimbalGameManager.ScreenManager.TopScreen);
-                Pump(5);
+                Pump(4);
+                Player[] bots = match.Players.FindAll(p => p.IsBot).ToArray();
+                Assert.Equal(4, bots.Length);
+                Vector2[] before = Array.ConvertAll(bots, b => b.PrimaryVehicle.CoreComponent.AbsolutePosition);
+                Pump(2);
+                for (int i = 0; i < bots.Length; i++)
+                    Assert.NotEqual(before[i], bots[i].PrimaryVehicle.CoreComponent.AbsolutePosition);
+
+                Player killer = Array.Find(bots, b => b.Team == match.World.TeamA);
+                killer.Money = 1850;
+                match.GameLogicHandler.KillHappened(killer, match.World.TeamB.Mothership.CoreComponent, null, false);
+                Assert.Equal(GameState.EndOfRound, match.GameLogicHandler.GameState);
+                Assert.Equal(1, match.World.TeamA.Points);
+                Assert.Equal(0, match.World.TeamB.Points);
+                Pump(1);
+                Assert.Equal(1850 + GameLogicHandler.MoneyForWinRound + GameLogicHandler.MoneyForWinnerOfRound, killer.Money);
+                int round = match.GameLogicHandler.RoundNumber;
+                Pump(GameLogicHandler.EndOfRoundDurationInSeconds + 1);
                 Assert.Equal(GameState.Combat, match.GameLogicHandler.GameState);
+                Assert.Equal(round + 1, match.GameLogicHandler.RoundNumber);
+                Assert.Equal(1, match.World.TeamA.Points);
+                AssertNoError();
             });
         }
     }
