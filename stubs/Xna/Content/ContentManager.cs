@@ -38,6 +38,8 @@ namespace Microsoft.Xna.Framework.Content
             if (type == typeof(SpriteFont)) return new SpriteFont();
             if (type == typeof(Effect)) return new Effect(device);
             if (type != typeof(Texture2D)) throw new NotSupportedException("No content of type " + type.Name + ": " + assetName);
+            // A part's optional no-mount mask, loaded in a try/catch, stays absent: a white one would forbid every mount.
+            if (assetName.EndsWith("_nomount")) throw new System.IO.FileNotFoundException("No art: " + assetName);
             Texture2D texture = new Texture2D(device, 64, 64);
             texture.Name = assetName;
             for (int i = 0; i < texture.Pixels.Length; i++) texture.Pixels[i] = Color.White;
