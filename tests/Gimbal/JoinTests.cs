@@ -79,6 +79,8 @@ namespace Bririnia.Tests.Gimbal
             Exception joinFailure = null;
             Thread joiner = null;
             bool left = false;
+            int round = -1, settle = 0;
+            bool greeted = false, synced = false;
             RunWithHost(15201, so => so.Password = "sesame", (host, n) =>
             {
                 if (joiner == null)
@@ -100,8 +102,9 @@ namespace Bririnia.Tests.Gimbal
                 if (joiner.IsAlive) return false;
                 if (joinFailure != null) throw joinFailure;
                 if (left) return Said(host, "Joiner disconnected.") && host.Players.Count == 1;
-                if (client.Chat.Messages.Count == 0)
+                if (!greeted)
                 {
+                    greeted = true;
                     Assert.Equal(2, host.Players.Count);
                     Assert.Equal(2, client.Players.Count);
                     Assert.Equal("", client.ServerOptions.Password);
@@ -111,14 +114,20 @@ namespace Bririnia.Tests.Gimbal
                         .Invoke(client.GameLogicHandler, new object[] { client.World.ClientPlayer, client.World.TeamA });
                 }
                 client.ScreenUpdate(Utility.TempGameTime);
-                if (!(Said(host, "hello host") && Said(client, "hello joiner") && n > 60)) return false;
-                Player joinerOnHost = host.GetPlayerByIDFromPlayers(client.World.ClientPlayer.PlayerID);
-                Assert.Equal("Joiner", joinerOnHost.Name);
-                Assert.Equal(host.World.TeamA.Num, joinerOnHost.Team.Num);
-                Assert.Equal(host.World.TeamA.Num, client.World.ClientPlayer.Team.Num);
-                Vector2 there = host.World.TeamA.Mothership.CoreComponent.Physics.Position;
-                Vector2 here = client.World.TeamA.Mothership.CoreComponent.Physics.Position;
-                Assert.True((there - here).Length() < 20, there + " on the host, " + here + " on the client");
+                if (!synced && !(synced = Said(host, "hello host") && Said(client, "hello joiner") && ++settle > 40)) return false;
+                if (round < 0)
+                {
+                    Player joinerOnHost = host.GetPlayerByIDFromPlayers(client.World.ClientPlayer.PlayerID);
+                    Assert.Equal("Joiner", joinerOnHost.Name);
+                    Assert.Equal(host.World.TeamA.Num, joinerOnHost.Team.Num);
+                    Assert.Equal(host.World.TeamA.Num, client.World.ClientPlayer.Team.Num);
+                    Vector2 there = host.World.TeamA.Mothership.CoreComponent.Physics.Position;
+                    Vector2 here = client.World.TeamA.Mothership.CoreComponent.Physics.Position;
+                    Assert.True((there - here).Length() < 20, there + " on the host, " + here + " on the client");
+                    round = client.GameLogicHandler.RoundNumber;
+                    host.GameLogicHandler.RestartRound(7, true);
+                }
+                if (client.GameLogicHandler.RoundNumber != round + 1) return false;
                 client.CloseGameInstance();
                 left = true;
                 return false;
