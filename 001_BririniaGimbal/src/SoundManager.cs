@@ -170,7 +170,7 @@ namespace Bririnia.Gimbal
     /// <param name="name">Name of the sound effect.</param>
     public Cue Play(string name)
     {
-      if (!GimbalGameManager.ClientOptions.SoundOn)
+      if (!GimbalGameManager.ClientOptions.SoundOn || mAudioEngine == null)
         return null;
 
       lock (mInstanceLock)
@@ -216,7 +216,7 @@ namespace Bririnia.Gimbal
     /// <param name="name">Name of the music effect.</param>
     public Cue PlayMusic(string name)
     {
-      if (!GimbalGameManager.ClientOptions.SoundOn)
+      if (!GimbalGameManager.ClientOptions.SoundOn || mAudioEngine == null)
         return null;
 
       lock (mInstanceLock)
@@ -239,7 +239,7 @@ namespace Bririnia.Gimbal
     /// <param name="emitter3D">The 3D emitter point.</param>
     public Cue Play3D(string name, AudioListener listener3D, AudioEmitter emitter3D)
     {
-      if (!GimbalGameManager.ClientOptions.SoundOn)
+      if (!GimbalGameManager.ClientOptions.SoundOn || mAudioEngine == null)
         return null;
 
       lock (mInstanceLock)
@@ -259,7 +259,7 @@ namespace Bririnia.Gimbal
 
     public Cue Play3D(string name, AudioListener listener3D, AudioEmitter emitter3D, float volume)
     {
-      if (!GimbalGameManager.ClientOptions.SoundOn)
+      if (!GimbalGameManager.ClientOptions.SoundOn || mAudioEngine == null)
         return null;
 
       lock (mInstanceLock)
@@ -282,7 +282,7 @@ namespace Bririnia.Gimbal
 
     public Cue Play3D(string name, AudioListener listener3D, AudioEmitter emitter3D, float volume, float pitch)
     {
-      if (!GimbalGameManager.ClientOptions.SoundOn)
+      if (!GimbalGameManager.ClientOptions.SoundOn || mAudioEngine == null)
         return null;
 
       lock (mInstanceLock)
@@ -304,7 +304,7 @@ namespace Bririnia.Gimbal
 
     public Cue Play3D(string name, AudioListener listener3D, Vector3 emitterPos, float volume, float pitch)
     {
-      if (!GimbalGameManager.ClientOptions.SoundOn)
+      if (!GimbalGameManager.ClientOptions.SoundOn || mAudioEngine == null)
         return null;
 
       lock (mInstanceLock)
@@ -368,7 +368,7 @@ namespace Bririnia.Gimbal
     /// <param name="emitterPos">The position to play the sound at.</param>
     public void PlayOnce3D(string name, AudioListener listener3D, Vector3 emitterPos)
     {
-      if (!GimbalGameManager.ClientOptions.SoundOn)
+      if (!GimbalGameManager.ClientOptions.SoundOn || mAudioEngine == null)
         return;
 
       lock (mInstanceLock)
