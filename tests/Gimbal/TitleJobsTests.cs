@@ -388,7 +388,7 @@ namespace Bririnia.Tests.Gimbal
         }
 
         [Fact]
-        public void GettyBindsTheFirstKeyOrAMouseButtonAndEscapeCancels()
+        public void GettyBindsAKeyBeforeAPadButtonBeforeAMouseButtonAndEscapeCancels()
         {
             GameRun.NewFolder();
             Run(title =>
@@ -411,9 +411,12 @@ namespace Bririnia.Tests.Gimbal
                 MouseState right = new MouseState(0, 0, 0, ButtonState.Released, ButtonState.Released, ButtonState.Pressed, ButtonState.Released, ButtonState.Released);
                 open().DoInput(Utility.TempGameTime, new KeyboardState(Keys.G), NoPad, right);
                 Assert.Equal(new List<Binding> { new Binding(Keys.G) }, mapping.Bindings);
+                BririniaPadState padA = new BririniaPadState(new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(Buttons.A), new GamePadDPad()));
+                open().DoInput(Utility.TempGameTime, new KeyboardState(), padA, right);
+                Assert.Equal(new List<Binding> { new Binding(Buttons.A) }, mapping.Bindings);
                 open().DoInput(Utility.TempGameTime, new KeyboardState(), NoPad, right);
                 Assert.Equal(new List<Binding> { new Binding(MouseButtons.RightClick) }, mapping.Bindings);
-                Assert.Equal(3, done);
+                Assert.Equal(4, done);
             });
         }
 
