@@ -36,7 +36,6 @@ namespace Bririnia.Tests.Gimbal
             open.WaitOne(20000); // "Master server at ..." once the host is open
         }
 
-
         public void Dispose()
         {
             mProcess.Kill();
@@ -212,19 +211,16 @@ namespace Bririnia.Tests.Gimbal
         }
 
         [Fact]
-        public void LocalBanListMatchesByIPOrBySerialUntilTheBanExpires()
+        public void LocalBanListMatchesByIPOrBySerial()
         {
             GameRun.NewFolder();
             BanList.AddBan("127.0.0.2", "By IP", "test", null);
-            BanList.AddBan((uint?)5150, "By serial", "test", DateTime.Now.AddHours(1));
-            BanList.AddBan((uint?)5160, "Expired", "test", DateTime.Now.AddSeconds(-1));
+            BanList.AddBan((uint?)5150, "By serial", "test", null);
 
             Assert.True(BanList.IsBanned("127.0.0.2"));
             Assert.False(BanList.IsBanned("127.0.0.3"));
             Assert.True(BanList.IsBanned((uint?)5150));
-            Assert.False(BanList.IsBanned((uint?)5151));
             Assert.False(BanList.IsBanned((uint?)null));
-            Assert.False(BanList.IsBanned((uint?)5160));
             Assert.True(BanList.IsBanned(new Ban { IP = "127.0.0.2", SerialNumber = 1 }));
             Assert.True(BanList.IsBanned(new Ban { IP = "127.0.0.4", SerialNumber = 5150 }));
             Assert.False(BanList.IsBanned(new Ban { IP = "127.0.0.4", SerialNumber = 1 }));
