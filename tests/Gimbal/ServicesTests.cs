@@ -38,7 +38,8 @@ namespace Bririnia.Tests.Gimbal
 
         public void Dispose()
         {
-            mProcess.Kill();
+            if (!mProcess.HasExited)
+                mProcess.Kill();
             mProcess.WaitForExit();
             mProcess.Dispose();
         }
@@ -83,7 +84,7 @@ namespace Bririnia.Tests.Gimbal
 
                 GameRun.Start(game =>
                 {
-                    var listed = Refresh().Single(s => s.Port == 15301);
+                    var listed = OffThread(Refresh).Single(s => s.Port == 15301);
                     Assert.Equal("127.0.0.1", listed.IP);
                     Assert.Equal("Desert", listed.MapName);
                     Assert.Equal(3, listed.NumPlayers);
@@ -91,28 +92,21 @@ namespace Bririnia.Tests.Gimbal
                     Assert.Equal(GimbalGameManager.GameVersion, listed.Version);
 
                     WaitFor(() => { Master().RemoveMe(4242); return ""; });
-                    Assert.DoesNotContain(Refresh(), s => s.Port == 15301);
+                    Assert.DoesNotContain(OffThread(Refresh), s => s.Port == 15301);
                 });
             }
         }
 
-        /// <summary>
-        /// A refresh as OnlineCombatScreen's list runs it. Under Mono a web call from this process now
-        /// and then gets no reply before its timeout once a game has been hosted here (the stand-in has
-        /// served it), so a failed call is tried again, here and in WaitFor.
-        /// </summary>
+        /// <summary>A refresh as OnlineCombatScreen's list runs it (on a worker thread).</summary>
         static System.Collections.Generic.List<ServerEntry> Refresh()
         {
-            for (int i = 0; i < 3; i++)
-            {
-                var list = new ServerList();
-                bool failed = false;
-                list.OnError += (sender, e) => failed = true;
-                list.RenewListingAsyncJob(null);
-                if (!failed)
-                    return list.Servers;
-            }
-            throw new Exception("The master server list could not be read");
+            var list = new ServerList();
+            Exception error = null;
+            list.OnError += (sender, e) => error = ((ErrorEventArgs)e).GetException();
+            list.RenewListingAsyncJob(null);
+            if (error != null)
+                throw error;
+            return list.Servers;
         }
 
         /// <summary>
@@ -154,17 +148,33 @@ namespace Bririnia.Tests.Gimbal
                 throw new Exception("Check beside the hosted game failed", failure);
         }
 
+        /// <summary>
+        /// Runs the calls on a thread of their own, as the game makes its web calls from worker
+        /// threads: a web call made on the window's thread waits under Mono for a reply that needs that thread.
+        /// </summary>
+        static T OffThread<T>(Func<T> call)
+        {
+            T result = default(T);
+            Exception failure = null;
+            var thread = new Thread(() => { try { result = call(); } catch (Exception e) { failure = e; } });
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                throw new Exception("Call off the window's thread failed", failure);
+            return result;
+        }
+
         static T WaitFor<T>(Func<T> poll) where T : class
         {
             for (int i = 0; i < 100; i++)
             {
                 try
                 {
-                    T found = poll();
+                    T found = OffThread(poll);
                     if (found != null)
                         return found;
                 }
-                catch (TimeoutException) { }
+                catch (Exception e) when (e.InnerException is TimeoutException) { }
                 Thread.Sleep(200);
             }
             throw new TimeoutException();
@@ -234,11 +244,8 @@ namespace Bririnia.Tests.Gimbal
             PointOptionsAt("http://127.0.0.1:" + DownPort + "/");
             GameRun.Start(game =>
             {
-                var list = new ServerList();
-                Exception error = null;
-                list.OnError += (sender, e) => error = ((ErrorEventArgs)e).GetException();
-                list.RenewListingAsyncJob(null);
-                Assert.Equal("Server list is unavailable.", error.Message);
+                var failure = Assert.Throws<Exception>(() => OffThread(Refresh));
+                Assert.Equal("Server list is unavailable.", failure.InnerException.Message);
             });
         }
 
