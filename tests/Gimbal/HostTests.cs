@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Threading;
+using Bririnia.Crude;
 using Bririnia.Gimbal;
 using Bririnia.Gimbal.Parts;
 using Microsoft.Xna.Framework;
@@ -155,6 +156,53 @@ namespace Bririnia.Tests.Gimbal
                 Assert.Equal(round + 1, match.GameLogicHandler.RoundNumber);
                 Assert.Equal(1, match.World.TeamA.Points);
                 AssertNoError();
+            });
+        }
+
+        /// <summary>Asks the host to let a demo player in, as LaunchGameClient does, while the host keeps updating.</summary>
+        static AuthMessageResponseData Visit(int port, uint serial)
+        {
+            AuthMessageResponseData reply = null;
+            Thread visitor = new Thread(() =>
+            {
+                CrudeClient client = new CrudeClient(GimbalGameManager.GameName, port);
+                Assert.True(client.Connect("127.0.0.1", 5));
+                reply = client.SendBlockingRequest(new AuthMessageRequest(new AuthMessageRequestData(
+                    GimbalGameManager.GameVersion, serial, "", true, "", "Visitor")), 10) as AuthMessageResponseData;
+            });
+            visitor.Start();
+            while (visitor.IsAlive)
+            {
+                Pump(0.1f);
+                Thread.Sleep(10);
+            }
+            return reply;
+        }
+
+        [Fact]
+        public void ConfirmBanWritesBanListAndRefusesTheSerial()
+        {
+            GameRun.NewFolder();
+            GameRun.Start(game =>
+            {
+                PastActivationWithShip();
+                GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
+                GimbalGameInstance match = HostFromScreen(host =>
+                {
+                    ((TextBox)Field(host, "mPortTextBox")).Text = "15103";
+                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("0", "3"));
+                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("0", "3"));
+                });
+                Assert.True(Visit(15103, 4242).Success);
+                Player visitor = match.Players.Find(p => p.Name == "Visitor");
+                IScreen confirm = (IScreen)Activator.CreateInstance(typeof(ConfirmBan), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { visitor }, null);
+                GimbalGameManager.ScreenManager.PushScreen(confirm);
+                ((ConfirmBan)confirm).OkayButtonCallback(null, EventArgs.Empty);
+                Assert.DoesNotContain(visitor, match.Players);
+                Assert.Contains("<SerialNumber>4242</SerialNumber>", System.IO.File.ReadAllText(BanList.FileName));
+                AuthMessageResponseData again = Visit(15103, 4242);
+                Assert.False(again.Success);
+                Assert.Equal("Banned", again.Message);
             });
         }
     }
