@@ -16,13 +16,15 @@ namespace Bririnia.Tests.Gimbal
         static TimeSpan sClock;
 
         /// <summary>Runs the screen manager's updates for simulated seconds at 30 frames a second.</summary>
-        static void Pump(float seconds)
+        static void Pump(float seconds, params Keys[] held)
         {
             TimeSpan step = TimeSpan.FromSeconds(1.0 / 30);
             for (int i = 0; i < seconds * 30; i++)
             {
                 sClock += step;
                 Utility.TempGameTime = new GameTime(sClock, step, sClock, step);
+                if (held.Length > 0)
+                    GimbalGameManager.ScreenManager.ScreenInput(Utility.TempGameTime, new KeyboardState(i % 2 == 0 ? held : new Keys[0]), BririniaPad.GetState(), new MouseState());
                 GimbalGameManager.ScreenManager.ScreenUpdate(Utility.TempGameTime);
             }
         }
@@ -203,6 +205,58 @@ namespace Bririnia.Tests.Gimbal
                 AuthMessageResponseData again = Visit(15103, 4242);
                 Assert.False(again.Success);
                 Assert.Equal("Banned", again.Message);
+            });
+        }
+
+        static EscapeScreen Escape()
+        {
+            EscapeScreen escape = new EscapeScreen();
+            GimbalGameManager.ScreenManager.PushScreen(escape);
+            return PumpUntil<EscapeScreen>();
+        }
+
+        [Fact]
+        public void EscapeMenuActsOnTheHostedMatchWithoutThreads()
+        {
+            GameRun.NewFolder();
+            GameRun.Start(game =>
+            {
+                GimbalGameManager.ClientOptions.Multithreading = false;
+                PastActivationWithShip();
+                GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
+                GimbalGameInstance match = HostFromScreen(host =>
+                {
+                    ((TextBox)Field(host, "mPortTextBox")).Text = "15104";
+                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
+                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("1", "3"));
+                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
+                });
+                ScreenManager screens = GimbalGameManager.ScreenManager;
+                screens.RelinquishControl(screens.TopScreen);
+                Player me = match.World.ClientPlayer;
+
+                Escape().TeamButtonCallback(null, EventArgs.Empty);
+                TeamScreen team = PumpUntil<TeamScreen>();
+                typeof(TeamScreen).GetMethod("HandleSelection", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(team, new object[] { match.World.TeamA });
+                Assert.Same(match, screens.TopScreen);
+                Assert.Same(match.World.TeamA, me.Team);
+                Pump(3, Keys.Enter);
+                Assert.True(me.PrimaryVehicle.Alive);
+
+                Escape().SpectateButtonCallback(null, EventArgs.Empty);
+                Assert.Same(match.World.TeamSpectators, me.Team);
+
+                Escape().DetailsButtonCallback(null, EventArgs.Empty);
+                screens.RelinquishControl(PumpUntil<ServerDetailsScreen>());
+                EscapeScreen escape = PumpUntil<EscapeScreen>();
+                escape.ResumeButtonCallback(null, EventArgs.Empty);
+                Assert.Same(match, screens.TopScreen);
+
+                Escape().ExitButtonCallback(null, EventArgs.Empty);
+                Pump(0.5f);
+                Assert.Null(screens.TopMostGameScreen);
+                Assert.IsType<HostGameScreen>(screens.TopScreen);
+                AssertNoError();
             });
         }
     }
