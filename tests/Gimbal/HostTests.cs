@@ -18,12 +18,17 @@ namespace Bririnia.Tests.Gimbal
         /// <summary>Runs the screen manager's updates for simulated seconds at 30 frames a second.</summary>
         static void Pump(float seconds, params Keys[] held)
         {
+            Run(seconds, held.Length > 0, held);
+        }
+
+        static void Run(float seconds, bool input, Keys[] held)
+        {
             TimeSpan step = TimeSpan.FromSeconds(1.0 / 30);
             for (int i = 0; i < seconds * 30; i++)
             {
                 sClock += step;
                 Utility.TempGameTime = new GameTime(sClock, step, sClock, step);
-                if (held.Length > 0)
+                if (input)
                     GimbalGameManager.ScreenManager.ScreenInput(Utility.TempGameTime, new KeyboardState(i % 2 == 0 ? held : new Keys[0]), BririniaPad.GetState(), new MouseState());
                 GimbalGameManager.ScreenManager.ScreenUpdate(Utility.TempGameTime);
             }
@@ -136,6 +141,9 @@ namespace Bririnia.Tests.Gimbal
                     ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
                 });
                 Assert.IsType<WelcomeScreen>(GimbalGameManager.ScreenManager.TopScreen);
+                ServerOptions saved = ServerOptions.Load();
+                Assert.Equal(new[] { 15101, 2, 2, 1 }, new[] { saved.NetPort, saved.NumBotsA, saved.NumBotsB, saved.RespawnDurationInSeconds });
+                Assert.Equal(15101, match.ServerOptions.NetPort);
                 Pump(4);
                 Player[] bots = match.Players.FindAll(p => p.IsBot).ToArray();
                 Assert.Equal(4, bots.Length);
@@ -195,6 +203,13 @@ namespace Bririnia.Tests.Gimbal
                     host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("0", "3"));
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("0", "3"));
                 });
+                GimbalGameManager.ScreenManager.RelinquishControl(GimbalGameManager.ScreenManager.TopScreen);
+                match.AdminChatButtonCallback(null, EventArgs.Empty);
+                Run(0.1f, true, new Keys[0]);
+                ((Typey)Field(match, "mAdminChatInput")).Text = "Restart soon";
+                Pump(0.2f, Keys.Enter);
+                Assert.Contains(match.Chat.Messages, m => (string)Field(m, "mText") == "Restart soon" && (MessageType)Field(m, "mMessageType") == MessageType.AdminChat);
+
                 Assert.True(Visit(15103, 4242).Success);
                 Player visitor = match.Players.Find(p => p.Name == "Visitor");
                 IScreen confirm = (IScreen)Activator.CreateInstance(typeof(ConfirmBan), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { visitor }, null);
@@ -257,6 +272,23 @@ namespace Bririnia.Tests.Gimbal
                 Assert.Null(screens.TopMostGameScreen);
                 Assert.IsType<HostGameScreen>(screens.TopScreen);
                 AssertNoError();
+            });
+        }
+
+        [Fact]
+        public void StartWithoutAShipAsksForOne()
+        {
+            GameRun.NewFolder();
+            GameRun.Start(game =>
+            {
+                ScreenManager screens = GimbalGameManager.ScreenManager;
+                screens.RelinquishControl(screens.TopScreen);
+                screens.RelinquishControl(screens.TopScreen);
+                screens.PushScreen(new HostGameScreen());
+                HostGameScreen host = PumpUntil<HostGameScreen>();
+                host.OnStartButton(host, EventArgs.Empty);
+                Assert.Equal("You must choose a ship first", Field(PumpUntil<Dialog>(), "mText"));
+                Assert.Null(screens.TopMostGameScreen);
             });
         }
     }
