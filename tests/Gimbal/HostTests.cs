@@ -291,5 +291,68 @@ namespace Bririnia.Tests.Gimbal
                 Assert.Null(screens.TopMostGameScreen);
             });
         }
+
+        [Fact]
+        public void AutoSelectBalancesTeamsAndTimeoutGoesToMoreFrags()
+        {
+            GameRun.NewFolder();
+            GameRun.Start(game =>
+            {
+                PastActivationWithShip();
+                GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
+                GimbalGameInstance match = HostFromScreen(host =>
+                {
+                    ((TextBox)Field(host, "mPortTextBox")).Text = "15105";
+                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
+                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
+                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
+                });
+                ScreenManager screens = GimbalGameManager.ScreenManager;
+                screens.RelinquishControl(screens.TopScreen);
+                match.TeamScreen_Callback(null, EventArgs.Empty);
+                TeamScreen teams = PumpUntil<TeamScreen>();
+                Vector2 tab = (Vector2)Field(teams, "mTeamTabDims");
+                Vector2 auto = (Vector2)Field(teams, "mPosition") + new Vector2(tab.X + 40 + 20, 170 + 10);
+                MouseState up = new MouseState((int)auto.X, (int)auto.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                MouseState down = new MouseState((int)auto.X, (int)auto.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                teams.ScreenInput(Utility.TempGameTime, new KeyboardState(), BririniaPad.GetState(), up);
+                teams.ScreenInput(Utility.TempGameTime, new KeyboardState(), BririniaPad.GetState(), up);
+                teams.ScreenInput(Utility.TempGameTime, new KeyboardState(), BririniaPad.GetState(), down);
+                Assert.Same(match.World.TeamB, match.World.ClientPlayer.Team);
+
+                Pump(2);
+                Player killer = match.Players.Find(p => p.IsBot && p.Team == match.World.TeamB);
+                Player victim = match.Players.Find(p => p.IsBot && p.Team == match.World.TeamA);
+                killer.Money = 1800;
+                match.GameLogicHandler.KillHappened(killer, victim.PrimaryVehicle.CoreComponent, null, false);
+                Assert.Equal(1, match.World.TeamB.RoundFrags);
+                Assert.True(killer.Money > 1800);
+                match.GameLogicHandler.RoundTimeLeftInSeconds = 0.05f;
+                Pump(0.2f);
+                Assert.Equal(GameState.EndOfRound, match.GameLogicHandler.GameState);
+                Assert.Equal(new[] { 0, 1 }, new[] { match.World.TeamA.Points, match.World.TeamB.Points });
+
+                Pump(GameLogicHandler.EndOfRoundDurationInSeconds + 0.5f);
+                Assert.Equal(0, match.World.TeamB.RoundFrags);
+                match.GameLogicHandler.RoundTimeLeftInSeconds = 0.05f;
+                Pump(0.2f);
+                Assert.Equal(GameState.EndOfRound, match.GameLogicHandler.GameState);
+                Assert.Equal(new[] { 0, 1 }, new[] { match.World.TeamA.Points, match.World.TeamB.Points });
+                AssertNoError();
+            });
+        }
+
+        [Fact]
+        public void BansHoldUntilTheyExpire()
+        {
+            GameRun.NewFolder();
+            BanList.AddBan((uint?)91001, "Old", "", DateTime.Now.AddHours(-1));
+            BanList.AddBan((uint?)91002, "Later", "", DateTime.Now.AddHours(1));
+            BanList.AddBan((uint?)91003, "Always", "", null);
+            Assert.False(BanList.IsBanned((uint?)91001));
+            Assert.True(BanList.IsBanned((uint?)91002));
+            Assert.True(BanList.IsBanned((uint?)91003));
+            Assert.False(BanList.IsBanned((uint?)91004));
+        }
     }
 }
