@@ -140,7 +140,7 @@ namespace Bririnia.Tests.Gimbal
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "3"));
                     ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
                 });
-                Assert.IsType<WelcomeScreen>(GimbalGameManager.ScreenManager.TopScreen);
+                PumpUntil<WelcomeScreen>();
                 ServerOptions saved = ServerOptions.Load();
                 Assert.Equal(new[] { 15101, 2, 2, 1 }, new[] { saved.NetPort, saved.NumBotsA, saved.NumBotsB, saved.RespawnDurationInSeconds });
                 Assert.Equal(15101, match.ServerOptions.NetPort);
@@ -203,7 +203,7 @@ namespace Bririnia.Tests.Gimbal
                     host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("0", "3"));
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("0", "3"));
                 });
-                GimbalGameManager.ScreenManager.RelinquishControl(GimbalGameManager.ScreenManager.TopScreen);
+                GimbalGameManager.ScreenManager.RelinquishControl(PumpUntil<WelcomeScreen>());
                 match.AdminChatButtonCallback(null, EventArgs.Empty);
                 Run(0.1f, true, new Keys[0]);
                 ((Typey)Field(match, "mAdminChatInput")).Text = "Restart soon";
@@ -247,7 +247,7 @@ namespace Bririnia.Tests.Gimbal
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
                 });
                 ScreenManager screens = GimbalGameManager.ScreenManager;
-                screens.RelinquishControl(screens.TopScreen);
+                screens.RelinquishControl(PumpUntil<WelcomeScreen>());
                 Player me = match.World.ClientPlayer;
 
                 Escape().TeamButtonCallback(null, EventArgs.Empty);
@@ -308,7 +308,7 @@ namespace Bririnia.Tests.Gimbal
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
                 });
                 ScreenManager screens = GimbalGameManager.ScreenManager;
-                screens.RelinquishControl(screens.TopScreen);
+                screens.RelinquishControl(PumpUntil<WelcomeScreen>());
                 match.TeamScreen_Callback(null, EventArgs.Empty);
                 TeamScreen teams = PumpUntil<TeamScreen>();
                 Vector2 tab = (Vector2)Field(teams, "mTeamTabDims");
