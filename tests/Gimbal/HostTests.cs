@@ -135,7 +135,15 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
+                    host.ModeGButton(null, EventArgs.Empty);
+                    host.OnMapRotationButton(null, EventArgs.Empty);
+                    MapRotationScreen rotation = PumpUntil<MapRotationScreen>();
+                    foreach (SelectionEntry entry in ((Reorderer)Field(rotation, "mMapOrderer")).Entries)
+                        entry.On = (Maps)entry.Payload == Maps.Fray || (Maps)entry.Payload == Maps.SolMini;
+                    rotation.DoneButtonCallback(null, EventArgs.Empty);
+                    PumpUntil<HostGameScreen>();
                     ((TextBox)Field(host, "mPortTextBox")).Text = "15101";
+                    ((TextBox)Field(host, "mPasswordTextBox")).Text = "pw";
                     host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "3"));
                     ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
@@ -143,7 +151,10 @@ namespace Bririnia.Tests.Gimbal
                 PumpUntil<WelcomeScreen>();
                 ServerOptions saved = ServerOptions.Load();
                 Assert.Equal(new[] { 15101, 2, 2, 1 }, new[] { saved.NetPort, saved.NumBotsA, saved.NumBotsB, saved.RespawnDurationInSeconds });
+                Assert.Equal(new[] { Maps.SolMini, Maps.Fray }, saved.MapRotation.ToArray());
+                Assert.Equal(new object[] { 0f, "pw" }, new object[] { saved.AirDensity, saved.Password });
                 Assert.Equal(15101, match.ServerOptions.NetPort);
+                Assert.Equal("pw", match.ServerOptions.Password);
                 Pump(4);
                 Player[] bots = match.Players.FindAll(p => p.IsBot).ToArray();
                 Assert.Equal(4, bots.Length);
