@@ -269,6 +269,12 @@ namespace Bririnia.Tests.Gimbal
                 Pump(3, Keys.Enter);
                 Assert.True(me.PrimaryVehicle.Alive);
 
+                Escape().ControlsButtonCallback(null, EventArgs.Empty);
+                screens.RelinquishControl(PumpUntil<ControlsEditor>());
+                Escape().HangarButtonCallback(null, EventArgs.Empty);
+                screens.RelinquishControl(PumpUntil<HangarScreen>());
+                AssertNoError();
+
                 Escape().SpectateButtonCallback(null, EventArgs.Empty);
                 Assert.Same(match.World.TeamSpectators, me.Team);
 
