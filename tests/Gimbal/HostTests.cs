@@ -189,7 +189,7 @@ namespace Bririnia.Tests.Gimbal
                 CrudeClient client = new CrudeClient(GimbalGameManager.GameName, port);
                 Assert.True(client.Connect("127.0.0.1", 5));
                 reply = client.SendBlockingRequest(new AuthMessageRequest(new AuthMessageRequestData(
-                    GimbalGameManager.GameVersion, serial, "", true, "", "Visitor")), 10) as AuthMessageResponseData;
+                    GimbalGameManager.GameVersion, serial, "", true, "", "Visitor" + (serial - 4240))), 10) as AuthMessageResponseData;
             });
             visitor.Start();
             while (visitor.IsAlive)
@@ -201,7 +201,7 @@ namespace Bririnia.Tests.Gimbal
         }
 
         [Fact]
-        public void ConfirmBanWritesBanListAndRefusesTheSerial()
+        public void AnnounceKickAndBanFromTheScoreboard()
         {
             GameRun.NewFolder();
             GameRun.Start(game =>
@@ -211,7 +211,7 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
                     ((TextBox)Field(host, "mPortTextBox")).Text = "15103";
-                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("0", "3"));
+                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("1", "3"));
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("0", "3"));
                 });
                 GimbalGameManager.ScreenManager.RelinquishControl(PumpUntil<WelcomeScreen>());
@@ -222,7 +222,21 @@ namespace Bririnia.Tests.Gimbal
                 Assert.Contains(match.Chat.Messages, m => (string)Field(m, "mText") == "Restart soon" && (MessageType)Field(m, "mMessageType") == MessageType.AdminChat);
 
                 Assert.True(Visit(15103, 4242).Success);
-                Player visitor = match.Players.Find(p => p.Name == "Visitor");
+                match.AdminKickBanButtonCallback(null, EventArgs.Empty);
+                Run(0.1f, true, new Keys[0]);
+                ScoreboardScreen scores = PumpUntil<ScoreboardScreen>();
+                object table = Field(scores, "mScoresTable");
+                var rows = (System.Collections.Generic.List<ScoresTableEntry>)Field(table, "mList");
+                Player bot = match.Players.Find(p => p.IsBot);
+                table.GetType().GetField("mSelectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(table, rows.FindIndex(r => r.Player == bot));
+                Pump(0.05f);
+                scores.KickButtonCallback(null, EventArgs.Empty);
+                PumpUntil<ConfirmationDialog>();
+                scores.AcceptKickCallback(null, EventArgs.Empty);
+                Assert.DoesNotContain(bot, match.Players);
+                Assert.DoesNotContain(bot, match.World.TeamA.Players);
+
+                Player visitor = match.Players.Find(p => p.Name == "Visitor2");
                 IScreen confirm = (IScreen)Activator.CreateInstance(typeof(ConfirmBan), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { visitor }, null);
                 GimbalGameManager.ScreenManager.PushScreen(confirm);
                 ((ConfirmBan)confirm).OkayButtonCallback(null, EventArgs.Empty);
