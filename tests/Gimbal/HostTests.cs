@@ -103,6 +103,7 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
                     ((TextBox)Field(host, "mPortTextBox")).Text = "15102";
+                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
                     host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "0"));
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "0"));
                 });
@@ -118,9 +119,19 @@ namespace Bririnia.Tests.Gimbal
                         map = (Maps)selector.CurrentSelection.Payload;
                     });
                     Assert.Equal(map, match.ServerOptions.Map);
-                    Pump(2);
+                    Pump(2.5f);
                     AssertNoError();
-                    Assert.Equal(5, match.Players.Count);
+                    Assert.Equal(4, match.Players.FindAll(p => p.IsBot && p.PrimaryVehicle.Alive).Count);
+                }
+                foreach (Maps map in new[] { Maps.Empty, Maps.Debug, Maps.BoxArt, Maps.FlightTest })
+                {
+                    match.CloseGameInstance();
+                    ServerOptions options = new ServerOptions(match.ServerOptions);
+                    options.Map = map;
+                    GimbalGameManager.ScreenManager.PushScreen(GimbalGameInstance.LaunchGameServer(options, GimbalGameManager.VehicleCache.GetVehicle(GimbalGameManager.ClientOptions.VehicleID)));
+                    match = PumpUntil<GimbalGameInstance>();
+                    Pump(1);
+                    AssertNoError();
                 }
             });
         }
