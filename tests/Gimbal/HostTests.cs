@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Threading;
+using Bririnia.Crude;
 using Bririnia.Gimbal;
 using Bririnia.Gimbal.Parts;
 using Microsoft.Xna.Framework;
@@ -15,13 +16,20 @@ namespace Bririnia.Tests.Gimbal
         static TimeSpan sClock;
 
         /// <summary>Runs the screen manager's updates for simulated seconds at 30 frames a second.</summary>
-        static void Pump(float seconds)
+        static void Pump(float seconds, params Keys[] held)
+        {
+            Run(seconds, held.Length > 0, held);
+        }
+
+        static void Run(float seconds, bool input, Keys[] held)
         {
             TimeSpan step = TimeSpan.FromSeconds(1.0 / 30);
             for (int i = 0; i < seconds * 30; i++)
             {
                 sClock += step;
                 Utility.TempGameTime = new GameTime(sClock, step, sClock, step);
+                if (input)
+                    GimbalGameManager.ScreenManager.ScreenInput(Utility.TempGameTime, new KeyboardState(i % 2 == 0 ? held : new Keys[0]), BririniaPad.GetState(), new MouseState());
                 GimbalGameManager.ScreenManager.ScreenUpdate(Utility.TempGameTime);
             }
         }
@@ -127,12 +135,26 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
+                    host.ModeGButton(null, EventArgs.Empty);
+                    host.OnMapRotationButton(null, EventArgs.Empty);
+                    MapRotationScreen rotation = PumpUntil<MapRotationScreen>();
+                    foreach (SelectionEntry entry in ((Reorderer)Field(rotation, "mMapOrderer")).Entries)
+                        entry.On = (Maps)entry.Payload == Maps.Fray || (Maps)entry.Payload == Maps.SolMini;
+                    rotation.DoneButtonCallback(null, EventArgs.Empty);
+                    PumpUntil<HostGameScreen>();
                     ((TextBox)Field(host, "mPortTextBox")).Text = "15101";
+                    ((TextBox)Field(host, "mPasswordTextBox")).Text = "pw";
                     host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
                     host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "3"));
                     ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
                 });
-                Assert.IsType<WelcomeScreen>(GimbalGameManager.ScreenManager.TopScreen);
+                PumpUntil<WelcomeScreen>();
+                ServerOptions saved = ServerOptions.Load();
+                Assert.Equal(new[] { 15101, 2, 2, 1 }, new[] { saved.NetPort, saved.NumBotsA, saved.NumBotsB, saved.RespawnDurationInSeconds });
+                Assert.Equal(new[] { Maps.SolMini, Maps.Fray }, saved.MapRotation.ToArray());
+                Assert.Equal(new object[] { 0f, "pw" }, new object[] { saved.AirDensity, saved.Password });
+                Assert.Equal(15101, match.ServerOptions.NetPort);
+                Assert.Equal("pw", match.ServerOptions.Password);
                 Pump(4);
                 Player[] bots = match.Players.FindAll(p => p.IsBot).ToArray();
                 Assert.Equal(4, bots.Length);
@@ -156,6 +178,212 @@ namespace Bririnia.Tests.Gimbal
                 Assert.Equal(1, match.World.TeamA.Points);
                 AssertNoError();
             });
+        }
+
+        /// <summary>Asks the host to let a demo player in, as LaunchGameClient does, while the host keeps updating.</summary>
+        static AuthMessageResponseData Visit(int port, uint serial)
+        {
+            AuthMessageResponseData reply = null;
+            Thread visitor = new Thread(() =>
+            {
+                CrudeClient client = new CrudeClient(GimbalGameManager.GameName, port);
+                Assert.True(client.Connect("127.0.0.1", 5));
+                reply = client.SendBlockingRequest(new AuthMessageRequest(new AuthMessageRequestData(
+                    GimbalGameManager.GameVersion, serial, "", true, "", "Visitor" + (serial - 4240))), 10) as AuthMessageResponseData;
+            });
+            visitor.Start();
+            while (visitor.IsAlive)
+            {
+                Pump(0.1f);
+                Thread.Sleep(10);
+            }
+            return reply;
+        }
+
+        [Fact]
+        public void AnnounceKickAndBanFromTheScoreboard()
+        {
+            GameRun.NewFolder();
+            GameRun.Start(game =>
+            {
+                PastActivationWithShip();
+                GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
+                GimbalGameInstance match = HostFromScreen(host =>
+                {
+                    ((TextBox)Field(host, "mPortTextBox")).Text = "15103";
+                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("1", "3"));
+                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("0", "3"));
+                });
+                GimbalGameManager.ScreenManager.RelinquishControl(PumpUntil<WelcomeScreen>());
+                match.AdminChatButtonCallback(null, EventArgs.Empty);
+                Run(0.1f, true, new Keys[0]);
+                ((Typey)Field(match, "mAdminChatInput")).Text = "Restart soon";
+                Pump(0.2f, Keys.Enter);
+                Assert.Contains(match.Chat.Messages, m => (string)Field(m, "mText") == "Restart soon" && (MessageType)Field(m, "mMessageType") == MessageType.AdminChat);
+
+                Assert.True(Visit(15103, 4242).Success);
+                match.AdminKickBanButtonCallback(null, EventArgs.Empty);
+                Run(0.1f, true, new Keys[0]);
+                ScoreboardScreen scores = PumpUntil<ScoreboardScreen>();
+                object table = Field(scores, "mScoresTable");
+                var rows = (System.Collections.Generic.List<ScoresTableEntry>)Field(table, "mList");
+                Player bot = match.Players.Find(p => p.IsBot);
+                table.GetType().GetField("mSelectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(table, rows.FindIndex(r => r.Player == bot));
+                Pump(0.05f);
+                scores.KickButtonCallback(null, EventArgs.Empty);
+                PumpUntil<ConfirmationDialog>();
+                scores.AcceptKickCallback(null, EventArgs.Empty);
+                Assert.DoesNotContain(bot, match.Players);
+                Assert.DoesNotContain(bot, match.World.TeamA.Players);
+
+                Player visitor = match.Players.Find(p => p.Name == "Visitor2");
+                IScreen confirm = (IScreen)Activator.CreateInstance(typeof(ConfirmBan), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { visitor }, null);
+                GimbalGameManager.ScreenManager.PushScreen(confirm);
+                ((ConfirmBan)confirm).OkayButtonCallback(null, EventArgs.Empty);
+                Assert.DoesNotContain(visitor, match.Players);
+                Assert.Contains("<SerialNumber>4242</SerialNumber>", System.IO.File.ReadAllText(BanList.FileName));
+                AuthMessageResponseData again = Visit(15103, 4242);
+                Assert.False(again.Success);
+                Assert.Equal("Banned", again.Message);
+            });
+        }
+
+        static EscapeScreen Escape()
+        {
+            EscapeScreen escape = new EscapeScreen();
+            GimbalGameManager.ScreenManager.PushScreen(escape);
+            return PumpUntil<EscapeScreen>();
+        }
+
+        [Fact]
+        public void EscapeMenuActsOnTheHostedMatchWithoutThreads()
+        {
+            GameRun.NewFolder();
+            GameRun.Start(game =>
+            {
+                GimbalGameManager.ClientOptions.Multithreading = false;
+                PastActivationWithShip();
+                GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
+                GimbalGameInstance match = HostFromScreen(host =>
+                {
+                    ((TextBox)Field(host, "mPortTextBox")).Text = "15104";
+                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
+                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("1", "3"));
+                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
+                });
+                ScreenManager screens = GimbalGameManager.ScreenManager;
+                screens.RelinquishControl(PumpUntil<WelcomeScreen>());
+                Player me = match.World.ClientPlayer;
+
+                Escape().TeamButtonCallback(null, EventArgs.Empty);
+                TeamScreen team = PumpUntil<TeamScreen>();
+                typeof(TeamScreen).GetMethod("HandleSelection", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(team, new object[] { match.World.TeamA });
+                Assert.Same(match, screens.TopScreen);
+                Assert.Same(match.World.TeamA, me.Team);
+                Pump(3, Keys.Enter);
+                Assert.True(me.PrimaryVehicle.Alive);
+
+                Escape().ControlsButtonCallback(null, EventArgs.Empty);
+                screens.RelinquishControl(PumpUntil<ControlsEditor>());
+                Escape().HangarButtonCallback(null, EventArgs.Empty);
+                screens.RelinquishControl(PumpUntil<HangarScreen>());
+                AssertNoError();
+
+                Escape().SpectateButtonCallback(null, EventArgs.Empty);
+                Assert.Same(match.World.TeamSpectators, me.Team);
+
+                Escape().DetailsButtonCallback(null, EventArgs.Empty);
+                screens.RelinquishControl(PumpUntil<ServerDetailsScreen>());
+                EscapeScreen escape = PumpUntil<EscapeScreen>();
+                escape.ResumeButtonCallback(null, EventArgs.Empty);
+                Assert.Same(match, screens.TopScreen);
+
+                Escape().ExitButtonCallback(null, EventArgs.Empty);
+                Pump(0.5f);
+                Assert.Null(screens.TopMostGameScreen);
+                Assert.IsType<HostGameScreen>(screens.TopScreen);
+                AssertNoError();
+            });
+        }
+
+        [Fact]
+        public void StartWithoutAShipAsksForOne()
+        {
+            GameRun.NewFolder();
+            GameRun.Start(game =>
+            {
+                ScreenManager screens = GimbalGameManager.ScreenManager;
+                screens.RelinquishControl(screens.TopScreen);
+                screens.RelinquishControl(screens.TopScreen);
+                screens.PushScreen(new HostGameScreen());
+                HostGameScreen host = PumpUntil<HostGameScreen>();
+                host.OnStartButton(host, EventArgs.Empty);
+                Assert.Equal("You must choose a ship first", Field(PumpUntil<Dialog>(), "mText"));
+                Assert.Null(screens.TopMostGameScreen);
+            });
+        }
+
+        [Fact]
+        public void AutoSelectBalancesTeamsAndTimeoutGoesToMoreFrags()
+        {
+            GameRun.NewFolder();
+            GameRun.Start(game =>
+            {
+                PastActivationWithShip();
+                GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
+                GimbalGameInstance match = HostFromScreen(host =>
+                {
+                    ((TextBox)Field(host, "mPortTextBox")).Text = "15105";
+                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
+                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
+                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
+                });
+                ScreenManager screens = GimbalGameManager.ScreenManager;
+                screens.RelinquishControl(PumpUntil<WelcomeScreen>());
+                match.TeamScreen_Callback(null, EventArgs.Empty);
+                TeamScreen teams = PumpUntil<TeamScreen>();
+                Vector2 tab = (Vector2)Field(teams, "mTeamTabDims");
+                Vector2 auto = (Vector2)Field(teams, "mPosition") + new Vector2(tab.X + 40 + 20, 170 + 10);
+                MouseState up = new MouseState((int)auto.X, (int)auto.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                MouseState down = new MouseState((int)auto.X, (int)auto.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+                teams.ScreenInput(Utility.TempGameTime, new KeyboardState(), BririniaPad.GetState(), up);
+                teams.ScreenInput(Utility.TempGameTime, new KeyboardState(), BririniaPad.GetState(), up);
+                teams.ScreenInput(Utility.TempGameTime, new KeyboardState(), BririniaPad.GetState(), down);
+                Assert.Same(match.World.TeamB, match.World.ClientPlayer.Team);
+
+                Pump(2);
+                Player killer = match.Players.Find(p => p.IsBot && p.Team == match.World.TeamB);
+                Player victim = match.Players.Find(p => p.IsBot && p.Team == match.World.TeamA);
+                killer.Money = 1800;
+                match.GameLogicHandler.KillHappened(killer, victim.PrimaryVehicle.CoreComponent, null, false);
+                Assert.Equal(1, match.World.TeamB.RoundFrags);
+                Assert.True(killer.Money > 1800);
+                match.GameLogicHandler.RoundTimeLeftInSeconds = 0.05f;
+                Pump(0.2f);
+                Assert.Equal(GameState.EndOfRound, match.GameLogicHandler.GameState);
+                Assert.Equal(new[] { 0, 1 }, new[] { match.World.TeamA.Points, match.World.TeamB.Points });
+
+                Pump(GameLogicHandler.EndOfRoundDurationInSeconds + 0.5f);
+                Assert.Equal(0, match.World.TeamB.RoundFrags);
+                match.GameLogicHandler.RoundTimeLeftInSeconds = 0.05f;
+                Pump(0.2f);
+                Assert.Equal(GameState.EndOfRound, match.GameLogicHandler.GameState);
+                Assert.Equal(new[] { 0, 1 }, new[] { match.World.TeamA.Points, match.World.TeamB.Points });
+                AssertNoError();
+            });
+        }
+
+        [Fact]
+        public void BansHoldUntilTheyExpire()
+        {
+            GameRun.NewFolder();
+            BanList.AddBan((uint?)91001, "Old", "", DateTime.Now.AddHours(-1));
+            BanList.AddBan((uint?)91002, "Later", "", DateTime.Now.AddHours(1));
+            BanList.AddBan((uint?)91003, "Always", "", null);
+            Assert.False(BanList.IsBanned((uint?)91001));
+            Assert.True(BanList.IsBanned((uint?)91002));
+            Assert.True(BanList.IsBanned((uint?)91003));
+            Assert.False(BanList.IsBanned((uint?)91004));
         }
     }
 }
