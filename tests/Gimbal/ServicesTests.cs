@@ -42,6 +42,7 @@ namespace Bririnia.Tests.Gimbal
                 mProcess.Kill();
             mProcess.WaitForExit();
             mProcess.Dispose();
+            Directory.Delete(Folder, true);
         }
     }
 
