@@ -129,6 +129,11 @@ namespace Bririnia.Gimbal
     {
       lock (mInstanceLock)
       {
+        // Sound that failed to start stays off, also after the options are read from the file
+        // again: callers take SoundOn to mean that cues are played.
+        if (mAudioEngine == null)
+          GimbalGameManager.ClientOptions.SoundOn = false;
+
         //Clear out stopped sounds.
         if (GimbalGameManager.ClientOptions.SoundOn)
         {
