@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Bririnia.Gimbal.Parts;
 
 namespace Bririnia.Gimbal.Parts
 {
