@@ -43,8 +43,7 @@ namespace Bririnia.Tests.Gimbal
                             mHostOptions = GimbalGameManager.ClientOptions;
                             mHostOptions.Multithreading = false;
                             mJoinerOptions = new ClientOptions(mHostOptions) { SerialNumber = mHostOptions.SerialNumber + 1, PlayerName = "Joiner" };
-                            Vehicle v = new Vehicle("Stabby", null, ClippingType.ActiveVehicle);
-                            v.AssignCoreComponent(new Bririnia.Gimbal.Parts.AirStabber());
+                            Vehicle v = HangarTests.BuildTestShip(new EmptyWorld(null, Maps.Empty));
                             GimbalGameManager.VehicleCache.AddVehicle(v);
                             mJoinerOptions.VehicleID = v.VehicleGuid;
                             ServerOptions so = GimbalGameManager.ServerOptions;
@@ -72,6 +71,11 @@ namespace Bririnia.Tests.Gimbal
             return false;
         }
 
+        static void Hold(Microsoft.Xna.Framework.Input.Keys key, bool down)
+        {
+            ShipYard.Call(typeof(Microsoft.Xna.Framework.Input.Keyboard), "Set", (int)key, down);
+        }
+
         [Fact]
         public void ClientJoinsHostSeesPlayersChatAndShips()
         {
@@ -81,7 +85,9 @@ namespace Bririnia.Tests.Gimbal
             bool left = false;
             int round = -1, settle = 0;
             bool greeted = false, synced = false;
-            RunWithHost(15201, so => so.Password = "sesame", (host, n) =>
+            bool flying = false;
+            Vector2? spawn = null;
+            RunWithHost(15201, so => { so.Password = "sesame"; so.RespawnDurationInSeconds = 1; }, (host, n) =>
             {
                 if (joiner == null)
                 {
@@ -105,6 +111,8 @@ namespace Bririnia.Tests.Gimbal
                 if (!greeted)
                 {
                     greeted = true;
+                    // The joiner's game is the top screen, as on its own machine; the host is updated beside it.
+                    GimbalGameManager.ScreenManager.PushScreen(client);
                     Assert.Equal(2, host.Players.Count);
                     Assert.Equal(2, client.Players.Count);
                     Assert.Equal("", client.ServerOptions.Password);
@@ -113,17 +121,31 @@ namespace Bririnia.Tests.Gimbal
                     typeof(GameLogicHandler).GetMethod("RequestTeamChange", BindingFlags.NonPublic | BindingFlags.Instance)
                         .Invoke(client.GameLogicHandler, new object[] { client.World.ClientPlayer, client.World.TeamA });
                 }
-                client.ScreenUpdate(Utility.TempGameTime);
+                GameTime now = Utility.TempGameTime;
+                TimeSpan tick = TimeSpan.FromMilliseconds(50);
+                host.ScreenUpdate(new GameTime(now.TotalRealTime, tick, now.TotalGameTime, tick));
                 if (!synced && !(synced = Said(host, "hello host") && Said(client, "hello joiner") && ++settle > 40)) return false;
+                Player joinerOnHost = host.GetPlayerByIDFromPlayers(client.World.ClientPlayer.PlayerID);
+                Vehicle mine = client.World.ClientPlayer.PrimaryVehicle, theirs = joinerOnHost.PrimaryVehicle;
                 if (round < 0)
                 {
-                    Player joinerOnHost = host.GetPlayerByIDFromPlayers(client.World.ClientPlayer.PlayerID);
-                    Assert.Equal("Joiner", joinerOnHost.Name);
-                    Assert.Equal(host.World.TeamA.Num, joinerOnHost.Team.Num);
-                    Assert.Equal(host.World.TeamA.Num, client.World.ClientPlayer.Team.Num);
-                    Vector2 there = host.World.TeamA.Mothership.CoreComponent.Physics.Position;
-                    Vector2 here = client.World.TeamA.Mothership.CoreComponent.Physics.Position;
-                    Assert.True((there - here).Length() < 20, there + " on the host, " + here + " on the client");
+                    if (!flying)
+                    {
+                        Assert.Equal("Joiner", joinerOnHost.Name);
+                        Assert.Equal(host.World.TeamA.Num, joinerOnHost.Team.Num);
+                        Assert.Equal(host.World.TeamA.Num, client.World.ClientPlayer.Team.Num);
+                        // Any key checks the dead joiner in for respawn; Up then flies the new ship.
+                        Hold(Microsoft.Xna.Framework.Input.Keys.Up, true);
+                        flying = true;
+                    }
+                    if (!theirs.Alive || !mine.Alive || theirs.IsOnInsertionVehicle) return false;
+                    spawn = spawn ?? theirs.CoreComponent.Physics.Position;
+                    if ((theirs.CoreComponent.Physics.Position - spawn.Value).Length() < 50) return false;
+                    Hold(Microsoft.Xna.Framework.Input.Keys.Up, false);
+                    Assert.Equal(4, mine.FlatComponentList.Count);
+                    Assert.Equal(mine.VehicleWorldID, theirs.VehicleWorldID);
+                    Vector2 there = theirs.CoreComponent.Physics.Position, here = mine.CoreComponent.Physics.Position;
+                    Assert.True((there - here).Length() < 40 && (here - spawn.Value).Length() > 25, there + " on the host, " + here + " on the client");
                     round = client.GameLogicHandler.RoundNumber;
                     host.GameLogicHandler.RestartRound(7, true);
                 }
