@@ -49,12 +49,7 @@ namespace Bririnia.Tests.Gimbal
             }
             AssertNoError();
             IScreen stuck = GimbalGameManager.ScreenManager.TopScreen;
-            throw new Exception("Never reached " + typeof(T).Name + ", top is " + stuck + (stuck is Dialog ? ": " + Field(stuck, "mText") : ""));
-        }
-
-        static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+            throw new Exception("Never reached " + typeof(T).Name + ", top is " + stuck + (stuck is Dialog ? ": " + ShipYard.Field(stuck, "mText") : ""));
         }
 
         /// <summary>Behind the licence check, the way ActivationScreen's Okay button leaves it, with a ship chosen.</summary>
@@ -102,10 +97,10 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
-                    ((TextBox)Field(host, "mPortTextBox")).Text = "15102";
-                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
-                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "0"));
-                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "0"));
+                    ((TextBox)ShipYard.Field(host, "mPortTextBox")).Text = "15102";
+                    ((TextBox)ShipYard.Field(host, "mRespawnDurationTextBox")).Text = "1";
+                    host.NumBotsACallback(ShipYard.Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "0"));
+                    host.NumBotsBCallback(ShipYard.Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "0"));
                 });
                 for (int i = 0; i < 13; i++)
                 {
@@ -114,7 +109,7 @@ namespace Bririnia.Tests.Gimbal
                     Maps map = Maps.Unknown;
                     match = HostFromScreen(host =>
                     {
-                        Selector selector = (Selector)Field(host, "mMapSelector");
+                        Selector selector = (Selector)ShipYard.Field(host, "mMapSelector");
                         while (selector.SelectedIndex != index) selector.StepRight();
                         map = (Maps)selector.CurrentSelection.Payload;
                     });
@@ -149,15 +144,15 @@ namespace Bririnia.Tests.Gimbal
                     host.ModeGButton(null, EventArgs.Empty);
                     host.OnMapRotationButton(null, EventArgs.Empty);
                     MapRotationScreen rotation = PumpUntil<MapRotationScreen>();
-                    foreach (SelectionEntry entry in ((Reorderer)Field(rotation, "mMapOrderer")).Entries)
+                    foreach (SelectionEntry entry in ((Reorderer)ShipYard.Field(rotation, "mMapOrderer")).Entries)
                         entry.On = (Maps)entry.Payload == Maps.Fray || (Maps)entry.Payload == Maps.SolMini;
                     rotation.DoneButtonCallback(null, EventArgs.Empty);
                     PumpUntil<HostGameScreen>();
-                    ((TextBox)Field(host, "mPortTextBox")).Text = "15101";
-                    ((TextBox)Field(host, "mPasswordTextBox")).Text = "pw";
-                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
-                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "3"));
-                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
+                    ((TextBox)ShipYard.Field(host, "mPortTextBox")).Text = "15101";
+                    ((TextBox)ShipYard.Field(host, "mPasswordTextBox")).Text = "pw";
+                    host.NumBotsACallback(ShipYard.Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
+                    host.NumBotsBCallback(ShipYard.Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("2", "3"));
+                    ((TextBox)ShipYard.Field(host, "mRespawnDurationTextBox")).Text = "1";
                 });
                 PumpUntil<WelcomeScreen>();
                 ServerOptions saved = ServerOptions.Load();
@@ -221,23 +216,23 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
-                    ((TextBox)Field(host, "mPortTextBox")).Text = "15103";
-                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("1", "3"));
-                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("0", "3"));
+                    ((TextBox)ShipYard.Field(host, "mPortTextBox")).Text = "15103";
+                    host.NumBotsACallback(ShipYard.Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("1", "3"));
+                    host.NumBotsBCallback(ShipYard.Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("0", "3"));
                 });
                 GimbalGameManager.ScreenManager.RelinquishControl(PumpUntil<WelcomeScreen>());
                 match.AdminChatButtonCallback(null, EventArgs.Empty);
                 Run(0.1f, true, new Keys[0]);
-                ((Typey)Field(match, "mAdminChatInput")).Text = "Restart soon";
+                ((Typey)ShipYard.Field(match, "mAdminChatInput")).Text = "Restart soon";
                 Pump(0.2f, Keys.Enter);
-                Assert.Contains(match.Chat.Messages, m => (string)Field(m, "mText") == "Restart soon" && (MessageType)Field(m, "mMessageType") == MessageType.AdminChat);
+                Assert.Contains(match.Chat.Messages, m => (string)ShipYard.Field(m, "mText") == "Restart soon" && (MessageType)ShipYard.Field(m, "mMessageType") == MessageType.AdminChat);
 
                 Assert.True(Visit(15103, 4242).Success);
                 match.AdminKickBanButtonCallback(null, EventArgs.Empty);
                 Run(0.1f, true, new Keys[0]);
                 ScoreboardScreen scores = PumpUntil<ScoreboardScreen>();
-                object table = Field(scores, "mScoresTable");
-                var rows = (System.Collections.Generic.List<ScoresTableEntry>)Field(table, "mList");
+                object table = ShipYard.Field(scores, "mScoresTable");
+                var rows = (System.Collections.Generic.List<ScoresTableEntry>)ShipYard.Field(table, "mList");
                 Player bot = match.Players.Find(p => p.IsBot);
                 table.GetType().GetField("mSelectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(table, rows.FindIndex(r => r.Player == bot));
                 Pump(0.05f);
@@ -277,10 +272,10 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
-                    ((TextBox)Field(host, "mPortTextBox")).Text = "15104";
-                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
-                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("1", "3"));
-                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
+                    ((TextBox)ShipYard.Field(host, "mPortTextBox")).Text = "15104";
+                    ((TextBox)ShipYard.Field(host, "mRespawnDurationTextBox")).Text = "1";
+                    host.NumBotsACallback(ShipYard.Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("1", "3"));
+                    host.NumBotsBCallback(ShipYard.Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
                 });
                 ScreenManager screens = GimbalGameManager.ScreenManager;
                 screens.RelinquishControl(PumpUntil<WelcomeScreen>());
@@ -329,7 +324,7 @@ namespace Bririnia.Tests.Gimbal
                 screens.PushScreen(new HostGameScreen());
                 HostGameScreen host = PumpUntil<HostGameScreen>();
                 host.OnStartButton(host, EventArgs.Empty);
-                Assert.Equal("You must choose a ship first", Field(PumpUntil<Dialog>(), "mText"));
+                Assert.Equal("You must choose a ship first", ShipYard.Field(PumpUntil<Dialog>(), "mText"));
                 Assert.Null(screens.TopMostGameScreen);
             });
         }
@@ -344,17 +339,17 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
-                    ((TextBox)Field(host, "mPortTextBox")).Text = "15105";
-                    ((TextBox)Field(host, "mRespawnDurationTextBox")).Text = "1";
-                    host.NumBotsACallback(Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
-                    host.NumBotsBCallback(Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
+                    ((TextBox)ShipYard.Field(host, "mPortTextBox")).Text = "15105";
+                    ((TextBox)ShipYard.Field(host, "mRespawnDurationTextBox")).Text = "1";
+                    host.NumBotsACallback(ShipYard.Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "3"));
+                    host.NumBotsBCallback(ShipYard.Field(host, "mNumBotsBTextBox"), new TextBoxEventArgs("1", "3"));
                 });
                 ScreenManager screens = GimbalGameManager.ScreenManager;
                 screens.RelinquishControl(PumpUntil<WelcomeScreen>());
                 match.TeamScreen_Callback(null, EventArgs.Empty);
                 TeamScreen teams = PumpUntil<TeamScreen>();
-                Vector2 tab = (Vector2)Field(teams, "mTeamTabDims");
-                Vector2 auto = (Vector2)Field(teams, "mPosition") + new Vector2(tab.X + 40 + 20, 170 + 10);
+                Vector2 tab = (Vector2)ShipYard.Field(teams, "mTeamTabDims");
+                Vector2 auto = (Vector2)ShipYard.Field(teams, "mPosition") + new Vector2(tab.X + 40 + 20, 170 + 10);
                 MouseState up = new MouseState((int)auto.X, (int)auto.Y, 0, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
                 MouseState down = new MouseState((int)auto.X, (int)auto.Y, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
                 teams.ScreenInput(Utility.TempGameTime, new KeyboardState(), BririniaPad.GetState(), up);

@@ -71,11 +71,6 @@ namespace Bririnia.Tests.Gimbal
             return false;
         }
 
-        static void Hold(Microsoft.Xna.Framework.Input.Keys key, bool down)
-        {
-            ShipYard.Call(typeof(Microsoft.Xna.Framework.Input.Keyboard), "Set", (int)key, down);
-        }
-
         [Fact]
         public void ClientJoinsHostSeesPlayersChatAndShips()
         {
@@ -135,13 +130,13 @@ namespace Bririnia.Tests.Gimbal
                         Assert.Equal(host.World.TeamA.Num, joinerOnHost.Team.Num);
                         Assert.Equal(host.World.TeamA.Num, client.World.ClientPlayer.Team.Num);
                         // Any key checks the dead joiner in for respawn; Up then flies the new ship.
-                        Hold(Microsoft.Xna.Framework.Input.Keys.Up, true);
+                        ShipYard.Hold(Microsoft.Xna.Framework.Input.Keys.Up, true);
                         flying = true;
                     }
                     if (!theirs.Alive || !mine.Alive || theirs.IsOnInsertionVehicle) return false;
                     spawn = spawn ?? theirs.CoreComponent.Physics.Position;
                     if ((theirs.CoreComponent.Physics.Position - spawn.Value).Length() < 50) return false;
-                    Hold(Microsoft.Xna.Framework.Input.Keys.Up, false);
+                    ShipYard.Hold(Microsoft.Xna.Framework.Input.Keys.Up, false);
                     Assert.Equal(4, mine.FlatComponentList.Count);
                     Assert.Equal(mine.VehicleWorldID, theirs.VehicleWorldID);
                     Vector2 there = theirs.CoreComponent.Physics.Position, here = mine.CoreComponent.Physics.Position;
@@ -154,11 +149,6 @@ namespace Bririnia.Tests.Gimbal
                 left = true;
                 return false;
             });
-        }
-
-        static object Field(object o, string name)
-        {
-            return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         static void Press(object o, string callback)
@@ -186,11 +176,11 @@ namespace Bririnia.Tests.Gimbal
                         break;
                     case 1:
                         if (screens.TopScreen != online) break;
-                        table = (ServerTable)Field(online, "mServerTable");
+                        table = (ServerTable)ShipYard.Field(online, "mServerTable");
                         Press(table, "AddByIPCallback");
                         IPPicker picker = (IPPicker)screens.TopScreen;
-                        ((TextBox)Field(picker, "mIPTextBox")).Text = "localhost";
-                        ((TextBox)Field(picker, "mPortTextBox")).Text = "15203";
+                        ((TextBox)ShipYard.Field(picker, "mIPTextBox")).Text = "localhost";
+                        ((TextBox)ShipYard.Field(picker, "mPortTextBox")).Text = "15203";
                         picker.OkayButtonCallback(null, null);
                         Assert.Same(online, screens.TopScreen);
                         stage++;
@@ -208,9 +198,9 @@ namespace Bririnia.Tests.Gimbal
                         break;
                     case 3:
                         if ((details = screens.TopScreen as ServerDetailsScreen) == null) break;
-                        var players = (SimpleTable)Field(details, "mPlayersTable");
+                        var players = (SimpleTable)ShipYard.Field(details, "mPlayersTable");
                         if (!players.Data.Contains(mHostOptions.PlayerName)) break;
-                        Assert.Contains("Name: Join Me", ((SimpleTable)Field(details, "mServerOptionsTable")).Data);
+                        Assert.Contains("Name: Join Me", ((SimpleTable)ShipYard.Field(details, "mServerOptionsTable")).Data);
                         screens.RelinquishControl(details);
                         mJoinerOptions.SavedPassword = "wrong";
                         online.OnLaunchButton(null, null);
@@ -218,7 +208,7 @@ namespace Bririnia.Tests.Gimbal
                         break;
                     case 4:
                         if (!(screens.TopScreen is PasswordScreen)) break;
-                        ((TextBox)Field(screens.TopScreen, "mPasswordTextBox")).Text = "sesame";
+                        ((TextBox)ShipYard.Field(screens.TopScreen, "mPasswordTextBox")).Text = "sesame";
                         ((PasswordScreen)screens.TopScreen).OkayButtonCallback(null, null);
                         Assert.Equal("sesame", mJoinerOptions.SavedPassword);
                         stage++;
