@@ -147,11 +147,50 @@ namespace Bririnia.Tests.Gimbal
                     pilot.RandomizeButtonCallback(null, EventArgs.Empty);
                     pilot.GenderSelectorCallback(null, new SelectorEventArgs(new SelectionEntry("Trans", Gender.Trans)));
                     wildName = ((TextBox)typeof(PilotScreen).GetField("tb_name", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pilot)).Text;
-                    pilot.DoneButtonCallback(null, EventArgs.Empty);
-                });
+                    ShipYard.MouseOn(FindButton(pilot, "Done"), false);
+                },
+                title => ShipYard.MouseOn(FindButton(Screens.TopScreen, "Done"), true),
+                title => ShipYard.MouseOn(FindButton(Screens.TopScreen, "Done"), false),
+                title => Assert.Same(title, Screens.TopScreen));
             Assert.False(string.IsNullOrEmpty(wildName));
+            Assert.Equal(wildName, GimbalGameManager.ClientOptions.PlayerName);
             Assert.Equal(wildName, Saved().PlayerName);
             Assert.Equal(Gender.Trans, Saved().PlayerGender);
+        }
+
+        /// <summary>The screen's Button of that label, or SimpleImageButton of that texture.</summary>
+        static IGUIControl FindButton(IScreen screen, string name)
+        {
+            foreach (IGUIControl c in (List<IGUIControl>)ShipYard.Field(screen, "mControls"))
+                if (c is Button ? ((Button)c).Label == name : c is SimpleImageButton && ((Microsoft.Xna.Framework.Graphics.Texture2D)ShipYard.Field(c, "mImage")).Name == name)
+                    return c;
+            throw new Exception("no button " + name);
+        }
+
+        [Fact]
+        public void OneClickOnATitleMenuButtonPushesOnlyItsScreen()
+        {
+            GameRun.NewFolder();
+            GimbalTitleScreen title = null;
+            List<Func<GimbalGameManager, bool>> steps = new List<Func<GimbalGameManager, bool>>();
+            steps.Add(game => (title = Screens.TopScreen as GimbalTitleScreen) != null);
+            foreach (KeyValuePair<string, Type> button in new Dictionary<string, Type> {
+                { "online_combat", typeof(OnlineCombatScreen) }, { "host_game", typeof(HostGameScreen) }, { "settings", typeof(SettingsScreen) } })
+            {
+                steps.Add(game => ShipYard.MouseOn(FindButton(title, button.Key), false));
+                steps.Add(game => ShipYard.MouseOn(FindButton(title, button.Key), true) && Screens.TopScreen != title);
+                steps.Add(game =>
+                {
+                    ShipYard.MouseOn(FindButton(title, button.Key), false);
+                    if (Screens.TopScreen is LightLoadingScreen)
+                        return false;
+                    Assert.IsType(button.Value, Screens.TopScreen);
+                    Screens.RelinquishControl(Screens.TopScreen);
+                    Assert.Same(title, Screens.TopScreen);
+                    return true;
+                });
+            }
+            ShipYard.Play(steps.ToArray());
         }
 
         [Fact]
