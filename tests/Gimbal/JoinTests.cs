@@ -29,6 +29,9 @@ namespace Bririnia.Tests.Gimbal
             GimbalGameInstance host = null;
             using (GimbalGameManager game = new GimbalGameManager())
             {
+                // The saved resolution, as GimbalLauncher sets it (the online combat table needs more than 800 px).
+                GimbalGameManager.GraphicsManager.PreferredBackBufferWidth = GimbalGameManager.ClientOptions.XResolution;
+                GimbalGameManager.GraphicsManager.PreferredBackBufferHeight = GimbalGameManager.ClientOptions.YResolution;
                 var timer = new System.Windows.Forms.Timer { Interval = 50 };
                 int n = 0;
                 DateTime end = DateTime.Now.AddSeconds(60);
