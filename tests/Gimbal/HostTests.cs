@@ -234,7 +234,7 @@ namespace Bririnia.Tests.Gimbal
                 object table = ShipYard.Field(scores, "mScoresTable");
                 var rows = (System.Collections.Generic.List<ScoresTableEntry>)ShipYard.Field(table, "mList");
                 Player bot = match.Players.Find(p => p.IsBot);
-                table.GetType().GetField("mSelectedIndex", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(table, rows.FindIndex(r => r.Player == bot));
+                ShipYard.Field(table, "mSelectedIndex", rows.FindIndex(r => r.Player == bot));
                 Pump(0.05f);
                 scores.KickButtonCallback(null, EventArgs.Empty);
                 PumpUntil<ConfirmationDialog>();
@@ -283,7 +283,7 @@ namespace Bririnia.Tests.Gimbal
 
                 Escape().TeamButtonCallback(null, EventArgs.Empty);
                 TeamScreen team = PumpUntil<TeamScreen>();
-                typeof(TeamScreen).GetMethod("HandleSelection", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(team, new object[] { match.World.TeamA });
+                ShipYard.Call(team, "HandleSelection", match.World.TeamA);
                 Assert.Same(match, screens.TopScreen);
                 Assert.Same(match.World.TeamA, me.Team);
                 Pump(3, Keys.Enter);

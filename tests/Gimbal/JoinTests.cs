@@ -116,8 +116,7 @@ namespace Bririnia.Tests.Gimbal
                     Assert.Equal("", client.ServerOptions.Password);
                     client.ChatSay(new ChatMessage(client.World.ClientPlayer, "hello host", MessageType.GameChat, true));
                     host.ChatSay(new ChatMessage(host.World.ClientPlayer, "hello joiner", MessageType.GameChat, true));
-                    typeof(GameLogicHandler).GetMethod("RequestTeamChange", BindingFlags.NonPublic | BindingFlags.Instance)
-                        .Invoke(client.GameLogicHandler, new object[] { client.World.ClientPlayer, client.World.TeamA });
+                    ShipYard.Call(client.GameLogicHandler, "RequestTeamChange", client.World.ClientPlayer, client.World.TeamA);
                 }
                 GameTime now = Utility.TempGameTime;
                 TimeSpan tick = TimeSpan.FromMilliseconds(50);
@@ -154,12 +153,6 @@ namespace Bririnia.Tests.Gimbal
             });
         }
 
-        static void Press(object o, string callback)
-        {
-            o.GetType().GetMethod(callback, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(o, new object[] { null, null });
-        }
-
         [Fact]
         public void OnlineCombatFindsHostByIPShowsDetailsAndAsksForPassword()
         {
@@ -180,7 +173,7 @@ namespace Bririnia.Tests.Gimbal
                     case 1:
                         if (screens.TopScreen != online) break;
                         table = (ServerTable)ShipYard.Field(online, "mServerTable");
-                        Press(table, "AddByIPCallback");
+                        ShipYard.Call(table, "AddByIPCallback", null, null);
                         IPPicker picker = (IPPicker)screens.TopScreen;
                         ((TextBox)ShipYard.Field(picker, "mIPTextBox")).Text = "localhost";
                         ((TextBox)ShipYard.Field(picker, "mPortTextBox")).Text = "15203";
@@ -282,7 +275,7 @@ namespace Bririnia.Tests.Gimbal
     {
         static NetIncomingMessage Arrive(NetOutgoingMessage sent)
         {
-            byte[] bytes = (byte[])typeof(NetOutgoingMessage).GetMethod("ToArray", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sent, null);
+            byte[] bytes = (byte[])ShipYard.Call(sent, "ToArray");
             return (NetIncomingMessage)Activator.CreateInstance(typeof(NetIncomingMessage), BindingFlags.NonPublic | BindingFlags.Instance, null,
                 new object[] { NetIncomingMessageType.Data, bytes, sent.LengthBits }, null);
         }

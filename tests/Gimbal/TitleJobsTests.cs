@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Timer = System.Windows.Forms.Timer;
 using Bririnia.Gimbal;
 using Microsoft.Xna.Framework;
@@ -84,8 +83,7 @@ namespace Bririnia.Tests.Gimbal
 
         static InputPicker Picker(IScreen screen, InputMapping mapping)
         {
-            FieldInfo field = screen.GetType().GetField("mControls", BindingFlags.NonPublic | BindingFlags.Instance);
-            foreach (IGUIControl c in (List<IGUIControl>)field.GetValue(screen))
+            foreach (IGUIControl c in (List<IGUIControl>)ShipYard.Field(screen, "mControls"))
                 if (c is InputPicker && ((InputPicker)c).InputMapping == mapping)
                     return (InputPicker)c;
             throw new Exception("no picker for " + mapping.Name);
@@ -93,7 +91,7 @@ namespace Bririnia.Tests.Gimbal
 
         static ClientOptions TempOptions(IScreen settings)
         {
-            return (ClientOptions)typeof(SettingsScreen).GetField("mTempOptions", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(settings);
+            return (ClientOptions)ShipYard.Field(settings, "mTempOptions");
         }
 
         static ClientOptions Saved()
@@ -146,7 +144,7 @@ namespace Bririnia.Tests.Gimbal
                     PilotScreen pilot = Top<PilotScreen>();
                     pilot.RandomizeButtonCallback(null, EventArgs.Empty);
                     pilot.GenderSelectorCallback(null, new SelectorEventArgs(new SelectionEntry("Trans", Gender.Trans)));
-                    wildName = ((TextBox)typeof(PilotScreen).GetField("tb_name", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pilot)).Text;
+                    wildName = ((TextBox)ShipYard.Field(pilot, "tb_name")).Text;
                     ShipYard.MouseOn(FindButton(pilot, "Done"), false);
                 },
                 title => ShipYard.MouseOn(FindButton(Screens.TopScreen, "Done"), true),
@@ -477,7 +475,6 @@ namespace Bririnia.Tests.Gimbal
         public void ConsoleKeyOpensTheConsoleWhichScrollsTheLogAndCloses()
         {
             GameRun.NewFolder();
-            FieldInfo start = typeof(ConsoleScreen).GetField("mWindowStart", BindingFlags.NonPublic | BindingFlags.Instance);
             ConsoleScreen console = null;
             Run(title =>
             {
@@ -488,14 +485,14 @@ namespace Bririnia.Tests.Gimbal
             title =>
             {
                 console = Top<ConsoleScreen>();
-                Assert.Equal(0, (int)start.GetValue(console));
+                Assert.Equal(0, (int)ShipYard.Field(console, "mWindowStart"));
                 Input();
                 Input(Keys.Home);
             },
             title => { },
             title =>
             {
-                Assert.True((int)start.GetValue(console) > 100);
+                Assert.True((int)ShipYard.Field(console, "mWindowStart") > 100);
                 Input();
                 Input(Keys.Escape);
                 Assert.Same(title, Screens.TopScreen);
