@@ -77,6 +77,16 @@ namespace Bririnia.Gimbal
 		public AnimatedDecal(float x, float y, string textureName)
 			: base(x, y, textureName)
 		{
+			mNumFrames = 1;
+			mCols = 1;
+			mRows = 1;
+			mPeriod = float.PositiveInfinity;
+			if (mBaseTexture != null)
+			{
+				mSubWidth = mBaseTexture.Width;
+				mSubHeight = mBaseTexture.Height;
+				mSubCenter = new Vector2(mSubWidth / 2, mSubHeight / 2);
+			}
 		}
 
 		#endregion
