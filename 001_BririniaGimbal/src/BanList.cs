@@ -165,7 +165,7 @@ namespace Bririnia.Gimbal
                 });
                 sBans.RemoveAll(delegate(Ban Item)
                 {
-                    return string.Compare(Item.IP, banParams.IP) == 0;
+                    return banParams.IP != null && string.Compare(Item.IP, banParams.IP) == 0;
                 });
                 // banParams is stored as the same object, not a copy, so later changes by the
                 // caller change the saved ban.
