@@ -297,10 +297,9 @@ namespace Bririnia.Gimbal
         {
             for (int i = 0; i < mGridData.Length; i++)
             {
-                // The "0" format drops the fractional part, so values between 0 and 1 print as 0
-                // or 1.
+                // The "R" format keeps the full value, so pasted code restores the same points.
                 System.Console.WriteLine(biFieldName + ".SetDataPoint(" +
-                    i + ", new Vector2(" + mGridData[i].X.ToString("0") + "f, " + mGridData[i].Y.ToString("0") + "f));");
+                    i + ", new Vector2(" + mGridData[i].X.ToString("R", System.Globalization.CultureInfo.InvariantCulture) + "f, " + mGridData[i].Y.ToString("R", System.Globalization.CultureInfo.InvariantCulture) + "f));");
             }
         }
 
