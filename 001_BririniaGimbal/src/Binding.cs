@@ -206,10 +206,19 @@ namespace Bririnia.Gimbal
         // Needed for dictionary and hash code lookups.  This method treats the binding object as a value rather than object reference.
         public override int GetHashCode()
         {
-            // The hash mixes all three fields, including the ones the current type ignores. Equals
-            // ignores those fields, so two equal bindings whose unused fields differ can hash
-            // differently.
-            return (int)(GamepadButtonBind) + (int)KeyBind * 32 + (int)MouseButtonBind * 32 * 256;
+            // The hash uses only the field that the current type reads, as Equals does, so two
+            // equal bindings whose unused fields differ still hash the same.
+            switch (mBindingType)
+            {
+            case BindingType.Key:
+                return (int)KeyBind * 32;
+            case BindingType.GamepadButton:
+                return (int)(GamepadButtonBind);
+            case BindingType.MouseButton:
+                return (int)MouseButtonBind * 32 * 256;
+            default:
+                return 0;
+            }
         }
         #endregion custom methods
     }
