@@ -259,7 +259,7 @@ namespace Bririnia.Gimbal
 				
 				vehicle.DateModified = DateTime.Now;
 				vehicle.FilePath = fullPath;
-				Utility.DirExistsElseCreate(HangarDir);
+				Utility.DirExistsElseCreate(Path.GetDirectoryName(fullPath));
 				byte[] serialized = SerializeVehicle(vehicle);
 				
 				string encryptedSerializedData = AddDataTags(Utility.StringEncodeBytes64(serialized));
