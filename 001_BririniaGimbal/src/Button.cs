@@ -233,6 +233,7 @@ namespace Bririnia.Gimbal
 			// waits for a full release before reacting.
 			if (!mReadyForInput || Hide || GreyOut)
 			{
+				mCaughtDownClick = false;
 				if(Utility.IsNoDownKeysAtAll(keyboardState, mouseState))
 					mReadyForInput = true;
 				return false;
