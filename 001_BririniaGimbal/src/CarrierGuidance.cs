@@ -14,11 +14,8 @@ namespace Bririnia.Gimbal.Parts
    public class CarrierGuidance : AIGuidance { 
         protected override void FindTarget()
         {
-            // While the forward thrusters are online, the target is kept as it is and no new
-            // search runs.
-            if (ForwardThrustersAreOnline())
-            return;
-
+            // The search runs with or without forward thrusters: a patrolling carrier hunts (and, when
+            // the server allows it, fights carriers), one without an engine turns in place.
             List<SensorReturn> keptSensorinfo = null;
             // The known enemies are copied under the lock so the loop is not affected by sensor
             // updates from elsewhere.
