@@ -104,15 +104,15 @@ namespace Bririnia.Gimbal {
         /// pressed. After that, Escape or any key or mouse button ends the intro.
         /// </summary>
         public void ScreenInput(GameTime gameTime, KeyboardState keyboardState, BririniaPadState bririniaPadState, MouseState mouseState) {
-            // Summed elapsed time. When this lags total game time by more than half a second,
-            // which the condition below checks, the skip is accepted.
+            // Summed elapsed time since this screen began taking input. Once it exceeds half a
+            // second, which the condition below checks, the skip is accepted.
             mInputTimer += (float)(gameTime.ElapsedGameTime.TotalSeconds);
             if (mReadyForInput) {
                 if (keyboardState.IsKeyDown(Keys.Escape)) {
                     GimbalGameManager.ScreenManager.RelinquishControl(this, false);
                 }
 
-                if (((gameTime.TotalGameTime.TotalSeconds - mInputTimer) > 0.5) && (Utility.GetPressedKeys(keyboardState).Count > 0 || ((mouseState.LeftButton == ButtonState.Pressed) || (mouseState.RightButton == ButtonState.Pressed) || (mouseState.MiddleButton == ButtonState.Pressed) || ((mouseState.XButton1 == ButtonState.Pressed) || (mouseState.XButton2 == ButtonState.Pressed))))) {
+                if ((mInputTimer > 0.5f) && (Utility.GetPressedKeys(keyboardState).Count > 0 || ((mouseState.LeftButton == ButtonState.Pressed) || (mouseState.RightButton == ButtonState.Pressed) || (mouseState.MiddleButton == ButtonState.Pressed) || ((mouseState.XButton1 == ButtonState.Pressed) || (mouseState.XButton2 == ButtonState.Pressed))))) {
                     mState = CgarviLinScreenState.Off;
                     GimbalGameManager.ScreenManager.RelinquishControl(this, false);
                 }
