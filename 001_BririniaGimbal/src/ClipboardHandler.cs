@@ -14,8 +14,17 @@ namespace Bririnia.Gimbal
         internal class InnerHandler
         {
             public string text;
-            public void SetText() { Clipboard.SetText(text); }
-            public void GetText() { text = Clipboard.GetText(); }
+            public void SetText()
+            {
+                try { Clipboard.SetText(text); }
+                catch (System.ArgumentException) { }
+                catch (System.Runtime.InteropServices.ExternalException) { }
+            }
+            public void GetText()
+            {
+                try { text = Clipboard.GetText(); }
+                catch (System.Runtime.InteropServices.ExternalException) { text = string.Empty; }
+            }
         }
 
         // our public members
