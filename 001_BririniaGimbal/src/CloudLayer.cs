@@ -156,8 +156,8 @@ namespace Bririnia.Gimbal
             spriteBatch.Begin(BlendMode, SpriteSortMode.Deferred,
                 SaveStateMode.None, mCamera.GetCameraTransform(mZ));
 
-            // Screen corners mapped into world space at depth 0 give the area the tiles must
-            // cover.
+            // The screen centre and top-left corner mapped into world space at depth 0 give the
+            // centre and radius of the area the tiles must cover.
             var tr = Vector2.Transform(Utility.ScreenCenter, mCamera.GetInvertedCameraTransform(0.0f));
             var tl = Vector2.Transform(Vector2.Zero, mCamera.GetInvertedCameraTransform(0.0f));
 
