@@ -97,11 +97,27 @@ namespace Bririnia.Gimbal
 		}
 
         /// <summary>
-        /// The dialog closes first, so it goes away even if the subject has already left and has no
-        /// Soul.
+        /// The hours box is checked first; then the dialog closes, so it goes away even if the
+        /// subject has already left and has no Soul.
         /// </summary>
         public void OkayButtonCallback(object sender, EventArgs e)
         {
+            // The hours box is parsed here as well as on Enter, so text typed without pressing
+            // Enter is still used.
+            int hours;
+            try
+            {
+                hours = Utility.IntParse(mDurationTextBox.Text);
+            }
+            catch
+            {
+                mDurationTextBox.Text = "48";
+                IScreen notNumbers = new Dialog("Please use a round number of hours.");
+                GimbalGameManager.ScreenManager.PushScreen(notNumbers);
+                HaltInputCallback(this, new EventArgs());
+                return;
+            }
+
             GimbalGameManager.ScreenManager.RelinquishControl(this, false);
             if (mBanSubject != null && mBanSubject.Soul != null)
             {
@@ -112,9 +128,7 @@ namespace Bririnia.Gimbal
                 if (mByIP.State)
                     banAttribute.IP = mBanSubject.Soul.Connection.RemoteEndpoint.Address.ToString();
                 banAttribute.Reason = mReasonTextBox.Text;
-                // The hours box is parsed here as well as on Enter, so text typed without pressing
-                // Enter is still used.
-                banAttribute.ExpiresDate = DateTime.Now.AddHours(Utility.IntParse(mDurationTextBox.Text));
+                banAttribute.ExpiresDate = DateTime.Now.AddHours(hours);
 
                 GimbalGameManager.GimbalInstance.BanPlayer(mBanSubject, banAttribute);
 
