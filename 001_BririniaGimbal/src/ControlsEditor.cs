@@ -276,6 +276,13 @@ namespace Bririnia.Gimbal
         public void DoneAndAcceptSaveCallback(object sender, EventArgs e)
         {
             SaveButtonCallback(this, new EventArgs());
+            if (mSaveIsDirty && mVehicle.CoreComponent != null)
+            {
+                ConfirmationDialog failedDialog = new ConfirmationDialog("Your vehicle could not be saved.\nAre you sure you want to leave?", "Yes", "No");
+                failedDialog.OnAccept += new BasicEventCallback(AcceptLeaveCallback);
+                GimbalGameManager.ScreenManager.PushScreen(failedDialog);
+                return;
+            }
             GimbalGameManager.ScreenManager.RelinquishControl(this, false);
             // The exit flag makes the next input frame relinquish control and fire the leave event
             // once more.
