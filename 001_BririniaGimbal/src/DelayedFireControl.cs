@@ -130,7 +130,7 @@ namespace Bririnia.Gimbal
             TimeSpan gameTimeNow = gameTime.TotalGameTime;
             TimeSpan periodBAdjusted = new TimeSpan(Utility.SecsToTicks((float)mPeriodB.TotalSeconds / Camera.TimeMultiplier));
 
-            mFireACommanded = false;
+            mFireBCommanded = false;
             foreach (FireCommand fc in mFireCommands)
             {
                 if (gameTimeNow > fc.TimeStamp + mDelay)
