@@ -1303,7 +1303,7 @@ namespace Bririnia.Gimbal
             {
                 // Both mounts run while the state is still DraggingPart. MountPart does nothing in
                 // any other state, and the state changes to Chilling only after both attempts.
-                workedMirrored = MountPart(mSelectedGridComponent.AbsolutePosition * new Vector2(-1, 1), mProspectiveMountParentMirrored, duplicate);
+                workedMirrored = MountPart(mountThis.AbsolutePosition * new Vector2(-1, 1), mProspectiveMountParentMirrored, duplicate);
             }
             // If the original mounted, it is selected. If only the mirrored copy mounted, the copy
             // is selected. If neither mounted, the selection from before the drag comes back.
