@@ -196,8 +196,9 @@ namespace Bririnia.Gimbal
 		{
 			TimeSpan currTime = gameTime.TotalGameTime;
 
-			// Unlike A, the B period here is not scaled by Camera.TimeMultiplier.
-			if (mFireBCommanded && currTime > mLastShotTimeB + mPeriodB && mSpooler.SpoolOutput < -.9f)
+			// Like A, the B period here is scaled by Camera.TimeMultiplier.
+			TimeSpan period = new TimeSpan(Utility.SecsToTicks((float)mPeriodB.TotalSeconds / Camera.TimeMultiplier));
+			if (mFireBCommanded && currTime > mLastShotTimeB + period && mSpooler.SpoolOutput < -.9f)
 			{
 				mLastShotTimeB = currTime;
 				return true;
