@@ -59,6 +59,7 @@ namespace Bririnia.Gimbal
 
                     // Remove the entries past the capacity.
                     mBuffer.RemoveRange(MaxBufferSize, delta);
+                    mSaveCursor = System.Math.Max(0, mSaveCursor - delta);
                 }
             }
         }
@@ -101,6 +102,7 @@ namespace Bririnia.Gimbal
             lock (mInstanceLock)
             {
                 mBuffer.Clear();
+                mSaveCursor = 0;
             }
         }
 
