@@ -168,10 +168,6 @@ namespace Bririnia.Gimbal
             // Gate D ensures that every collision pass has finished before any thread copies the
             // flags or removes dead items.
             mThreadGateD.WaitForOtherThreads(mMainThreadIDD);
-            for (int i = mMainThreadIDA; i < World.Vehicles.Count; i += mNumThreads)
-            {
-                World.Vehicles[i].ClearedForClipping = World.Vehicles[i].TempClearedForClipping;
-            }
 
             if (mJobDoom.TryGetJob())
             {
@@ -184,8 +180,16 @@ namespace Bririnia.Gimbal
             }
 
             // This second vehicle and bullet flush uses jobs that were reset after gate C. It
-            // removes items that died during collisions in this step.
-            if (mJobFlushVehicles.TryGetJob()) { World.Vehicles.Flush(Item => !Item.Alive); }
+            // removes items that died during collisions in this step. The vehicle flush first
+            // commits every vehicle's clipping flag, so no thread indexes the list it compacts.
+            if (mJobFlushVehicles.TryGetJob())
+            {
+                for (int i = 0; i < World.Vehicles.Count; i++)
+                {
+                    World.Vehicles[i].ClearedForClipping = World.Vehicles[i].TempClearedForClipping;
+                }
+                World.Vehicles.Flush(Item => !Item.Alive);
+            }
             if (mJobFlushBullets.TryGetJob()) { World.Bullets.Flush(Item => !Item.Alive); }
             if (mJobFlushExplosions.TryGetJob()) { World.Explosions.Flush(Item => !Item.Alive); }
 

@@ -714,15 +714,6 @@ namespace Bririnia.Gimbal
                 mThreadGateD.WaitForOtherThreads(threadIDD);
 
 
-                // The clipping result is committed only after gate D, when all pair tests have
-                // finished writing the temporary flags.
-                for (int i = threadIDA; i < this.World.Vehicles.Count; i += mNumThreads)
-                {
-                    //Commit collision flag change
-                    this.World.Vehicles[i].ClearedForClipping = this.World.Vehicles[i].TempClearedForClipping;
-                }
-
-
                 if (mJobDoom.TryGetJob())
                 {
                     this.World.DoomedComponents.Flush(delegate (Component Item)
