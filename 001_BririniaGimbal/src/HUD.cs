@@ -645,7 +645,10 @@ namespace Bririnia.Gimbal
             }  
             
             // Handle the respawn re-entry UI
-            UpdateRedeployNotification( gameTime );
+            if (Vehicle != null)
+            {
+                UpdateRedeployNotification( gameTime );
+            }
         }
 
         // Let info need to drive a notification
@@ -1073,7 +1076,7 @@ namespace Bririnia.Gimbal
                     {
                         lMag = MathHelper.Clamp(lMag, 0.000001f, float.MaxValue);
 
-                        lDist = (1 / lMag) * HUD.MissilePickWeight;
+                        lDist = (1 / lMag) * HUD.FriendlyMissilePickWeight;
 
                         if (lDist > lAlpha)
                         {
@@ -1597,6 +1600,11 @@ namespace Bririnia.Gimbal
             // ---------------------------------------------------------------
             // HUD status of every vehicle in the world
             //
+
+            if (Vehicle == null)
+            {
+                return;
+            }
 
             if (!Vehicle.Alive || Vehicle.OwnerPlayer.IsSpectating)
             {
