@@ -575,6 +575,8 @@ namespace Bririnia.Gimbal
         {
             mNameTextBox.Text = mTempOptions.Name;
 
+            if (mMapSelector.Entries.Count == 0)
+            {
             mMapSelector.AddSelectionEntry(new SelectionEntry(World.GetMapDisplayName(Maps.Rift), Maps.Rift));
             mMapSelector.AddSelectionEntry(new SelectionEntry(World.GetMapDisplayName(Maps.Meridian), Maps.Meridian));
             mMapSelector.AddSelectionEntry(new SelectionEntry(World.GetMapDisplayName(Maps.Glacier), Maps.Glacier));
@@ -590,6 +592,7 @@ namespace Bririnia.Gimbal
             mMapSelector.AddSelectionEntry(new SelectionEntry(World.GetMapDisplayName(Maps.TheEdgeMini), Maps.TheEdgeMini));
 
 			mMapSelector.AddSelectionEntry(new SelectionEntry(World.GetMapDisplayName(Maps.Fray), Maps.Fray));
+            }
 
             // Selects the entry whose payload equals the saved map. If several entries match, the
             // last one wins. If none match, Select is not called and the selector keeps its own
