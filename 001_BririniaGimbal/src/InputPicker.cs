@@ -81,8 +81,9 @@ namespace Bririnia.Gimbal
         if (ms.LeftButton == ButtonState.Pressed)
         {
           mInputMapping.Bindings.Clear();
-          // Calls OnDone without a null check, unlike the path below.
-          OnDone(this, null);
+          // Calls OnDone only when a handler is subscribed, like the path below.
+          if (OnDone != null)
+            OnDone(this, null);
           GimbalGameManager.SoundManager.Play("bink");
           return;
         }
@@ -142,7 +143,8 @@ namespace Bririnia.Gimbal
           {
             mInputMapping.Bindings.Clear();
             GimbalGameManager.SoundManager.Play("bink_low");
-            OnDone(this, null);
+            if (OnDone != null)
+              OnDone(this, null);
           }
         }
 
