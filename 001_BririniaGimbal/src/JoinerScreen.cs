@@ -82,7 +82,7 @@ namespace Bririnia.Gimbal
             }
             // Only one connection thread at a time; repeated input while it runs only hands
             // control back.
-            if (mConnectingThread == null || mConnectingThread.ThreadState == ThreadState.Stopped)
+            if (mConnectingThread == null || (mConnectingThread.ThreadState & ThreadState.Stopped) != 0)
             {
                 Dialog d = new Dialog("Connecting to " + mJoinArguments.ServerEntry.Name + "...");
                 d.ButtonLabel = "Cancel";
