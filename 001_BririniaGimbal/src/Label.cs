@@ -44,6 +44,7 @@ namespace Bririnia.Gimbal
             mFont = Utility.LoadFont(fontName);
             mPosition = Utility.Snap(pos);
             mWidth = width;
+            mColor = color;
             mText = string.Empty;
             SoundName = "bink";
             switch (wrapMode)
