@@ -203,7 +203,7 @@ namespace Bririnia.Gimbal
         {
             // Immediate mode draws in call order: the backdrop, then the heading, then the
             // controls on top.
-            spriteBatch.Begin(SpriteBlendMode.None, SpriteSortMode.Immediate, SaveStateMode.None);
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend, SpriteSortMode.Immediate, SaveStateMode.None);
             mDialogBackdrop.Draw(spriteBatch, mPosition, mDimensions);
             spriteBatch.Draw(mHeadingTexture, mPosition + new Vector2(-20, -25), Color.White);
             foreach (IGUIControl gui in mControls)
