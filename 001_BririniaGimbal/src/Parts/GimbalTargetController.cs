@@ -113,9 +113,12 @@ namespace Bririnia.Gimbal.Parts
             {
                 gtc.mProjectileType = mProjectileType;
                 gtc.mProjectileSpeed = mProjectileSpeed;
-                // Only ammo type, speed and tolerance are copied here; the controlled list is
-                // rebuilt by FixMyReferences.
+                // Ammo type, speed, tolerance and the aiming flags are copied here; the controlled
+                // list is rebuilt by FixMyReferences.
                 gtc.mAcceptableAngleDeviation = mAcceptableAngleDeviation;
+                gtc.mCompensateOwnVelocity = mCompensateOwnVelocity;
+                gtc.mLeadAcceleration = mLeadAcceleration;
+                gtc.mDeviate = mDeviate;
             }
             base.DuplicateSpecialCharacteristics(newComponent);
         }
