@@ -113,15 +113,15 @@ namespace Bririnia.Gimbal.Parts
 			mCurrentWorldMousePos = Vector2.Transform(mouse, camera.GetInvertedCameraTransform(0));
 			// The sight is hidden when the part is detached or dead, there is no target, or the
 			// target is on the same team.
-			if (this.mParentAttachment != null && this.mParentAttachment.Alive && this.OwnerVehicle.CurrentBestTarget != null && this.OwnerVehicle.CurrentBestTarget.OwnerPlayer.Team != this.OwnerPlayer.Team)
+			if (this.mParentAttachment != null && this.mParentAttachment.Alive && this.OwnerVehicle.CurrentBestTarget != null && this.OwnerVehicle.CurrentBestTarget.OwnerPlayer.Team != this.OwnerPlayer.Team && this.mRecentTargets.Count > 0)
 			{
 				Vector2 suggestedTarget = Vector2.Zero;
 				foreach (Vector2 past in this.mRecentTargets)
 				{
 					suggestedTarget += past;
 				}
-				// Averaging the samples smooths frame-to-frame jitter in the prediction. If the
-				// list is empty this divides by zero and gives NaN positions.
+				// Averaging the samples smooths frame-to-frame jitter in the prediction. The
+				// list is not empty here, as the check above requires at least one sample.
 				suggestedTarget = suggestedTarget / (float)this.mRecentTargets.Count;
 				{
 					float scale = 1;
