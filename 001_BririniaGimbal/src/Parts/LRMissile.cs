@@ -19,13 +19,12 @@ namespace Bririnia.Gimbal.Parts
         }
 
         /// <summary>
-        /// mGuidance is only created in Launch, so this constructor dereferences it before it
-        /// exists.
+        /// mGuidance is only created in Launch, so this constructor holds the target until then.
         /// </summary>
         public LRMissile(Component inTarget)
             : base()
         {
-            mGuidance.Target = inTarget;
+            mPendingTarget = inTarget;
         }
 
         public LRMissile(Vector2 inPos)
@@ -170,6 +169,10 @@ namespace Bririnia.Gimbal.Parts
                 mGuidance.AddForwardThruster(mThruster);
                 AddAttachmentToThisNoPhysics(mGuidance);
                 mGuidance.IntroduceToWorld(this.World);
+                if (mPendingTarget != null)
+                {
+                    mGuidance.Target = mPendingTarget;
+                }
                 
                 mGuidance.Launch(flareAttraction);
                 // Self-destruct fires two seconds after the thruster's fuel value, bounding the
@@ -305,6 +308,8 @@ namespace Bririnia.Gimbal.Parts
         private BaseThruster mThruster;
         [NonSerialized]
         private MissileGuidance mGuidance;
+        [NonSerialized]
+        private Component mPendingTarget;
         /// <summary>
         /// Not serialized, so a copied missile starts unlaunched with no thruster or guidance.
         /// </summary>
