@@ -80,12 +80,13 @@ namespace Bririnia.Gimbal.Parts
         }
 
         /// <summary>
-        /// Kills every beam still active. The base DeathLogic is not called here.
+        /// Kills every beam still active, then runs the base DeathLogic.
         /// </summary>
         public override void DeathLogic()
         {
             foreach (BaseLaserBeam b in mActiveBeams)
                 b.Alive = false;
+            base.DeathLogic();
         }
 
         public override void FireA(GameTime gameTime)
