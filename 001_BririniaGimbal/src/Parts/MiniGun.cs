@@ -72,6 +72,7 @@ namespace Bririnia.Gimbal.Parts
 			mFireControl = new SpoolUpFireControl(ROF, ROF, 0.3f);
 			mRotatingBarrelTexture = Utility.LoadTexture("rotating_barrel");
 			mTopperTexture = Utility.LoadTexture("gun_rotating_topper");
+			mNumRotatingBarrels = 5;
 			mRotatingBarrelsDrawOrder = new List<float>(mNumRotatingBarrels);
 			// Barrel slots listed as 3,4,2,0,1 rather than 0..4, so each barrel is drawn at a
 			// fixed angle slot in that order. Keep the count equal to mNumRotatingBarrels, or Draw
