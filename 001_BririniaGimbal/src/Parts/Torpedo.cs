@@ -25,6 +25,7 @@ namespace Bririnia.Gimbal.Parts
         [NonSerialized] private MissileGuidance mGuidance;
         [NonSerialized] private BaseThruster mThruster;
         [NonSerialized] private bool mLaunched;
+        [NonSerialized] private Component mInitialTarget;
         /// <summary>
         /// Scales the blast in DeathLogic. It starts at 1 so a torpedo that dies without contact
         /// gives the full blast. Contact replaces it with the victim's AblationFactor, so a factor
@@ -42,8 +43,8 @@ namespace Bririnia.Gimbal.Parts
 
         public Torpedo(Component inTarget)
         {
-            // mGuidance is only created in Launch.
-            mGuidance.Target = inTarget;
+            // mGuidance is only created in Launch, so the target is kept until then.
+            mInitialTarget = inTarget;
         }
 
         public Torpedo(Vector2 inPos)
@@ -197,6 +198,10 @@ namespace Bririnia.Gimbal.Parts
                 mGuidance.AddForwardThruster(mThruster);
                 AddAttachmentToThisNoPhysics(mGuidance);
                 mGuidance.IntroduceToWorld(World);
+                if (mInitialTarget != null)
+                {
+                    mGuidance.Target = mInitialTarget;
+                }
 
                 mGuidance.Launch(0.0f);
 
