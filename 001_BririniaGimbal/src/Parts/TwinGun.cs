@@ -159,7 +159,7 @@ namespace Bririnia.Gimbal.Parts
             {
                 if (mMuzzleFlashR != null) mMuzzleFlashR.Flash(gameTime);
                 ang = AbsoluteAngle;
-                ang += (Utility.Random.Next_f() - 0.5f) * 0.005f;
+                ang += GetNetSyncedRandomishFloat() * StaticData.ProjectileSpread;
                 tempV = Vector2.Transform(Physics.Forward, Matrix.CreateRotationZ(ang));
                 tempShot = AbsolutePosition + Vector2.Transform(mMuzzlePointR, Matrix.CreateRotationZ(ang));
                 tempBullet = new Bullet41mm(World, tempShot, RootParentAttachment.Physics.Velocity, tempV, OwnerPlayer, this);
