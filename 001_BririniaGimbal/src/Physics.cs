@@ -641,8 +641,9 @@ namespace Bririnia.Gimbal
 
 
 
-            // Assigning through the Position setter also sets LastPosition to the same value.
-            this.Position += this.Velocity * dt ; 
+            // LastPosition is captured before moving, so ApparentVelocity reflects this step.
+            this.mLastPosition = this.mPosition;
+            this.mPosition += this.Velocity * dt ; 
             this.Angle += this.AngularVelocity * dt ; 
         }
 
