@@ -125,9 +125,8 @@ namespace Bririnia.Gimbal
 
         public void AcceptRedeemCallback(object sender, EventArgs e)
         {
-            // Only an exact 6000 money resets; more than 6000 shows the button but the accept
-            // changes nothing.
-            if (GimbalGameManager.ClientOptions.Money == 6000)
+            // Resets from 6000 money up, the same range in which the button is shown.
+            if (GimbalGameManager.ClientOptions.Money >= 6000)
             {
                 // Resetting also commits any other pending edits in the temp copy, since the whole
                 // copy becomes the live options and is saved.

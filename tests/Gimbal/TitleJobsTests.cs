@@ -192,7 +192,7 @@ namespace Bririnia.Tests.Gimbal
         }
 
         [Fact]
-        public void RedeemBeginsAnewOnlyAtExactly6000()
+        public void RedeemBeginsAnewFrom6000Up()
         {
             GameRun.NewFolder();
             SaveMoney(6001);
@@ -200,14 +200,14 @@ namespace Bririnia.Tests.Gimbal
                 title =>
                 {
                     Top<PilotScreen>().AcceptRedeemCallback(null, EventArgs.Empty);
-                    Assert.Equal(6001, Saved().Money);
+                    Assert.Equal(1800, Saved().Money);
                     Screens.RelinquishControl(Screens.TopScreen);
                     SaveMoney(6000);
                     title.PilotCallback(title, EventArgs.Empty);
                 },
                 title => Top<PilotScreen>().AcceptRedeemCallback(null, EventArgs.Empty));
             Assert.Equal(1800, Saved().Money);
-            Assert.Equal(1, Saved().BonusCount);
+            Assert.Equal(2, Saved().BonusCount);
         }
 
         [Fact]
