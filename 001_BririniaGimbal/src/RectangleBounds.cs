@@ -75,8 +75,9 @@ namespace Bririnia.Gimbal
         {
             get
             {
-                // Both components are divided by -2, so the result is the negated midpoint: Left
-                // 2, Right 10, Top 1, Bottom 5 gives (-6, -3), not (6, 3).
+                // The negated midpoint, which callers rely on: Left 2, Right 10, Top 1, Bottom 5
+                // gives (-6, -3). Added to a camera's screen centre it puts the bounds' middle
+                // there, and the parts bin negates it back into a sprite origin.
                 return new Vector2((Left + Right) / -2.0f, (Bottom + Top) / -2.0f);
             }
         }
