@@ -134,11 +134,13 @@ namespace Bririnia.Gimbal
                                 if (GetNumOn() > 1)
                                 {
                                     entry.On = false;
+                                    RaiseOnChange();
                                 }
                             }
                             else
                             {
                                 entry.On = true;
+                                RaiseOnChange();
                             }
                             GimbalGameManager.SoundManager.Play("bink");
                         }
@@ -154,6 +156,7 @@ namespace Bririnia.Gimbal
                             // neighbour: A,B,C with i=0 becomes B,A,C.
                             Entries.RemoveAt(i);
                             Entries.Insert(i + 1, entry);
+                            RaiseOnChange();
                             GimbalGameManager.SoundManager.Play("bink");
                         }
                         mHoverDown = true;
@@ -165,6 +168,7 @@ namespace Bririnia.Gimbal
                         {
                             Entries.RemoveAt(i);
                             Entries.Insert(i - 1, entry);
+                            RaiseOnChange();
                             GimbalGameManager.SoundManager.Play("bink");
                         }
                         mHoverUp = true;
@@ -229,6 +233,14 @@ namespace Bririnia.Gimbal
                 }
             }
             return numOn;
+        }
+
+        private void RaiseOnChange()
+        {
+            if (mOnChangeEvent != null)
+            {
+                mOnChangeEvent(this, new System.EventArgs());
+            }
         }
 
         public Vector2 GetEntryPosition(int index)
