@@ -392,10 +392,10 @@ namespace Bririnia.Gimbal
 
         public void CopyTo(T[] array, int arrayIndex)
         {
-            // Items from the array are queued as additions rather than copied into it.
-            foreach (T item in array)
+            // Items of the list are copied into the array starting at arrayIndex.
+            foreach (T item in this)
             {
-                SafeAdd(item);
+                array[arrayIndex++] = item;
             }
         }
 
