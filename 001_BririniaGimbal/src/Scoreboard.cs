@@ -193,7 +193,7 @@ namespace Bririnia.Gimbal
 						{
                             // The loop runs mWindowRange + 1 times, moving one row at a time. Each
                             // step clamps the index to the last entry, so a page move stops at the
-                            // end of the list.
+                            // end of the list, and steps the scroll bar a row while near the bottom edge.
                             for (int i = 0; i <= mWindowRange; i++)
                             {
                                 mSelectedIndex++;
@@ -201,7 +201,7 @@ namespace Bririnia.Gimbal
 
                                 if (mSelectedIndex > mWindowEnd - 3)
                                 {
-                                    mScrollBar.PageDown();
+                                    mScrollBar.StepDown();
                                 }
                             }
 						}
@@ -233,7 +233,7 @@ namespace Bririnia.Gimbal
 
                                 if (mSelectedIndex < mWindowStart + 2)
                                 {
-                                    mScrollBar.PageUp();
+                                    mScrollBar.StepUp();
                                 }
                             }
 						}
@@ -282,9 +282,9 @@ namespace Bririnia.Gimbal
 						mSelectedIndex = (int)(scroll / mEntryHeight) + mWindowStart;
 
 						// A click below the last row still computes an index. The selection is
-						// kept only if that index falls between mWindowStart and mWindowEnd and
+						// kept only if that index is at least mWindowStart and below mWindowEnd and
 						// the list is not empty.
-						if (mSelectedIndex >= mWindowStart && mSelectedIndex <= mWindowEnd && mList.Count > 0)
+						if (mSelectedIndex >= mWindowStart && mSelectedIndex < mWindowEnd && mList.Count > 0)
 						{
 							mSelected = true;
 						}
