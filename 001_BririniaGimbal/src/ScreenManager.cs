@@ -192,10 +192,12 @@ namespace Bririnia.Gimbal
         private void InsertScreenInner(IScreen screen, IScreen aboveScreen)
         {
             Stack<IScreen> popped = new Stack<IScreen>();
-            while (mScreens.Count > 0 && mScreens.Peek() == aboveScreen)
+            while (mScreens.Count > 0 && mScreens.Peek() != aboveScreen)
             {
                 popped.Push(mScreens.Pop());
             }
+            if (mScreens.Count > 0)
+                popped.Push(mScreens.Pop());
             CheckAndStopSoundsUnderneaths(screen);
             mScreens.Push(screen);
             while (popped.Count > 0)
@@ -632,6 +634,12 @@ namespace Bririnia.Gimbal
                 }
                 mDeferredRelinquishes.Clear();
 
+                if (mScreens.Count == 0)
+                {
+                    ExitGame();
+                    return;
+                }
+
                 // Set the mouse visible so the Windows mouse pointer gets drawn over the screen.
                 GimbalGameManager.XNAGameInstance.IsMouseVisible = MouseIsVisibleOnTopmostScreen;
 
@@ -704,9 +712,9 @@ namespace Bririnia.Gimbal
 
         /// <summary>
         /// Shows the error through the deferred lists. This method is called from inside the input,
-        /// update and draw loops, where the stack cannot be changed directly. The minor screens are
-        /// cleared before the swap runs, so editors and similar screens close before the dialog
-        /// takes the failed screen's place.
+        /// update and draw loops, where the stack cannot be changed directly. When the game screen
+        /// fails, the minor screens are cleared before the swap runs, so editors and similar screens
+        /// close before the dialog takes the failed screen's place.
         /// </summary>
         public void DisplayErrorScreen(IScreen negligentScreen, Exception e)
         {
@@ -714,7 +722,8 @@ namespace Bririnia.Gimbal
 
             GimbalLauncher.HandleError(e, true);
 
-            DeferredClearMinorScreens(); // Have to do this 'cause some of these screens like editors need
+            if (negligentScreen is GimbalGameInstance)
+                DeferredClearMinorScreens(); // Have to do this 'cause some of these screens like editors need
             // to die before the new one is pushed.
             DeferredSwap(negligentScreen, errorDialog);
         }
