@@ -235,12 +235,17 @@ namespace Bririnia.Gimbal
         public void RemoveSelectionEntry(SelectionEntry entry)
         {
             bool removingCurrent = CurrentSelection == entry;
+            int removedIndex = mEntries.IndexOf(entry);
             mEntries.Remove(entry);
             // Falls back to the first entry when the current one is removed or the index runs past
             // the end.
             if (removingCurrent || mCurrentSelectionIndex >= mEntries.Count)
             {
                 mCurrentSelectionIndex = 0;
+            }
+            else if (removedIndex >= 0 && removedIndex < mCurrentSelectionIndex)
+            {
+                mCurrentSelectionIndex--;
             }
             RecalcWidth();
 
@@ -390,24 +395,25 @@ namespace Bririnia.Gimbal
 
             TimeSpan t = gameTime.TotalGameTime;
 
-            // turbo
+            // turbo; a hold with only the right mouse button repeats the opposite way
+            bool reversed = mLastMouseState.LeftButton == ButtonState.Released;
             if (t > (mLastDownClick + mTurboDelay) &&
                 t > (mLastRepeat + mTurboPeriod))
             {
                 if (mLeftDown)
                 {
                     mLastRepeat = t;
-                    StepLeft();
+                    if (reversed) { StepRight(); } else { StepLeft(); }
                 }
                 if (mRightDown)
                 {
                     mLastRepeat = t;
-                    StepRight();
+                    if (reversed) { StepLeft(); } else { StepRight(); }
                 }
                 if (mMiddleDown)
                 {
                     mLastRepeat = t;
-                    StepRight();
+                    if (reversed) { StepLeft(); } else { StepRight(); }
                 }
             }
         }
