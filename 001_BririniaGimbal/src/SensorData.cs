@@ -71,8 +71,8 @@ namespace Bririnia.Gimbal
 		{
 			get
 			{
-				// With no lower bound this is also true beyond the range, so it holds for any
-				// distance at least 800 short of the range.
+				// True while the return still fades in, that is while CrestingProgress is below 1;
+				// returns beyond the range count too, and their progress reaches 0 at 800 beyond it.
 				return Distance >= (SensorRange - 800.0f);
 			}
 		}
@@ -142,11 +142,14 @@ namespace Bririnia.Gimbal
 		/// </summary>
 		public SensorData(SensorData copyableData)
 		{
-			mKnownEnemies = new List<SensorReturn>(copyableData.KnownEnemies);
-			mKnownEnemyMissiles = new List<SensorReturn>(copyableData.KnownEnemyMissiles);
+			lock (copyableData.InstanceLock)
+			{
+				mKnownEnemies = new List<SensorReturn>(copyableData.KnownEnemies);
+				mKnownEnemyMissiles = new List<SensorReturn>(copyableData.KnownEnemyMissiles);
 
-			mKnownFriends = new List<SensorReturn>(copyableData.KnownFriends);
-			mKnownFriendlyMissiles = new List<SensorReturn>(copyableData.KnownFriendlyMissiles);
+				mKnownFriends = new List<SensorReturn>(copyableData.KnownFriends);
+				mKnownFriendlyMissiles = new List<SensorReturn>(copyableData.KnownFriendlyMissiles);
+			}
 		}
 
 		/// <summary>
@@ -273,6 +276,7 @@ namespace Bririnia.Gimbal
 		/// </summary>
 		internal void FriendMerge(SensorData donorData, bool shareEnemyMissiles, bool shareFriendlyMissiles)
 		{
+			SensorData donorSnapshot = new SensorData(donorData);
 			lock (InstanceLock)
 			{
 				// Merge the donor's eyes into my face!
@@ -281,17 +285,17 @@ namespace Bririnia.Gimbal
 					MergeSensorReturnIntoCollection(donorData.Me, mKnownFriends);
 				}
 
-				// Only this instance's lock is taken; the donor's lists are read without holding
-				// the donor's lock.
-				MergeCollectionIntoCollection(donorData.mKnownFriends, mKnownFriends);
-				MergeCollectionIntoCollection(donorData.mKnownEnemies, mKnownEnemies);
+				// Only this instance's lock is taken; the donor's lists are read from a copy
+				// taken under the donor's lock.
+				MergeCollectionIntoCollection(donorSnapshot.mKnownFriends, mKnownFriends);
+				MergeCollectionIntoCollection(donorSnapshot.mKnownEnemies, mKnownEnemies);
 
 				// Missiles are shared only when asked for, while friends and enemies are always
 				// merged.
 				if (shareEnemyMissiles)
-					MergeCollectionIntoCollection(donorData.mKnownEnemyMissiles, mKnownEnemyMissiles);
+					MergeCollectionIntoCollection(donorSnapshot.mKnownEnemyMissiles, mKnownEnemyMissiles);
 				if (shareFriendlyMissiles)
-					MergeCollectionIntoCollection(donorData.mKnownFriendlyMissiles, mKnownFriendlyMissiles);
+					MergeCollectionIntoCollection(donorSnapshot.mKnownFriendlyMissiles, mKnownFriendlyMissiles);
 			}
 		}
 	}
