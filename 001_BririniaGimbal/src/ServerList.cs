@@ -207,7 +207,12 @@ namespace Bririnia.Gimbal
             // may still show 9999 at this point.
             if (mOnListingEvent != null) { mOnListingEvent(this, new EventArgs()); }
 
-            foreach (ServerEntry entry in mServers)
+            List<ServerEntry> toPing;
+            lock (mServers)
+            {
+                toPing = new List<ServerEntry>(mServers);
+            }
+            foreach (ServerEntry entry in toPing)
             {
                 PingServer(entry);
             }
@@ -239,7 +244,10 @@ namespace Bririnia.Gimbal
             {
                 if (mRefreshJobThreadAlive == false)
                 {
-                    mServers.RemoveAll(item => item.Favorite == false);
+                    lock (mServers)
+                    {
+                        mServers.RemoveAll(item => item.Favorite == false);
+                    }
                     System.Threading.ThreadPool.QueueUserWorkItem(RenewListingAsyncJob);
                 }
             }
@@ -278,7 +286,11 @@ namespace Bririnia.Gimbal
         public void SaveFavorites()
         {
             // Works on a copy, so the RemoveAll below leaves mServers untouched.
-            List<ServerEntry> favorites = new List<ServerEntry>(mServers);
+            List<ServerEntry> favorites;
+            lock (mServers)
+            {
+                favorites = new List<ServerEntry>(mServers);
+            }
             favorites.RemoveAll(item => item.Favorite == false);
             XmlSerializer xmlSer = new XmlSerializer(typeof(List<ServerEntry>));
             TextWriter textWrite = new StreamWriter(FavoritesFileName, false); //truncates file
@@ -309,15 +321,18 @@ namespace Bririnia.Gimbal
         /// </summary>
         public void Insert(ServerEntry se)
         {
-            ServerEntry existingEntry = mServers.Find(item => item.IP == se.IP);
+            lock (mServers)
+            {
+                ServerEntry existingEntry = mServers.Find(item => item.IP == se.IP);
 
-            if (existingEntry == null)
-            {
-                mServers.Insert(0, se);
-            }
-            else
-            {
-                existingEntry.Name = se.Name;
+                if (existingEntry == null)
+                {
+                    mServers.Insert(0, se);
+                }
+                else
+                {
+                    existingEntry.Name = se.Name;
+                }
             }
 
             if (se.Favorite)
@@ -331,15 +346,18 @@ namespace Bririnia.Gimbal
         /// </summary>
         public void InsertFavorite(ServerEntry se)
         {
-            ServerEntry existingEntry = mServers.Find(item => item.IP == se.IP);
+            lock (mServers)
+            {
+                ServerEntry existingEntry = mServers.Find(item => item.IP == se.IP);
 
-            if (existingEntry == null)
-            {
-                mServers.Insert(0, se);
-            }
-            else
-            {
-                existingEntry.Favorite = se.Favorite;
+                if (existingEntry == null)
+                {
+                    mServers.Insert(0, se);
+                }
+                else
+                {
+                    existingEntry.Favorite = se.Favorite;
+                }
             }
 
             if (se.Favorite)
@@ -349,7 +367,10 @@ namespace Bririnia.Gimbal
         }
         public void Remove(ServerEntry se)
         {
-            mServers.Remove(se);
+            lock (mServers)
+            {
+                mServers.Remove(se);
+            }
             if (se.Favorite)
             {
                 SaveFavorites();
@@ -362,6 +383,7 @@ namespace Bririnia.Gimbal
         public void Sort(ServerListSortMode mode)
         {
             mSortMode = mode;
+            lock (mServers)
             switch (mode)
             {
                 case ServerListSortMode.NameAsc:
@@ -374,13 +396,13 @@ namespace Bririnia.Gimbal
                     break;
                 case ServerListSortMode.IPAsc:
                     mServers.Sort((a, b) =>
-                        long.Parse(a.IP.Replace(".", "")).CompareTo(
-                            long.Parse(b.IP.Replace(".", ""))));
+                        IPSortKey(a.IP).CompareTo(
+                            IPSortKey(b.IP)));
                     break;
                 case ServerListSortMode.IPDesc:
                     mServers.Sort((a, b) =>
-                        -long.Parse(a.IP.Replace(".", "")).CompareTo(
-                            long.Parse(b.IP.Replace(".", ""))));
+                        -IPSortKey(a.IP).CompareTo(
+                            IPSortKey(b.IP)));
                     break;
                 case ServerListSortMode.MapAsc:
                     mServers.Sort((a, b) =>
@@ -428,6 +450,15 @@ namespace Bririnia.Gimbal
                     break;
             }
         }
+        private static long IPSortKey(String ip)
+        {
+            long key = 0;
+            foreach (String part in ip.Split('.'))
+            {
+                key = key * 256 + long.Parse(part);
+            }
+            return key;
+        }
         /// <summary>
         /// Returns a new list on every call, so callers cannot reorder or resize the internal list.
         /// The entries themselves are shared.
@@ -436,7 +467,11 @@ namespace Bririnia.Gimbal
         {
             get
             {
-                List<ServerEntry> finalList = new List<ServerEntry>(mServers);
+                List<ServerEntry> finalList;
+                lock (mServers)
+                {
+                    finalList = new List<ServerEntry>(mServers);
+                }
                 if (mFilterFavorites)
                 {
                     finalList.RemoveAll(item => item.Favorite == false);
@@ -450,10 +485,13 @@ namespace Bririnia.Gimbal
         /// </summary>
         internal void ClearFavorites()
         {
-            mServers.RemoveAll(item => item.Favorite == true);
-            foreach (ServerEntry se in mServers)
+            lock (mServers)
             {
-                se.Favorite = false;
+                mServers.RemoveAll(item => item.Favorite == true);
+                foreach (ServerEntry se in mServers)
+                {
+                    se.Favorite = false;
+                }
             }
             SaveFavorites();
         }
@@ -464,12 +502,15 @@ namespace Bririnia.Gimbal
         /// </summary>
         internal void RemoveFavorite(ServerEntry entry)
         {
-            mServers.Remove(entry);
-            foreach (ServerEntry se in mServers)
+            lock (mServers)
             {
-                if (entry == se)
+                mServers.Remove(entry);
+                foreach (ServerEntry se in mServers)
                 {
-                    entry.Favorite = false;
+                    if (entry == se)
+                    {
+                        entry.Favorite = false;
+                    }
                 }
             }
             SaveFavorites();
