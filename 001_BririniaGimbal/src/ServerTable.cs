@@ -599,7 +599,7 @@ namespace Bririnia.Gimbal
                         if (!mSelected)
                         {
                             mSelectedIndex = 0;
-                            mSelected = true;
+                            mSelected = mList.Servers.Count > 0;
                         }
                         else
                         {
@@ -629,7 +629,7 @@ namespace Bririnia.Gimbal
                         if (!mSelected)
                         {
                             mSelectedIndex = 0;
-                            mSelected = true;
+                            mSelected = mList.Servers.Count > 0;
                         }
                         else
                         {
@@ -659,22 +659,21 @@ namespace Bririnia.Gimbal
                         if (!mSelected)
                         {
                             mSelectedIndex = 0;
-                            mSelected = true;
+                            mSelected = mList.Servers.Count > 0;
                         }
                         else
                         {
                             if (mSelectedIndex < mList.Servers.Count - 1)
                             {
                                 // Moves mWindowRange + 1 rows, clamping at each step. Each step
-                                // that lands near the bottom edge pages the scroll bar, so one key
-                                // press may page more than once.
+                                // that lands near the bottom edge steps the scroll bar a row.
                                 for (int i = 0; i <= mWindowRange; i++)
                                 {
                                     mSelectedIndex++;
                                     mSelectedIndex = Utility.Clamp(mSelectedIndex, 0, mList.Servers.Count - 1);
                                     if (mSelectedIndex > mWindowEnd - 3)
                                     {
-                                        mScrollBar.PageDown();
+                                        mScrollBar.StepDown();
                                     }
                                 }
                             }
@@ -694,7 +693,7 @@ namespace Bririnia.Gimbal
                         if (!mSelected)
                         {
                             mSelectedIndex = 0;
-                            mSelected = true;
+                            mSelected = mList.Servers.Count > 0;
                         }
                         else
                         {
@@ -709,7 +708,7 @@ namespace Bririnia.Gimbal
                                     mSelectedIndex = Utility.Clamp(mSelectedIndex, 0, mList.Servers.Count);
                                     if (mSelectedIndex < mWindowStart + 2)
                                     {
-                                        mScrollBar.PageUp();
+                                        mScrollBar.StepUp();
                                     }
                                 }
                             }
@@ -721,8 +720,8 @@ namespace Bririnia.Gimbal
                 //Act on pressing enter
                 else if (keyboardState.IsKeyDown(Keys.Enter))
                 {
-                    // Enter launches only on a fresh press. mCaughtDownKey is not set here, so
-                    // holding Enter launches again after release, and a held arrow key blocks
+                    // Enter launches only on a fresh press. mCaughtDownKey is set here, so
+                    // holding Enter launches once until release, and a held arrow key blocks
                     // Enter.
                     if (!mCaughtDownKey)
                     {
@@ -733,6 +732,7 @@ namespace Bririnia.Gimbal
                             // path, which checks for one.
                             mOnLaunchEvent(this, new JoinGameEventArgs(entry, entry.IP, entry.Port));
                         }
+                        mCaughtDownKey = true;
                     }
                 }
 
@@ -884,7 +884,7 @@ namespace Bririnia.Gimbal
 
             // Subtracting 0.001 keeps a progress of 1.0 from landing one step past the end. For
             // example, (1.0 - 0.001) * 8 = 7.99 becomes 7.
-            mWindowStart = (int)((mScrollBar.SmoothProgress - 0.001f) * mScrollBar.NumSteps);
+            mWindowStart = Math.Max(0, (int)((mScrollBar.SmoothProgress - 0.001f) * mScrollBar.NumSteps));
             mWindowEnd = mWindowStart + mWindowRange;
             // Clamped so the draw loop never reads past the end of the list when there are fewer
             // servers than rows.
