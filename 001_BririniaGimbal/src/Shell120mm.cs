@@ -77,10 +77,10 @@ namespace Bririnia.Gimbal
 
             // Fire and smoke appear on about 70% of hits; both are attached to the hit component
             // so they move with it.
-            if (Utility.Random.Next_f() < 0.7f)
+            if (affectedComponent != null && Utility.Random.Next_f() < 0.7f)
             {
                 FireEmitter fire = new FireEmitter(new TimeSpan(0, 0, 1), 0.2f, targetImpactPosition.X, targetImpactPosition.Y, false);
-                // affectedComponent is dereferenced here and below without a null check, unlike
+                // affectedComponent is only used here and below when it is not null, as with
                 // the blast offset above.
                 affectedComponent.AddShortLivedDecalToThis(fire);
 
@@ -93,7 +93,10 @@ namespace Bririnia.Gimbal
             burntGround.Physics.Angle = Utility.GetRandomAngle();
             burntGround.Scale = 1.5f;
             burntGround.WanderOn = false;
-            affectedComponent.AddGlowyShortLivedDecalToThis(burntGround);
+            if (affectedComponent != null)
+            {
+                affectedComponent.AddGlowyShortLivedDecalToThis(burntGround);
+            }
 
             // Purely visual effects are skipped for impacts outside the view, with a 1000-unit
             // margin; damage and decals above still happen.
