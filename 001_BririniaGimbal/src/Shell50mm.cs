@@ -87,7 +87,7 @@ namespace Bririnia.Gimbal
 
             // About 40% of hits add a one second fire and a two second vapor trail to the struck
             // component.
-            if (Utility.Random.Next_f() < 0.4f)
+            if (Utility.Random.Next_f() < 0.4f && affectedComponent != null)
             {
                 var fire = new FireEmitter(new TimeSpan(0, 0, 1), 0.2f, targetImpactPosition.X, targetImpactPosition.Y, false);
                 affectedComponent.AddShortLivedDecalToThis(fire);
@@ -102,7 +102,8 @@ namespace Bririnia.Gimbal
             burnMark.Physics.Angle = Utility.GetRandomAngle();
             burnMark.Scale = 1.0f;
             burnMark.WanderOn = false;
-            affectedComponent.AddGlowyShortLivedDecalToThis(burnMark);
+            if (affectedComponent != null)
+                affectedComponent.AddGlowyShortLivedDecalToThis(burnMark);
 
             if( this.World.Camera.GetIsInViewFrustum( worldImpactPosition, 1000.0f ) )
             {
