@@ -198,6 +198,7 @@ namespace Bririnia.Gimbal
                 // Returns true while a press is held inside the button.
                 return mCaughtDownClick;
             }
+            mCaughtDownClick = false;
             if (Utility.IsNoDownKeysAtAll(keyboardState, mouseState))
             {
                 mReadyForInput = true;
