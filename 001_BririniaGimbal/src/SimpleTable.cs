@@ -156,7 +156,7 @@ namespace Bririnia.Gimbal
                         if (!mSelected)
                         {
                             mSelectedIndex = 0;
-                            mSelected = true;
+                            mSelected = mList.Count > 0;
                         }
                         else if (mSelectedIndex < mList.Count - 1)
                         {
@@ -185,7 +185,7 @@ namespace Bririnia.Gimbal
                             if (!mSelected)
                             {
                                 mSelectedIndex = 0;
-                                mSelected = true;
+                                mSelected = mList.Count > 0;
                             }
                             else if (mSelectedIndex > 0)
                             {
@@ -213,19 +213,19 @@ namespace Bririnia.Gimbal
                         if (!mSelected)
                         {
                             mSelectedIndex = 0;
-                            mSelected = true;
+                            mSelected = mList.Count > 0;
                         }
                         else if (mSelectedIndex < mList.Count - 1)
                         {
                             // Moves one row more than a page, clamped to the last entry, and pages
-                            // the scroll bar while the selection is near the bottom edge.
+                            // the scroll bar a row at a time while the selection is near the bottom edge.
                             for (int i = 0; i <= mWindowRange; i++)
                             {
                                 mSelectedIndex++;
                                 mSelectedIndex = Utility.Clamp(mSelectedIndex, 0, mList.Count - 1);
                                 if (mSelectedIndex > mWindowEnd - 3)
                                 {
-                                    mScrollBar.PageDown();
+                                    mScrollBar.StepDown();
                                 }
                             }
                         }
@@ -245,7 +245,7 @@ namespace Bririnia.Gimbal
                         if (!mSelected)
                         {
                             mSelectedIndex = 0;
-                            mSelected = true;
+                            mSelected = mList.Count > 0;
                         }
                         else if (mSelectedIndex > 0)
                         {
@@ -255,7 +255,7 @@ namespace Bririnia.Gimbal
                                 mSelectedIndex = Utility.Clamp(mSelectedIndex, 0, mList.Count);
                                 if (mSelectedIndex < mWindowStart + 2)
                                 {
-                                    mScrollBar.PageUp();
+                                    mScrollBar.StepUp();
                                 }
                             }
                         }
@@ -300,7 +300,7 @@ namespace Bririnia.Gimbal
                         // Row under the cursor: 75 pixels below the top with 30-high rows is row 2
                         // of the window, plus mWindowStart.
                         mSelectedIndex = (int)(mouseRelativeY / mEntryHeight) + mWindowStart;
-                        if (mSelectedIndex >= mWindowStart && mSelectedIndex <= mWindowEnd && mList.Count>0)
+                        if (mSelectedIndex >= mWindowStart && mSelectedIndex < mWindowEnd && mList.Count>0)
                         {
                             mSelected = true;
                         }
