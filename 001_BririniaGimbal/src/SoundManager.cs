@@ -144,7 +144,11 @@ namespace Bririnia.Gimbal
         }
         else
         {
-          // With sound off, the tracked cues are forgotten without being stopped.
+          // With sound off, the tracked cues are stopped and then forgotten.
+          foreach (KeyValuePair<string, List<Cue>> kvp in this.mPlayingCues)
+            foreach (Cue c in kvp.Value)
+              if (!c.IsDisposed)
+                c.Stop(AudioStopOptions.Immediate);
           this.mPlayingCues.Clear();
         }
 

@@ -42,7 +42,7 @@ namespace Microsoft.Xna.Framework.Audio
         {
             if (name == null) throw new ArgumentNullException("name");
             if (IsDisposed) throw new ObjectDisposedException("SoundBank");
-            return new Cue(name);
+            return new Cue(name, this);
         }
 
         public void PlayCue(string name, AudioListener listener, AudioEmitter emitter)
@@ -58,11 +58,13 @@ namespace Microsoft.Xna.Framework.Audio
     public class Cue
     {
         bool mStopped;
+        readonly SoundBank mSoundBank;
 
-        internal Cue(string name) { Name = name; }
+        internal Cue(string name, SoundBank soundBank) { Name = name; mSoundBank = soundBank; }
 
         public string Name { get; private set; }
         public bool IsStopped { get { return mStopped; } }
+        public bool IsDisposed { get { return mSoundBank.IsDisposed; } }
 
         public void Play() { mStopped = false; }
         public void Stop(AudioStopOptions options) { mStopped = true; }
