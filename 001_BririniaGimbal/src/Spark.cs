@@ -54,7 +54,7 @@ namespace Bririnia.Gimbal
             {
                 base.Scale = value;
                 // Setting Scale pins both ends of the scale ramp, so Update's per frame Lerp keeps
-                // it fixed. Update itself assigns Scale each frame through this setter.
+                // it fixed. Update itself assigns base.Scale each frame, bypassing this setter.
                 mStartScale = value;
                 mEndScale = value;
             }
@@ -87,7 +87,7 @@ namespace Bririnia.Gimbal
                 mAlpha = 1.0f - scalePercent;
             }
 
-            Scale = MathHelper.Lerp(mStartScale, mEndScale, scalePercent);
+            base.Scale = MathHelper.Lerp(mStartScale, mEndScale, scalePercent);
 
             // Colour moves from start to end as alpha falls, so it reaches the end colour as the
             // spark fades out.
