@@ -111,16 +111,16 @@ namespace Bririnia.Gimbal {
         }
 
         /// <summary>
-        /// Both branches set 0, and the up flag is raised, so the next base Update adds the up rate
-        /// to this position.
+        /// The position is set directly to -1, or 0 when negatives are not allowed, and the down
+        /// flag is raised, so the base Update keeps it there for that frame.
         /// </summary>
         public override void ApplySpoolDown() {
             if (mAllowNegative) {
-                mSpoolPosition = 0f;
+                mSpoolPosition = -1f;
             } else {
                 mSpoolPosition = 0f;
             }
-            base.ApplySpoolUp();
+            base.ApplySpoolDown();
         }
 
         /// <summary>
