@@ -61,7 +61,7 @@ namespace Bririnia.Gimbal {
                 float innerPosition = (len - mStepRemainder) / mStep;
 
                 // At most 100 points per frame, and only 1 when particles are switched off.
-                // stepFragmentSize below spreads those points across the whole path.
+                // When capped, stepFragmentSize below spreads those points across the whole path.
                 int stepCount = (int)Math.Ceiling(innerPosition);
                 if (stepCount > MaxSpotsPerFrame) {
                     stepCount = MaxSpotsPerFrame;
@@ -75,7 +75,7 @@ namespace Bririnia.Gimbal {
 
                 this.mStepRemainder = mStep - (len - steppedDistance);
 
-                float stepFragmentSize = len / stepCount;
+                float stepFragmentSize = innerPosition > MaxSpotsPerFrame ? len / stepCount : mStep;
 
                 for (int i = 0; i < stepCount; i++) {
                     Vector2 newDraw = newDrawStart + (steppedRemainder * normPath) + (i * stepFragmentSize * normPath);
