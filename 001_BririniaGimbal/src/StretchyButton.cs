@@ -155,6 +155,10 @@ namespace Bririnia.Gimbal
             mFlashAlpha = GetFlashAlpha(gameTime);
 
             var now = gameTime.TotalGameTime;
+            if (Hide || GreyOut)
+            {
+                mCaughtDownClick = false;
+            }
             if (TurboRepeat && now > mLastDownClick + mTurboDelay && now > mLastRepeat + mTurboPeriod && mCaughtDownClick)
             {
                 mLastRepeat = now;
