@@ -42,13 +42,20 @@ namespace Bririnia.Gimbal
 		{
 			float timeNow = (float)gameTime.TotalGameTime.TotalSeconds;
 			// If on time plus duration wraps past the period, mOffTime falls below mOnTime and
-			// this window never opens.
-			if (timeNow > mOnTime + mTimeMarker && timeNow < mOffTime + mTimeMarker)//time to flash?
+			// the window spans the end of one cycle and the start of the next.
+			float phase = timeNow - mTimeMarker;
+			bool inWindow = mOffTime >= mOnTime
+				? (phase > mOnTime && phase < mOffTime)
+				: (phase > mOnTime || phase < mOffTime);
+			if (inWindow)//time to flash?
 			{
 				mFlashOn = true;
+				float elapsed = phase - mOnTime;
+				if (elapsed < 0f)
+					elapsed += mPeriod;
 				// Shrinks from a quarter of the base scale toward zero across the flash, following
 				// a Hermite curve.
-				Scale = mBaseScale * 0.25f * (1f - Utility.FuncHermiteUp((timeNow - mOnTime - mTimeMarker) / mDuration));
+				Scale = mBaseScale * 0.25f * (1f - Utility.FuncHermiteUp(elapsed / mDuration));
 				Alpha = 0.9f;
 				if (OwnerVehicle != null && OwnerVehicle.OwnerPlayer != null && OwnerVehicle.OwnerPlayer.Team != null)
 					Color = Utility.Brighten(OwnerVehicle.OwnerPlayer.Team.GetColor(TeamColorType.TrailEndColor), 0.6f);
