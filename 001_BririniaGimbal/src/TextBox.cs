@@ -265,7 +265,7 @@ namespace Bririnia.Gimbal
         {
             Typey tex = (Typey)sender;
             mTypey = null;
-            string oldText = mText;
+            string oldText = mOpenText;
             mText = tex.Text;
             if (OnEnter != null)
             {
@@ -322,7 +322,7 @@ namespace Bririnia.Gimbal
                         {
                             //then this is a new out of box down click
                             //just close this Typey
-                            string oldText = mText;
+                            string oldText = mOpenText;
                             // mText is saved before mTypey is cleared, because mTypey holds the
                             // edited text.
                             mText = mTypey.Text;
@@ -361,6 +361,7 @@ namespace Bririnia.Gimbal
                         // Text and options are copied into the new Typey before the handlers are
                         // attached, so setting Text cannot raise OnKeyPress here.
                         mTypey.Text = mText;
+                        mOpenText = mText;
                         mTypey.CapsOnly = CapsOnly;
                         mTypey.OnKeyPress += KeyPressCallback; //whenever the user types a button into Typey
                         mTypey.OnClose += CancelCallback; //hopefully never called since Typey doesn't have a cancel button
@@ -496,6 +497,7 @@ namespace Bririnia.Gimbal
         #region Variable declarations
 
         private string mText = String.Empty;
+        private string mOpenText = String.Empty; //text held when the field was opened
         private string mLabel;
         private bool mReadyForInput = false;
         private Vector2 mOrigin; //holds the latest origin, because some methods dont' get passed an origin
