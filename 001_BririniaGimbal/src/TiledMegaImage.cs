@@ -63,7 +63,7 @@ namespace Bririnia.Gimbal
                     // 2 gives 1.
                     float columnOffset = j - (this.mDims_X / 2f);
                     float rowOffset = i - (this.mDims_Y / 2f);
-                    Vector2 vector = new Vector2(rowOffset * this.mTextureHeight * scale, columnOffset * this.mTextureWidth * scale);
+                    Vector2 vector = new Vector2(columnOffset * this.mTextureWidth * scale, rowOffset * this.mTextureHeight * scale);
                     vector -= this.mTextureCenter * scale;
                     // Rotating each offset by the same angle used to draw each tile turns the
                     // whole grid about position as one piece.
