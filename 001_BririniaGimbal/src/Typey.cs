@@ -149,7 +149,7 @@ namespace Bririnia.Gimbal
         public string Label
         {
             get { return mLabel; }
-            set { mLabel = value; }
+            set { mLabel = value; mFullLabel = string.IsNullOrEmpty(value) ? string.Empty : value + ": "; }
         }
 
         public string OutputString { get { return mText.ToString(); } }
