@@ -54,7 +54,8 @@ namespace Bririnia.Gimbal
 
         internal void Resize(int newSize)
         {
-            // Only the queue contents change; the sample limit stays as set in the constructor.
+            // The queue contents change and the sample limit becomes the new size.
+            mNumSamples = newSize;
             int diff = newSize - mData.Count;
 
             if (diff > 0)
