@@ -147,7 +147,7 @@ namespace Bririnia.Gimbal
                 if (!contains)
                     ret = false;
                 else
-                    ret = true;
+                    ret = !mData[id].IsCachedOnly;
             }
 
             return ret;
@@ -157,9 +157,12 @@ namespace Bririnia.Gimbal
         {
             List<Guid> ids = new List<Guid>();
 
-            foreach (KeyValuePair<Guid, Vehicle> pair in mData)
+            lock (mInstanceLock)
             {
-                ids.Add(pair.Key);
+                foreach (KeyValuePair<Guid, Vehicle> pair in mData)
+                {
+                    ids.Add(pair.Key);
+                }
             }
 
             return ids;
