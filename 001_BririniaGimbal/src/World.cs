@@ -385,6 +385,8 @@ namespace Bririnia.Gimbal
 		public void Clear()
 		{
 			ClearRoundAssets();
+			this.mBackgroundGlowyParticles.Clear();
+			this.mBackgroundGlowyParticles.Flush();
 			this.mDebrisField = new ScreenWrappingField(this, 0.3f);
 			this.mCloudLayers = new List<CloudLayer>();
 			ResetIDCountersForGame();
@@ -820,14 +822,12 @@ namespace Bririnia.Gimbal
 
 		public void DoCleanup()
 		{
-			// Find returns a single match, so each call removes at most one dead vehicle,
-			// explosion, bullet, beam or flare per cleanup pass. The decal and anti-air lists drop
-			// all dead entries at once.
-			this.mVehicles.Remove(this.mVehicles.Find((item) => { return !item.Alive; }));
-			this.mExplosions.Remove(this.mExplosions.Find((item) => { return !item.Alive; }));
-			this.mBullets.Remove(this.mBullets.Find((item) => { return !item.Alive; }));
-			this.mLaserBeams.Remove(this.mLaserBeams.Find((item) => { return !item.Alive; }));
-			this.mFlares.Remove(this.mFlares.Find((item) => { return !item.Alive; }));
+			// Every list drops all of its dead entries at once on each cleanup pass.
+			this.mVehicles.RemoveAll((item) => { return !item.Alive; });
+			this.mExplosions.RemoveAll((item) => { return !item.Alive; });
+			this.mBullets.RemoveAll((item) => { return !item.Alive; });
+			this.mLaserBeams.RemoveAll((item) => { return !item.Alive; });
+			this.mFlares.RemoveAll((item) => { return !item.Alive; });
 
 			this.mParticles.RemoveAll((item) => { return !item.Alive; });
 			this.mGlowyParticles.RemoveAll((item) => { return !item.Alive; });
@@ -863,7 +863,7 @@ namespace Bririnia.Gimbal
 							{
 								Vector2 localHitCoords = Vector2.Zero;
 								Vector2 worldHitCoords = Vector2.Zero;
-								Vector2 deltaVec       = Vector2.Zero;
+								Vector2 deltaVec       = vec;
 
 								// hits only matter when close enough to be a real distance
 								if (vehicle.CoreComponent.StaticData.CheapHitAreaList != null)
@@ -940,8 +940,8 @@ namespace Bririnia.Gimbal
                                     // Push the vehicle 
                                     Vector2 localPos = Vector2.Transform(deltaVec, Matrix.CreateRotationZ(-vehicle.CoreComponent.AbsoluteAngle));
                                     localPos = Utility.SafeNormalize(localPos);
-                                    // The push uses deltaVec, which stays zero without a hit-area
-                                    // list. SafeNormalize then decides the result.
+                                    // The push uses deltaVec, which falls back to the centre
+                                    // offset without a hit-area list.
                                     localPos *= damageApplied * ExplosionPushMagicNumber * explosionOfInterest.ForceMultiplier;
                                     vehicle.CoreComponent.ApplyInstantaneousImpulse(localPos, localHitCoords / 2);
                                 }
