@@ -594,6 +594,8 @@ namespace Bririnia.Gimbal
             float bestScore = 0f;
 
             List<SensorReturn> copyOfEnemyList = null;
+            if (OwnerPlayer.Team == null)  //All-vs-all
+                return;
             // The enemy list is copied under the team's lock and walked outside it, so other
             // threads can change the team data while targets are scored.
             lock (OwnerPlayer.Team.SensorData.InstanceLock)
