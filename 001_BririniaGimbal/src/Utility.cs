@@ -3213,7 +3213,7 @@ namespace Bririnia.Gimbal
         {
             for (int i = 0; i < field.Length; i++)
             {
-                Console.WriteLine(arrayCodeName + "[" + i + "] = new Vector2(" + field[i].X.ToString("0") + "f, " + field[i].Y.ToString("0") + "f);");
+                Console.WriteLine(arrayCodeName + "[" + i + "] = new Vector2(" + field[i].X.ToString("R", System.Globalization.CultureInfo.InvariantCulture) + "f, " + field[i].Y.ToString("R", System.Globalization.CultureInfo.InvariantCulture) + "f);");
             }
         }
         #region Console UI Printfunctions
