@@ -99,7 +99,7 @@ namespace Bririnia.Gimbal
             {
                 // A new heartbeat thread is started only when none exists or the old one has
                 // stopped, so a reload never runs two announcers.
-                if (mHeartBeatThread == null || mHeartBeatThread.ThreadState == ThreadState.Stopped)
+                if (mHeartBeatThread == null || (mHeartBeatThread.ThreadState & ThreadState.Stopped) != 0)
                 {
                     mHeartBeatThread = new Thread(HeartBeatJob)
                     {
