@@ -63,7 +63,7 @@ namespace Bririnia.Gimbal
             targetImpactPosition = Utility.SafeNormalize(targetImpactPosition);
             targetImpactPosition = targetImpactPosition * 2;
             targetImpactPosition = oldTargetImpactPosition + targetImpactPosition;
-            if (Utility.Random.Next_f() < .15f)
+            if (Utility.Random.Next_f() < .15f && affectedComponent != null)
             {
                 FireEmitter fe = new FireEmitter(new TimeSpan(0, 0, 1), 0.1f, targetImpactPosition.X, targetImpactPosition.Y, false);
                 affectedComponent.AddShortLivedDecalToThis(fe);
@@ -71,7 +71,7 @@ namespace Bririnia.Gimbal
                 ve.Vapate(new TimeSpan(0, 0, 2));
                 affectedComponent.AddShortLivedDecalToThis(ve);
             }
-            if (Utility.Random.Next_f() < .40f)
+            if (Utility.Random.Next_f() < .40f && affectedComponent != null)
             {
                 Spark BurningHole = new Spark(targetImpactPosition, "burninghole", 4f, Color.White, new Color(255, 180, 0, 0));
                 BurningHole.Physics.Angle = Utility.GetRandomAngle();
