@@ -635,7 +635,7 @@ namespace Bririnia.Gimbal
 
             // Fire and vapor appear on only 15% of hits, and burning holes on 40%, so decals do
             // not pile up from steady fire.
-            if (Utility.Random.Next_f() < 0.15f)
+            if (Utility.Random.Next_f() < 0.15f && affectedComponent != null)
             {
                 FireEmitter fire = new FireEmitter(new TimeSpan(0, 0, 1), .1f, targetImpactPosition.X, targetImpactPosition.Y, false);
                 affectedComponent.AddShortLivedDecalToThis(fire);
@@ -645,7 +645,7 @@ namespace Bririnia.Gimbal
                 affectedComponent.AddShortLivedDecalToThis(vapor);
             }
 
-            if (Utility.Random.Next_f() < 0.4f)
+            if (Utility.Random.Next_f() < 0.4f && affectedComponent != null)
             {
                 Spark burnHole = new Spark(targetImpactPosition, "burninghole", 7f, Color.White, new Color(255, 180, 0, 0));
                 burnHole.Physics.Angle = Utility.GetRandomAngle();
