@@ -97,6 +97,9 @@ namespace Bririnia.Tests.Gimbal
                 GimbalGameManager.ScreenManager.PushScreen(new HostGameScreen());
                 GimbalGameInstance match = HostFromScreen(host =>
                 {
+                    // Defaults fill the controls again without adding the maps a second time.
+                    host.DefaultsButtonCallback(null, EventArgs.Empty);
+                    Assert.Equal(13, ((Selector)ShipYard.Field(host, "mMapSelector")).Entries.Count);
                     ((TextBox)ShipYard.Field(host, "mPortTextBox")).Text = "15102";
                     ((TextBox)ShipYard.Field(host, "mRespawnDurationTextBox")).Text = "1";
                     host.NumBotsACallback(ShipYard.Field(host, "mNumBotsATextBox"), new TextBoxEventArgs("2", "0"));
@@ -245,6 +248,12 @@ namespace Bririnia.Tests.Gimbal
                 Player visitor = match.Players.Find(p => p.Name == "Visitor2");
                 IScreen confirm = (IScreen)Activator.CreateInstance(typeof(ConfirmBan), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { visitor }, null);
                 GimbalGameManager.ScreenManager.PushScreen(confirm);
+                // Hours that are not a round number are refused before the dialog closes.
+                ((TextBox)ShipYard.Field(confirm, "mDurationTextBox")).Text = "two days";
+                ((ConfirmBan)confirm).OkayButtonCallback(null, EventArgs.Empty);
+                Assert.Contains(visitor, match.Players);
+                GimbalGameManager.ScreenManager.RelinquishControl(PumpUntil<Dialog>());
+                Assert.Equal("48", ((TextBox)ShipYard.Field(confirm, "mDurationTextBox")).Text);
                 ((ConfirmBan)confirm).OkayButtonCallback(null, EventArgs.Empty);
                 Assert.DoesNotContain(visitor, match.Players);
                 Assert.Contains("<SerialNumber>4242</SerialNumber>", System.IO.File.ReadAllText(BanList.FileName));
@@ -390,6 +399,10 @@ namespace Bririnia.Tests.Gimbal
             Assert.True(BanList.IsBanned((uint?)91002));
             Assert.True(BanList.IsBanned((uint?)91003));
             Assert.False(BanList.IsBanned((uint?)91004));
+            // A ban made by serial number alone, as ConfirmBan makes it, keeps the others.
+            ShipYard.Call(typeof(BanList), "AddBan", new Ban { SerialNumber = 91005, Name = "ByDialog" });
+            Assert.True(BanList.IsBanned((uint?)91005));
+            Assert.True(BanList.IsBanned((uint?)91003));
         }
     }
 }
