@@ -1,6 +1,5 @@
 using System;
 using Bririnia.Crude;
-using SReal = System.Single;
 
 using Lidgren.Network;
 
@@ -38,7 +37,7 @@ namespace Bririnia.Gimbal
 		{
 			// Sent as a single-precision float of seconds, so sub-second precision shrinks as the
 			// value grows.
-			msg.Write((SReal)mData.RespawnWaitStartTime.TotalSeconds);
+			msg.Write((float)mData.RespawnWaitStartTime.TotalSeconds);
 			msg.Write(mData.PlayerHasCheckedInForRespawn);
 			msg.Write(mData.WaitingForRespawn);
 			// Pads the two bools out to a byte boundary; the reader must skip the same padding in

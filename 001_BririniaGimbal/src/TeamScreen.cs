@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using SReal = System.Single;
 
 namespace Bririnia.Gimbal
 {
@@ -89,7 +88,7 @@ namespace Bririnia.Gimbal
 			// Raises the team count to at least 2 so the width below never divides by zero.
 			noOfTeams = Utility.Clamp(noOfTeams, 2, int.MaxValue);
 			int gaps = noOfTeams - 1;
-			SReal gapSpace = gaps * TabMargin;
+			float gapSpace = gaps * TabMargin;
 			// Width is split into equal tabs with 40-pixel gaps; for two teams, (684 - 40) / 2 =
 			// 322.
 			mTeamTabDims = new Vector2((mDimensions.X - gapSpace) / noOfTeams, TabHeight);
@@ -116,8 +115,8 @@ namespace Bririnia.Gimbal
 			mDialogBackdrop.LoadContent();
 			mTeamTabBox.LoadContent();
 
-			SReal width = mDimensions.X;
-			SReal height = mDimensions.Y;
+			float width = mDimensions.X;
+			float height = mDimensions.Y;
 			Vector2 normalButtonDimensions = new Vector2(60, 10);
 
 			// Placed just below the dialog's bottom edge, at height + 1.
