@@ -345,7 +345,7 @@ namespace Bririnia.Gimbal
         /// </summary>
         public override void ContributeAmmo()
         {
-            if (ComponentLevelStaticData.AmmoType != AmmoCountType.Unspecified)
+            if (ComponentLevelStaticData.AmmoType != AmmoType.None)
             {
                 if (OwnerVehicle != null && OwnerVehicle.AmmoManager != null)
                 {
@@ -358,7 +358,7 @@ namespace Bririnia.Gimbal
 
         public override void UnContributeAmmo()
         {
-            if (ComponentLevelStaticData.AmmoType != AmmoCountType.Unspecified)
+            if (ComponentLevelStaticData.AmmoType != AmmoType.None)
             {
                 if (OwnerVehicle != null && OwnerVehicle.AmmoManager != null)
                 {

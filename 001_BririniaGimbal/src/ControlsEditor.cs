@@ -61,7 +61,7 @@ namespace Bririnia.Gimbal
         private Vector2 mMouseWorldCoords;
 
 
-        LineDrawingPrimitive mVirtualPositionLine;
+        LINE mVirtualPositionLine;
 
 
 
@@ -135,7 +135,7 @@ namespace Bririnia.Gimbal
                 mDoneEditingVehicleGuid = vehicle.VehicleGuid;
             }
 
-            mVirtualPositionLine = new LineDrawingPrimitive("link_line", false);
+            mVirtualPositionLine = new LINE("link_line", false);
             mVirtualPositionLine.LoadContent();
 
             mControls = new List<IGUIControl>();

@@ -21,7 +21,6 @@ namespace Bririnia.Gimbal
 
     using Lidgren.Network;
 
-    using GimbalScreenManager = ScreenManager;
 
     #endregion
 
@@ -70,7 +69,7 @@ namespace Bririnia.Gimbal
 
         private void HandleGameRestart(GameRestartData inData, NetConnection sender)
         {
-            GimbalScreenManager scrM = GimbalGameManager.ScreenManager;
+            ScreenManager scrM = GimbalGameManager.ScreenManager;
             GimbalGameInstance instance = this;
 
             // Control is released and the instance is marked as not loaded before the loading

@@ -35,7 +35,7 @@ namespace Bririnia.Gimbal
 
             float angle = Utility.GetRandomAngle();
             float dist = 21000;
-            float spreadAngle = Utility.FancyDoublePi / 32;
+            float spreadAngle = MathHelper.TwoPi / 32;
 
             // The full-size zone shape of the other large maps.
             TeamA.CarrierFlightZone = new Polygon("-1060.915,-16548.47|9964.306,-14582.19|13475.52,-13458.6|19514.81,-17601.84|20708.63,-23360.23|-1271.588,-32348.95|-20302.38,-23149.56|-18827.67,-17040.04|-13982.19,-13739.5|-8645.143,-15214.21");
@@ -54,7 +54,7 @@ namespace Bririnia.Gimbal
             playerA.PrimaryVehicle.AssignCoreComponent(new Parts.Mothership());
             float angleA = angle + Utility.Random.Next_f(-spreadAngle, spreadAngle);
             playerA.PrimaryVehicle.CoreComponent.Physics.Position = Utility.GetRadialVector(dist, angleA);
-            playerA.PrimaryVehicle.CoreComponent.Physics.Angle = angleA + Utility.FancyPi;
+            playerA.PrimaryVehicle.CoreComponent.Physics.Angle = angleA + MathHelper.Pi;
             TeamA.CarrierFlightZone.Rotate(angleA, Vector2.Zero);
             IntroduceMothershipPlayer(playerA);
 
@@ -62,9 +62,9 @@ namespace Bririnia.Gimbal
             WildNamer.SetRandomMothershipName(playerB);
             playerB.AssignPrimaryVehicle(new Vehicle("Carrier", playerB, ClippingType.ActiveVehicle));
             playerB.PrimaryVehicle.AssignCoreComponent(new Parts.Mothership());
-            float angleB = angle + Utility.FancyPi + Utility.Random.Next_f(-spreadAngle, spreadAngle);
+            float angleB = angle + MathHelper.Pi + Utility.Random.Next_f(-spreadAngle, spreadAngle);
             playerB.PrimaryVehicle.CoreComponent.Physics.Position = Utility.GetRadialVector(dist, angleB);
-            playerB.PrimaryVehicle.CoreComponent.Physics.Angle = angleB + Utility.FancyPi;
+            playerB.PrimaryVehicle.CoreComponent.Physics.Angle = angleB + MathHelper.Pi;
             TeamB.CarrierFlightZone.Rotate(angleB, Vector2.Zero);
             IntroduceMothershipPlayer(playerB);
 

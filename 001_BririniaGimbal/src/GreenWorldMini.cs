@@ -39,7 +39,7 @@ namespace Bririnia.Gimbal
 		{
 			float angle = Utility.GetRandomAngle();
 			float sizex = 6000;
-			float spreadAngle = Utility.FancyDoublePi / 32;
+			float spreadAngle = MathHelper.TwoPi / 32;
 
 			// The flight zone is drawn for an angle of zero and then rotated around the origin to
 			// match its carrier's placement angle.
@@ -56,7 +56,7 @@ namespace Bririnia.Gimbal
 			Vector2 posA = Utility.GetRadialVector(sizex, angleA);
 			playerA.PrimaryVehicle.CoreComponent.Physics.Position = posA;
 			// Adding π turns the carrier to face the map centre.
-			playerA.PrimaryVehicle.CoreComponent.Physics.Angle = angleA + Utility.FancyPi;
+			playerA.PrimaryVehicle.CoreComponent.Physics.Angle = angleA + MathHelper.Pi;
 			
 			this.TeamA.CarrierFlightZone.Rotate(angleA, Vector2.Zero);
 			
@@ -68,10 +68,10 @@ namespace Bririnia.Gimbal
 			playerB.PrimaryVehicle.AssignCoreComponent(new Parts.Mothership());
 
 			// The extra π puts Team B opposite Team A.
-			float angleB = angle + Utility.FancyPi + Utility.Random.Next_f(-spreadAngle, spreadAngle);
+			float angleB = angle + MathHelper.Pi + Utility.Random.Next_f(-spreadAngle, spreadAngle);
 			Vector2 posB = Utility.GetRadialVector(sizex, angleB);
 			playerB.PrimaryVehicle.CoreComponent.Physics.Position = posB;
-			playerB.PrimaryVehicle.CoreComponent.Physics.Angle = angleB + Utility.FancyPi;
+			playerB.PrimaryVehicle.CoreComponent.Physics.Angle = angleB + MathHelper.Pi;
 
 			this.TeamB.CarrierFlightZone.Rotate(angleB, Vector2.Zero);
 			
@@ -81,7 +81,7 @@ namespace Bririnia.Gimbal
 			if (mServerOptions.Relicts)
 			{
 				float angleC = Utility.GetRandomAngle();
-				spreadAngle = Utility.FancyDoublePi / 32;
+				spreadAngle = MathHelper.TwoPi / 32;
 				
 				// A single tier-three shard always sits at the centre.
 				PlaceRelict(new RelictShardThree()

@@ -852,7 +852,7 @@ namespace Bririnia.Gimbal
 
 				mVehiclePriceLabel.Text = GenerateTextLine("Price", "$" + displayrefvehicle.Price + " Trillion");
 				mVehicleRankLabel.Text = "Required Rank:";
-				if (displayrefvehicle.CoreComponent.RequiredRank() == GimbalPlayerRank.RowdyEnsign) {
+				if (displayrefvehicle.CoreComponent.RequiredRank() == PlayerRank.Ensign) {
 					mVehicleRankLabel.Text = "Required Rank: None";
 				}
 
@@ -914,7 +914,7 @@ namespace Bririnia.Gimbal
 			mBudgetLabel.Text = "Your Budget: $" + Utility.Min(GimbalGameManager.ClientOptions.Money, mBudgetCap) + " Trillion";
 
 			mRankLabel.Text = "Your Rank: ";
-			if (GameLogicHandler.GetRank(GimbalGameManager.ClientOptions.Money) == GimbalPlayerRank.RowdyEnsign) {
+			if (GameLogicHandler.GetRank(GimbalGameManager.ClientOptions.Money) == PlayerRank.Ensign) {
 				mRankLabel.Text = "Your Rank: Rowdy Ensign";
 			}
 

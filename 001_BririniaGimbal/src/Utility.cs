@@ -3875,9 +3875,6 @@ namespace Bririnia.Gimbal
         #endregion
         #endregion
 
-        public const float FancyPi = (float)Math.PI;
-        public const float FancyDoublePi = (float)(Math.PI * 2.0);
-
         /// <summary>
         /// Sound cue names; ToString gives the name the sound bank plays.
         /// </summary>
