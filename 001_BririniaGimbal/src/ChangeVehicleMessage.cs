@@ -42,7 +42,7 @@ namespace Bririnia.Gimbal
 		public override byte MessageID
 		{
 			// Must match StaticMessageID.
-			get { return 44; }
+			get { return StaticMessageID; }
 		}
 
 		public override NetDeliveryMethod DeliveryMethod

@@ -19,7 +19,7 @@ namespace Bririnia.Gimbal
 
 		public override byte MessageID
 		{
-			get { return 13; }
+			get { return StaticMessageID; }
 		}
 
 		public override NetDeliveryMethod DeliveryMethod

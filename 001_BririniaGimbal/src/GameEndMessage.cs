@@ -21,7 +21,7 @@ namespace Bririnia.Gimbal
 
 		public override byte MessageID
 		{
-			get { return 39; }
+			get { return StaticMessageID; }
 		}
 
 		public override NetDeliveryMethod DeliveryMethod

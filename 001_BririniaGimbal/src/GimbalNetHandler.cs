@@ -131,15 +131,15 @@ namespace Bririnia.Gimbal
                 // Ping, server options, team numbers, vehicle full state and player list carry no
                 // payload to read; the handler's result is wrapped in a response and sent straight
                 // back.
-                if (messageType == 5)
+                if (messageType == PingMessageRequest.StaticMessageID)
                 {
                     GenerateResponse(new PingMessageResponse(HandlePingRequest(connection), identifier), msg, peer);
                 }
-                else if (messageType == 7)
+                else if (messageType == ServerOptionsRequest.StaticMessageID)
                 {
                     GenerateResponse(new ServerOptionsResponse(HandleServerOptionsRequest(connection), identifier), msg, peer);
                 }
-                else if (messageType == 9)
+                else if (messageType == AuthMessageRequest.StaticMessageID)
                 {
                     // The cast assumes Deserialize returns the type matching the message class; a
                     // mismatch throws InvalidCastException, caught below.
@@ -159,142 +159,142 @@ namespace Bririnia.Gimbal
                         msg.SenderConnection.Disconnect(response.Message);
                     }
                 }
-                else if (messageType == 13)
+                else if (messageType == ChatNetMessage.StaticMessageID)
                 {
                     HandleChatNetMessage((ChatNetMessageData)new ChatNetMessage(identifier).Deserialize(msg), connection);
                 }
-                else if (messageType == 14)
+                else if (messageType == PlayerDropMessage.StaticMessageID)
                 {
                     PlayerDropMessage msg2 = new PlayerDropMessage(identifier);
                     HandlePlayerDropMessage((PlayerDropData)msg2.Deserialize(msg), connection);
                 }
-                else if (messageType == 15)
+                else if (messageType == TeamNumsMessageRequest.StaticMessageID)
                 {
                     GenerateResponse(new TeamNumsMessageResponse(HandleTeamNumsRequest(connection), identifier), msg, peer);
                 }
-                else if (messageType == 17)
+                else if (messageType == InputMessage.StaticMessageID)
                 {
                     InputMessage im = new InputMessage(identifier);
                     HandleInputMessage((InputTrio)im.Deserialize(msg), connection);
                 }
-                else if (messageType == 18)
+                else if (messageType == ScoreboardMessage.StaticMessageID)
                 {
                     ScoreboardMessage sm = new ScoreboardMessage(identifier);
                     HandleScoreboardMessage((List<ScoreboardEntryData>)sm.Deserialize(msg), connection);
                 }
-                else if (messageType == 20)
+                else if (messageType == VehicleDeltaMessage.StaticMessageID)
                 {
                     VehicleDeltaMessage vdm = new VehicleDeltaMessage(identifier);
                     HandleVehicleDeltaMessage((GameDeltaData)vdm.Deserialize(msg), connection);
                 }
-                else if (messageType == 27)
+                else if (messageType == VehicleFullStateRequest.StaticMessageID)
                 {
                     // Type 27 sits before 21 in the chain, so branch order does not follow numeric
                     // order; each value must still appear only once or the later branch is
                     // unreachable.
                     GenerateResponse(new VehicleFullStateResponse(HandleVehicleFullStateRequest(connection), identifier), msg, peer);
                 }
-                else if (messageType == 21)
+                else if (messageType == GameStateMessage.StaticMessageID)
                 {
                     GameStateMessage gsm = new GameStateMessage(identifier);
                     HandleGameStateMessage((GameStateData)gsm.Deserialize(msg), connection);
                 }
-                else if (messageType == 22)
+                else if (messageType == ChangeTeamMessage.StaticMessageID)
                 {
                     ChangeTeamMessage ctm = new ChangeTeamMessage(identifier);
                     HandleChangeTeamMessage((ChangeTeamData)ctm.Deserialize(msg), connection);
                 }
-                else if (messageType == 23)
+                else if (messageType == SuicideMessage.StaticMessageID)
                 {
                     // Suicide and show-scoreboard messages carry no payload, so nothing is
                     // deserialized and only the sender's connection is passed on.
                     HandleSuicideMessage(connection);
                 }
-                else if (messageType == 24)
+                else if (messageType == MoneyMessage.StaticMessageID)
                 {
                     MoneyMessage mm = new MoneyMessage(identifier);
 
                     HandleMoneyMessage((MoneyData)mm.Deserialize(msg), connection);
                 }
-                else if (messageType == 25)
+                else if (messageType == PersonalUpdateMessage.StaticMessageID)
                 {
                     PersonalUpdateMessage pum = new PersonalUpdateMessage(identifier);
 
                     HandlePersonalUpdateMessage((PersonalUpdateData)pum.Deserialize(msg), connection);
                 }
-                else if (messageType == 29)
+                else if (messageType == DestructionMessage.StaticMessageID)
                 {
                     DestructionMessage dm = new DestructionMessage(identifier);
 
                     HandleDestructionMessage((DestructionData)dm.Deserialize(msg), connection);
                 }
-                else if (messageType == 30)
+                else if (messageType == ResupplyMessage.StaticMessageID)
                 {
                     ResupplyMessage rm = new ResupplyMessage(identifier);
 
                     HandleResupplyMessage((ResupplyData)rm.Deserialize(msg), connection);
                 }
-                else if (messageType == 31)
+                else if (messageType == RespawnMessage.StaticMessageID)
                 {
                     RespawnMessage rm = new RespawnMessage(identifier);
                     HandleRespawnMessage((RespawnData)rm.Deserialize(msg), connection);
                 }
-                else if (messageType == 32)
+                else if (messageType == AntiAirMessage.StaticMessageID)
                 {
                     AntiAirMessage aam = new AntiAirMessage(identifier);
 
                     HandleAntiAirMessage((AntiAirData)aam.Deserialize(msg), connection);
                 }
-                else if (messageType == 33)
+                else if (messageType == AmmoChangeMessage.StaticMessageID)
                 {
                     AmmoChangeMessage acm = new AmmoChangeMessage(identifier);
 
                     HandleAmmoChangeMessage((List<AmmoChangeData>)acm.Deserialize(msg), connection);
                 }
-                else if (messageType == 34)
+                else if (messageType == SoundMessage.StaticMessageID)
                 {
                     SoundMessage sm = new SoundMessage(identifier);
 
                     HandleSoundMessage((SoundData)sm.Deserialize(msg), connection);
                 }
-                else if (messageType == 35)
+                else if (messageType == MouseMessage.StaticMessageID)
                 {
                     MouseMessage mm = new MouseMessage(identifier);
 
                     HandleMouseMessage((MouseData)mm.Deserialize(msg), connection);
                 }
-                else if (messageType == 36)
+                else if (messageType == NotificationMessage.StaticMessageID)
                 {
                     NotificationMessage nm = new NotificationMessage(identifier);
 
                     HandleNotificationMessage((NotificationData)nm.Deserialize(msg), connection);
                 }
-                else if (messageType == 37)
+                else if (messageType == WarningNetMessage.StaticMessageID)
                 {
                     WarningNetMessage nm = new WarningNetMessage(identifier);
 
                     HandleWarningMessage((WarningNetData)nm.Deserialize(msg), connection);
 
                 }
-                else if (messageType == 38)
+                else if (messageType == RoundEndMessage.StaticMessageID)
                 {
                     RoundEndMessage rem = new RoundEndMessage(identifier);
 
                     HandleRoundEndMessage((RoundEndData)rem.Deserialize(msg), connection);
                 }
-                else if (messageType == 39)
+                else if (messageType == GameEndMessage.StaticMessageID)
                 {
                     GameEndMessage gem = new GameEndMessage(identifier);
 
                     HandleGameEndMessage((GameEndData)gem.Deserialize(msg), connection);
                 }
-                else if (messageType == 40)
+                else if (messageType == WinVehicleMessage.StaticMessageID)
                 {
                     WinVehicleMessage wvm = new WinVehicleMessage(identifier);
 
                     HandleWinVehicleMessage((WinVehicleData)wvm.Deserialize(msg), connection);
                 }
-                else if (messageType == 41)
+                else if (messageType == VehicleDissemMessageRequest.StaticMessageID)
                 {
                     VehicleDissemData vdsm = (VehicleDissemData)new VehicleDissemMessageRequest(identifier).Deserialize(msg);
 
@@ -307,7 +307,7 @@ namespace Bririnia.Gimbal
                         GenerateResponse(new VehicleDissemMessageResponse(reply, identifier), msg, peer);
                     }
                 }
-                else if (messageType == 42)
+                else if (messageType == VehicleDissemMessageResponse.StaticMessageID)
                 {
                     VehicleDissemReplyData reply = (VehicleDissemReplyData)new VehicleDissemMessageResponse(identifier).Deserialize(msg);
 
@@ -320,18 +320,18 @@ namespace Bririnia.Gimbal
                         HandleVehicleDissemResponse(reply, connection, identifier);
                     }
                 }
-                else if (messageType == 43)
+                else if (messageType == VehicleDissemAck.StaticMessageID)
                 {
                     VehicleDissemAckData vdad = (VehicleDissemAckData)new VehicleDissemAck(identifier).Deserialize(msg);
 
                     HandleVehicleDissmAck(vdad, connection);
                 }
-                else if (messageType == 44)
+                else if (messageType == ChangeVehicleMessage.StaticMessageID)
                 {
                     ChangeVehicleMessage cvm = new ChangeVehicleMessage(identifier);
                     HandleChangeVehicleMessage((ChangeVehicleData)cvm.Deserialize(msg), connection);
                 }
-                else if (messageType == 11)
+                else if (messageType == ServerPlayerSyncRequest.StaticMessageID)
                 {
                     PlayerNetData responce = (PlayerNetData)new ServerPlayerSyncRequest(identifier).Deserialize(msg);
                     // As with the dissem request, a null reply sends nothing, leaving the
@@ -343,7 +343,7 @@ namespace Bririnia.Gimbal
                         GenerateResponse(new ServerPlayerSyncResponse(reply, identifier), msg, peer);
                     }
                 }
-                else if (messageType == 45)
+                else if (messageType == PlayerJoinRequest.StaticMessageID)
                 {
                     // Join requests carry no payload; the handler gets only the connection and
                     // identifier and returns the player list to send back, or null to send
@@ -355,36 +355,36 @@ namespace Bririnia.Gimbal
                         GenerateResponse(new PlayerJoinResponse(reply, identifier), msg, peer);
                     }
                 }
-                else if (messageType == 47)
+                else if (messageType == ClientPlayerSyncMessage.StaticMessageID)
                 {
                     ClientPlayerSyncMessage mm = new ClientPlayerSyncMessage(identifier);
                     HandleClientPlayerSyncMessage((PlayerNetData)mm.Deserialize(msg), connection);
                 }
-                else if (messageType == 48)
+                else if (messageType == TargetMessage.StaticMessageID)
                 {
                     TargetMessage mm = new TargetMessage(identifier);
                     HandleTargetMessage((TargetData)mm.Deserialize(msg), connection);
                 }
-                else if (messageType == 49)
+                else if (messageType == MissileLaunchMessage.StaticMessageID)
                 {
                     MissileLaunchMessage mlm = new MissileLaunchMessage(identifier);
                     HandleMissileLaunchMessage((MissileLaunchData)mlm.Deserialize(msg), connection);
                 }
-                else if (messageType == 50)
+                else if (messageType == PlayerListRequest.StaticMessageID)
                 {
                     GenerateResponse(new PlayerListResponse(HandlePlayerListRequest(connection), identifier), msg, peer);
                 }
-                else if (messageType == 52)
+                else if (messageType == RoundRestartMessage.StaticMessageID)
                 {
                     RoundRestartMessage rrm = new RoundRestartMessage(identifier);
                     HandleRoundRestartMessage((RoundRestartData)rrm.Deserialize(msg), connection);
                 }
-                else if (messageType == 53)
+                else if (messageType == GameRestartMessage.StaticMessageID)
                 {
                     GameRestartMessage grm = new GameRestartMessage(identifier);
                     HandleGameRestartMessage((GameRestartData)grm.Deserialize(msg), connection);
                 }
-                else if (messageType == 54)
+                else if (messageType == ShowScoreboardMessage.StaticMessageID)
                 {
                     HandleShowScoreboardMessage(connection);
                 }

@@ -31,7 +31,7 @@ namespace Bririnia.Gimbal
 		public override byte MessageID
 		{
 			// Returns the literal 17; it must stay equal to StaticMessageID.
-			get { return 17; }
+			get { return StaticMessageID; }
 		}
 
 		public override NetDeliveryMethod DeliveryMethod

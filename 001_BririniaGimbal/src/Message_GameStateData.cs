@@ -8,7 +8,7 @@ namespace Bririnia.Gimbal
     public class GameStateMessage : CrudeDataMessage
     {
         /// <summary>
-        /// Must match MessageID, which returns 21 directly rather than reading this constant.
+        /// The id MessageID returns.
         /// </summary>
         public const byte StaticMessageID = 21;
 
@@ -27,7 +27,7 @@ namespace Bririnia.Gimbal
 
         public override byte MessageID
         {
-            get { return 21; }
+            get { return StaticMessageID; }
         }
 
         public override NetDeliveryMethod DeliveryMethod

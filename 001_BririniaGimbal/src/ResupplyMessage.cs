@@ -22,7 +22,7 @@ namespace Bririnia.Gimbal
             get
             {
                 // Must equal StaticMessageID.
-                return 30;
+                return StaticMessageID;
             }
         }
 

@@ -18,7 +18,7 @@ namespace Bririnia.Gimbal
 
 		public override byte MessageID
 		{
-			get { return 54; }
+			get { return StaticMessageID; }
 		}
 
 		public override NetDeliveryMethod DeliveryMethod

@@ -25,7 +25,7 @@ namespace Bririnia.Gimbal
             get
             {
                 // Must equal StaticMessageID.
-                return 20;
+                return StaticMessageID;
             }
         }
 
