@@ -142,9 +142,9 @@ namespace Bririnia.Gimbal
                     // keeps those rounds updated and drawn until they finish.
                     Alive = false;
 
-                    foreach (AntiAirRound ooRound in mRoundsInFlight)
+                    foreach (AntiAirRound roundInFlight in mRoundsInFlight)
                     {
-                        if (ooRound.Alive)
+                        if (roundInFlight.Alive)
                         {
                             Alive = true;
                         }
@@ -157,9 +157,9 @@ namespace Bririnia.Gimbal
                 // rounds finish.
                 Alive = false;
 
-                foreach (AntiAirRound ooRound in mRoundsInFlight)
+                foreach (AntiAirRound roundInFlight in mRoundsInFlight)
                 {
-                    if (ooRound.Alive)
+                    if (roundInFlight.Alive)
                     {
                         Alive = true;
                     }

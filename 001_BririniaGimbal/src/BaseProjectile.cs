@@ -278,7 +278,7 @@ namespace Bririnia.Gimbal
             
             if (affectedComponent != null)
             {
-                Vector2 doNotOverlookedForce;
+                Vector2 impactImpulse;
                 Vector2 dir;
 
                 // The impulse magnitude is 0.05 × relative speed × mass. Flak at 2480 with mass 8
@@ -291,9 +291,9 @@ namespace Bririnia.Gimbal
                 float mult = .05f;
                 float finalForce = mult * forceLength * mMass;
 
-                doNotOverlookedForce = dir * finalForce;
+                impactImpulse = dir * finalForce;
 
-                affectedComponent.ApplyInstantaneousImpulse(doNotOverlookedForce, targetImpactPosition);
+                affectedComponent.ApplyInstantaneousImpulse(impactImpulse, targetImpactPosition);
             }
 
             //determine how much this round was ablated

@@ -192,7 +192,7 @@ namespace Bririnia.Gimbal
 
         public override void Update(GameTime gameTime)
         {
-            float adjacentRam = 0f;
+            float turnEffort = 0f;
             if (Active && !IsCoreComponent)
             {
                 // With no input or both inputs, the mount centres; the target resets to BaseAngle
@@ -207,19 +207,19 @@ namespace Bririnia.Gimbal
                         mTargetAngle = BaseAngle;
                     mInputWasCommandedLastFrame = false;
                     if (mAutoReturn)
-                        adjacentRam = MoveTowardTargetAngle(gameTime, mTargetAngle);
+                        turnEffort = MoveTowardTargetAngle(gameTime, mTargetAngle);
                 }
                 else if (FunctionA)
                 {
                     mInputWasCommandedLastFrame = true;
                     MoveGimbal(-AllowedDeltaAngle(gameTime));
-                    adjacentRam = 1f;
+                    turnEffort = 1f;
                 }
                 else if (FunctionB)
                 {
                     mInputWasCommandedLastFrame = true;
                     MoveGimbal(AllowedDeltaAngle(gameTime));
-                    adjacentRam = 1f;
+                    turnEffort = 1f;
                 }
                 else
                 {
@@ -237,13 +237,13 @@ namespace Bririnia.Gimbal
                 float turnThreshold = 0.3f;
                 // Turning sound plays only above 30% of full turn speed, with volume mapped from
                 // 0–1 onto 0.3–1.
-                if (adjacentRam > turnThreshold)
+                if (turnEffort > turnThreshold)
                 {
                     if (mCueTurn == null || mCueTurn.IsStopped)
                         mCueTurn = GimbalGameManager.SoundManager.Play3D("turret", World.Camera.Sound3DListener, SoundEmitter);
                     else
                         mCueTurn.Apply3D(World.Camera.Sound3DListener, SoundEmitter);
-                    mCueTurn.SetVariable("volume", Utility.ReRange(adjacentRam, 0f, 1f, turnThreshold, 1f));
+                    mCueTurn.SetVariable("volume", Utility.ReRange(turnEffort, 0f, 1f, turnThreshold, 1f));
                 }
                 else
                 {

@@ -128,23 +128,23 @@ namespace Bririnia.Gimbal
                         float remainingFraction = (float)(now - (mLastVapateTime + mVapateDuration - new TimeSpan(0, 0, 1))).TotalSeconds;
                         alpha = MathHelper.Clamp(MathHelper.Lerp(1, 0, remainingFraction), 0, 1);
                     }
-                    Brail toothy = new Brail(thisPos, this, alpha * Alpha);
-                    toothy.IsGlowy = true;
+                    Brail trailSegment = new Brail(thisPos, this, alpha * Alpha);
+                    trailSegment.IsGlowy = true;
 
                     // Links the previous segment to the new one so the trail draws as one
                     // continuous strip.
                     if (mLastTrail != null)
-                        mLastTrail.UpLink = toothy;
+                        mLastTrail.UpLink = trailSegment;
 
-                    toothy.Physics.Velocity = (UnitDirection * mEjectVelocity);
-                    toothy.OwnerVehicle = OwnerVehicle;
+                    trailSegment.Physics.Velocity = (UnitDirection * mEjectVelocity);
+                    trailSegment.OwnerVehicle = OwnerVehicle;
 
                     // Only segments within 1000 units of the view frustum are handed to the world.
                     // The chain is still linked and timed even when they are not.
                     if (World.Camera.GetIsInViewFrustum(thisPos, 1000))
-                        World.IntroduceNewTrail(toothy);
+                        World.IntroduceNewTrail(trailSegment);
 
-                    mLastTrail = toothy;
+                    mLastTrail = trailSegment;
 
                     mLastShotTimeA = now;
                 }

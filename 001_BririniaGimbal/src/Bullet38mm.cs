@@ -136,16 +136,16 @@ namespace Bririnia.Gimbal
                 World.IntroduceNewParticle(ExplosionRings);
 
                 float muzzle_flare_decal = 0.1f;
-                Spark stargn = new Spark(worldImpactPosition, "flash", 0.030F, new Color(255, 255, 255, 255), new Color(255, 255, 255, 0));
-                stargn.IsGlowy = true;
+                Spark impactFlash = new Spark(worldImpactPosition, "flash", 0.030F, new Color(255, 255, 255, 255), new Color(255, 255, 255, 0));
+                impactFlash.IsGlowy = true;
                 // The flash scales are multiples of 0.1, giving 0.15 and 0.2.
-                stargn.Scale = 1.5F * muzzle_flare_decal;
-                World.IntroduceNewParticle(stargn);
+                impactFlash.Scale = 1.5F * muzzle_flare_decal;
+                World.IntroduceNewParticle(impactFlash);
 
-                Spark source4 = new Spark(worldImpactPosition, "flash", 0.5F, new Color(255, 255, 255, 20), new Color(200, 80, 0, 0));
-                source4.IsGlowy = true;
-                source4.Scale = 2.0f * muzzle_flare_decal;
-                World.IntroduceNewParticle(source4);
+                Spark impactFlashGlow = new Spark(worldImpactPosition, "flash", 0.5F, new Color(255, 255, 255, 20), new Color(200, 80, 0, 0));
+                impactFlashGlow.IsGlowy = true;
+                impactFlashGlow.Scale = 2.0f * muzzle_flare_decal;
+                World.IntroduceNewParticle(impactFlashGlow);
             }
         }
 

@@ -1202,12 +1202,12 @@ namespace Bririnia.Gimbal
                 // Scope rings turn against the camera angle, measured from north. The inner ring
                 // also turns with the live zoom.
                 float rotation = -this.ApparentAngle + this.NorthAngle;
-                Color cinnameColor = new Color(255, 255, 255, 255);
-                spriteBatch.Draw(mScopeCircleTexture, Utility.ScreenCenter, null, cinnameColor, rotation, new Vector2(400, 400), 1.0f, SpriteEffects.None, (float)(0.0));
+                Color scopeColor = new Color(255, 255, 255, 255);
+                spriteBatch.Draw(mScopeCircleTexture, Utility.ScreenCenter, null, scopeColor, rotation, new Vector2(400, 400), 1.0f, SpriteEffects.None, (float)(0.0));
 
                 float zoomRotation = this.InstantaneousZoom * -1;
 
-                spriteBatch.Draw(mScopeCircleZoomTexture, Utility.ScreenCenter, null, cinnameColor, rotation + zoomRotation, new Vector2(400, 400), 1.0f, SpriteEffects.None, (float)(0.0));
+                spriteBatch.Draw(mScopeCircleZoomTexture, Utility.ScreenCenter, null, scopeColor, rotation + zoomRotation, new Vector2(400, 400), 1.0f, SpriteEffects.None, (float)(0.0));
 
                 // Maps zoom 1.3..5.5 onto a shown magnification of 10..1, so a closer zoom shows a
                 // larger number.

@@ -417,15 +417,15 @@ namespace Bririnia.Gimbal
         {
             get
             {
-                ComponentStaticData dynamicColumn = this.ComponentLevelStaticData;
+                ComponentStaticData staticData = this.ComponentLevelStaticData;
 
                 // The lock is only taken while static data is missing or not fully loaded.
                 // LoadIsComplete is set under the lock, so later reads skip it.
-                if (dynamicColumn == null || (dynamicColumn != null && !dynamicColumn.LoadIsComplete))
+                if (staticData == null || (staticData != null && !staticData.LoadIsComplete))
                 {
                     lock (mLoadLock)
                     {
-                        if (this.ComponentLevelStaticData == null || (dynamicColumn != null && !dynamicColumn.LoadIsComplete))
+                        if (this.ComponentLevelStaticData == null || (staticData != null && !staticData.LoadIsComplete))
                         {
                             Thread.MemoryBarrier();
 
@@ -441,7 +441,7 @@ namespace Bririnia.Gimbal
                 }
                 else
                 {
-                    return dynamicColumn;
+                    return staticData;
                 }
             }
         }
@@ -962,7 +962,7 @@ namespace Bririnia.Gimbal
 
             // 64 rays per ring. The share of rays that cross the edge becomes the pointiness byte.
             int steps = 64;
-            float outeronomySearchRadius = 5; //this could be tuned I suppose
+            float ringStep = 5; //this could be tuned I suppose
 
             int width = csd.BaseTexture.Width;
             int height = csd.BaseTexture.Height;
@@ -977,8 +977,8 @@ namespace Bririnia.Gimbal
             {
                 // Ring radii grow by steps that each get 1.5 times longer: 5, 12.5, 23.75, 40.6...
                 // The search stops at half the inner radius.
-                radius += outeronomySearchRadius;
-                outeronomySearchRadius *= 1.50f;
+                radius += ringStep;
+                ringStep *= 1.50f;
 
                 sumVector = new Vector2(0f, 0f);
                 collisionsFound = 0;
@@ -1468,7 +1468,7 @@ namespace Bririnia.Gimbal
                 // The marker is scaled as if it were 256 pixels across, giving a ring of this
                 // radius.
                 float outerRadiusScaleFudge = this.mOuterRadius / 128;
-                Vector2 iHateFloatingPointMath = new Vector2((int)(this.mMarkerTexture.Width / 2), (int)(this.mMarkerTexture.Height / 2));
+                Vector2 markerOrigin = new Vector2((int)(this.mMarkerTexture.Width / 2), (int)(this.mMarkerTexture.Height / 2));
                 
                 spriteBatch.Draw(
                     this.mMarkerTexture,
@@ -1476,7 +1476,7 @@ namespace Bririnia.Gimbal
                     null,
                     color,
                     this.AbsoluteAngle,
-                    iHateFloatingPointMath,
+                    markerOrigin,
                     outerRadiusScaleFudge,
                     SpriteEffects.None,
                     0
@@ -1489,7 +1489,7 @@ namespace Bririnia.Gimbal
                     null,
                     color,
                     this.AbsoluteAngle,
-                    iHateFloatingPointMath,
+                    markerOrigin,
                     innerRadiusScaleFudge,
                     SpriteEffects.None,
                     0
@@ -1691,7 +1691,7 @@ namespace Bririnia.Gimbal
                     }
 
                     Vector2 comOffsetReal = Vector2.Transform(this.Physics.CoMAdjustment, Matrix.CreateRotationZ(this.AbsoluteAngle));
-                    Vector2 iHateFloatingPointMath = new Vector2((int)(this.mCoMTexture.Width / 2), (int)(this.mCoMTexture.Height / 2));
+                    Vector2 markerOrigin = new Vector2((int)(this.mCoMTexture.Width / 2), (int)(this.mCoMTexture.Height / 2));
                     float scale = .25f;
 
                     if (this.IsCoreComponent)
@@ -1705,7 +1705,7 @@ namespace Bririnia.Gimbal
                        null,
                        Color.Green,
                        this.AbsoluteAngle,
-                       iHateFloatingPointMath,
+                       markerOrigin,
                        scale,
                        SpriteEffects.None,
                        0
@@ -1732,7 +1732,7 @@ namespace Bririnia.Gimbal
                         {
                             Vector2 pos3 = new Vector2(spark.X, spark.Y);
                             pos3 = Vector2.Transform(pos3, this.ImageToWorldTransform());
-                            Vector2 fart = new Vector2((int)(this.mCoMTexture.Width / 2), (int)(this.mCoMTexture.Height / 2));
+                            Vector2 comMarkerOrigin = new Vector2((int)(this.mCoMTexture.Width / 2), (int)(this.mCoMTexture.Height / 2));
 
                             spriteBatch.Draw(
                                this.mCoMTexture,
@@ -1740,7 +1740,7 @@ namespace Bririnia.Gimbal
                                null,
                                new Color(255, 255, 0, 80),
                                this.AbsoluteAngle,
-                               fart,
+                               comMarkerOrigin,
                                .2f,
                                SpriteEffects.None,
                                0
@@ -1754,7 +1754,7 @@ namespace Bririnia.Gimbal
                         {
                             Vector2 pos3 = new Vector2(spark.X, spark.Y);
                             pos3 = Vector2.Transform(pos3, this.ImageToWorldTransform());
-                            Vector2 fart = new Vector2((int)(this.mCoMTexture.Width / 2), (int)(this.mCoMTexture.Height / 2));
+                            Vector2 comMarkerOrigin = new Vector2((int)(this.mCoMTexture.Width / 2), (int)(this.mCoMTexture.Height / 2));
 
                             spriteBatch.Draw(
                                this.mCoMTexture,
@@ -1762,7 +1762,7 @@ namespace Bririnia.Gimbal
                                null,
                                new Color(0, 0, 255, 90),
                                this.AbsoluteAngle,
-                               fart,
+                               comMarkerOrigin,
                                .12f,
                                SpriteEffects.None,
                                0
@@ -2069,9 +2069,9 @@ namespace Bririnia.Gimbal
                     {
                         // The alpha fades with the ring where transparency is first found. With
                         // radius 3 the rings give 255, 170 and 85.
-                        byte fartT = (byte)(255 - ((255 * (curRadius - 1)) / radius));
+                        byte markerAlpha = (byte)(255 - ((255 * (curRadius - 1)) / radius));
 
-                        return new Color(255, 255, 255, fartT);
+                        return new Color(255, 255, 255, markerAlpha);
                     }
                 }
             }
@@ -3069,12 +3069,12 @@ namespace Bririnia.Gimbal
                         {
                             // Rotational drag per unit moment shrinks with mass. It is 0.1 at mass
                             // 200 and 0.01 at mass 100000, so heavy ships keep spinning longer.
-                            float scaleFartFactor = Utility.ReRange(this.Physics.Mass, 200, 100000, 0.1f, 0.01f);
+                            float angularDragFactor = Utility.ReRange(this.Physics.Mass, 200, 100000, 0.1f, 0.01f);
 
                             //do moment of inertia drag
                             if (this.Physics.AngularVelocity != 0f)
                             {
-                                this.ApplyTorqueUntilNextFrameUpdate((-this.Physics.AngularVelocity * scaleFartFactor) * this.Physics.Moment);
+                                this.ApplyTorqueUntilNextFrameUpdate((-this.Physics.AngularVelocity * angularDragFactor) * this.Physics.Moment);
                             }
 
                             this.DoAirPhysics(gameTime);
@@ -3219,9 +3219,9 @@ namespace Bririnia.Gimbal
             {
                 // Above 1800 the apparent airspeed is inflated, which makes drag climb steeply. At
                 // speed 2700 the factor is 1 + 0.8*0.5 = 1.4.
-                float cockUp = 0.8f * ((mag - cap) / cap);
+                float overspeedFactor = 0.8f * ((mag - cap) / cap);
 
-                total *= 1f + cockUp;
+                total *= 1f + overspeedFactor;
             }
 
             mAirVelocity = total;
@@ -4229,11 +4229,11 @@ namespace Bririnia.Gimbal
                     // area, or with NoClip set, are discarded silently.
                     if (child.HitArea != null && !child.StaticData.NoClip)
                     {
-                        int childFilaWorldID = 0;
+                        int childComponentID = 0;
                         
                         if (World.IsGameHost)
                         {
-                            childFilaWorldID = child.ComponentID;
+                            childComponentID = child.ComponentID;
                         }
                         
                         Vehicle newVehicleWithDetachedComp = new Vehicle("Some shit that blew off a ship", OwnerPlayer, ClippingType.Flotsam);
@@ -4263,7 +4263,7 @@ namespace Bririnia.Gimbal
                         {
                             DestructionData dd = new DestructionData();
                             dd.VehicleID = ownerVehicleID;
-                            dd.ComponentID = childFilaWorldID;
+                            dd.ComponentID = childComponentID;
                             dd.DestructionType = DestructionType.DetachWithTrajectory;
                             dd.TrajectoryNewVehicleID = child.OwnerVehicle.VehicleWorldID;
                             dd.TrajectoryPosition = child.Physics.Position;
@@ -4391,19 +4391,19 @@ namespace Bririnia.Gimbal
                 World.IntroduceNewParticle(newDecal);
 
                 //vroom flash
-                Spark successYay = new Spark(origPos, "flash", 0.1f, new Color(255, 255, 255, 250), new Color(255, 255, 255, 0));
-                successYay.IsGlowy = true;
-                successYay.Scale = 1.0f * explodeOMeterQuick;
-                successYay.FudgeScaleWithZoomFactor = 0.1f;
+                Spark explosionFlash = new Spark(origPos, "flash", 0.1f, new Color(255, 255, 255, 250), new Color(255, 255, 255, 0));
+                explosionFlash.IsGlowy = true;
+                explosionFlash.Scale = 1.0f * explodeOMeterQuick;
+                explosionFlash.FudgeScaleWithZoomFactor = 0.1f;
 
-                World.IntroduceNewParticle(successYay);
+                World.IntroduceNewParticle(explosionFlash);
 
-                Spark successYay2 = new Spark(origPos, "flash", 1.5f, new Color(255, 255, 255, 40), new Color(128, 0, 0, 0));
-                successYay2.IsGlowy = true;
-                successYay2.Scale = 1.5f * explodeOMeterQuick;
-                successYay2.FudgeScaleWithZoomFactor = 0.1f;
+                Spark explosionFlashGlow = new Spark(origPos, "flash", 1.5f, new Color(255, 255, 255, 40), new Color(128, 0, 0, 0));
+                explosionFlashGlow.IsGlowy = true;
+                explosionFlashGlow.Scale = 1.5f * explodeOMeterQuick;
+                explosionFlashGlow.FudgeScaleWithZoomFactor = 0.1f;
 
-                World.IntroduceNewParticle(successYay2);
+                World.IntroduceNewParticle(explosionFlashGlow);
 
                 //dirt cloud
                 SpriteProperties firstFrame = new SpriteProperties();
@@ -4433,16 +4433,16 @@ namespace Bririnia.Gimbal
                         //attached because of their gun/engines always have an explosion
                         if (Utility.Chance(0.3f))
                         {
-                            FallingSprite foop = World.GetChunk(origPos);
+                            FallingSprite debrisChunk = World.GetChunk(origPos);
                             float velocity = Utility.Random.Next_f() * 150f + 10f;
-                            foop.Scale = Utility.Random.Next_f(1f, 2.5f);
+                            debrisChunk.Scale = Utility.Random.Next_f(1f, 2.5f);
                             float pushOutAng = Utility.GetRandomAngle();
-                            foop.Physics.Angle = Utility.GetRandomAngle();
-                            foop.Physics.AngularVelocity = (Utility.Random.Next_f() * 20 - 10);
-                            foop.Physics.Velocity = Vector2.Transform(
+                            debrisChunk.Physics.Angle = Utility.GetRandomAngle();
+                            debrisChunk.Physics.AngularVelocity = (Utility.Random.Next_f() * 20 - 10);
+                            debrisChunk.Physics.Velocity = Vector2.Transform(
                                 new Vector2(velocity, 0f),
                                 Matrix.CreateRotationZ(pushOutAng));
-                            World.IntroduceNewParticle(foop);
+                            World.IntroduceNewParticle(debrisChunk);
                         }
                     }
                     else
@@ -4454,35 +4454,35 @@ namespace Bririnia.Gimbal
 
                             if (Utility.Chance(0.3f))
                             {
-                                FallingSprite foop = World.GetChunk(pos);
+                                FallingSprite debrisChunk = World.GetChunk(pos);
                                 float velocity = Utility.Random.Next_f(40f, 240f);
-                                foop.Scale = Utility.Random.Next_f(1f, 2.5f);
+                                debrisChunk.Scale = Utility.Random.Next_f(1f, 2.5f);
                                 float pushOutAng = Utility.GetRandomAngle();
-                                foop.Physics.Angle = Utility.GetRandomAngle();
-                                foop.Physics.AngularVelocity = (Utility.Random.Next_f() * 20 - 10);
-                                foop.Physics.Velocity = Vector2.Transform(
+                                debrisChunk.Physics.Angle = Utility.GetRandomAngle();
+                                debrisChunk.Physics.AngularVelocity = (Utility.Random.Next_f() * 20 - 10);
+                                debrisChunk.Physics.Velocity = Vector2.Transform(
                                     new Vector2(velocity, 0f),
                                     Matrix.CreateRotationZ(pushOutAng));
-                                World.IntroduceNewParticle(foop);
+                                World.IntroduceNewParticle(debrisChunk);
                             }
 
-                            float drausinVel = Utility.Random.Next_f() * 4.0f + 4.0f;
-                            Spark draussin = new Spark(
+                            float smokeLife = Utility.Random.Next_f() * 4.0f + 4.0f;
+                            Spark smokePuff = new Spark(
                                 pos,
                                 "smoke",
-                                drausinVel,
+                                smokeLife,
                                 new Color(100, 100, 100, 255),
                                 new Color(100, 100, 100, 0));
                             float velocity2 = Utility.Random.Next_f() * 30f;
                             float ang = Utility.GetRandomAngle();
-                            draussin.Physics.Angle = ang;
-                            draussin.Physics.Velocity = Vector2.Transform(
+                            smokePuff.Physics.Angle = ang;
+                            smokePuff.Physics.Velocity = Vector2.Transform(
                                 new Vector2(velocity2, 0f),
                                 Matrix.CreateRotationZ(ang)
                             );
-                            draussin.Physics.Velocity += this.AbsoluteVelocity * 0.1f;
-                            draussin.Scale = Utility.Random.Next_f() * 2f + 1f;
-                            World.IntroduceNewParticle(draussin);
+                            smokePuff.Physics.Velocity += this.AbsoluteVelocity * 0.1f;
+                            smokePuff.Scale = Utility.Random.Next_f() * 2f + 1f;
+                            World.IntroduceNewParticle(smokePuff);
 
                             if (GimbalGameManager.ClientOptions.ShowParticles)
                             {
@@ -4942,15 +4942,15 @@ namespace Bririnia.Gimbal
             {
                 // Bojangles attackers deal 80% damage. Damage between teammates is also scaled by
                 // the server's TeamDamage option, while self-damage is not.
-                float funnersometer = killer.Bojangles ? 0.8f : 1f;
+                float damageFactor = killer.Bojangles ? 0.8f : 1f;
 
                 if (this.OwnerPlayer.Team == killer.Team && this.OwnerPlayer != killer)
                 {
-                    this.mHitPoints -= dmg * World.HostServerOptions.TeamDamage * funnersometer;
+                    this.mHitPoints -= dmg * World.HostServerOptions.TeamDamage * damageFactor;
                 }
                 else
                 {
-                    this.mHitPoints -= dmg * funnersometer;
+                    this.mHitPoints -= dmg * damageFactor;
                 }
                 if (this.mHitPoints <= 0)
                 {
@@ -4984,19 +4984,19 @@ namespace Bririnia.Gimbal
                     if (this.StaticData.FireEffectsAreaList.Count >= 1)
                     {
                         // Next_i(1, Count) - 1 picks an index from the fire spot list.
-                        int randomnessBaby = Utility.Random.Next_i(1, this.StaticData.FireEffectsAreaList.Count) - 1;
+                        int fireSpotIndex = Utility.Random.Next_i(1, this.StaticData.FireEffectsAreaList.Count) - 1;
 
-                        Vector2 pos = new Vector2(this.StaticData.FireEffectsAreaList[randomnessBaby].X, this.StaticData.FireEffectsAreaList[randomnessBaby].Y);
+                        Vector2 pos = new Vector2(this.StaticData.FireEffectsAreaList[fireSpotIndex].X, this.StaticData.FireEffectsAreaList[fireSpotIndex].Y);
                         pos = Vector2.Transform(pos, this.ImageToWorldTransform());
 
                         // The spot is converted to this part's local frame, because short-lived
                         // decals are placed relative to their parent.
-                        Vector2 vaporPosnsky = Vector2.Transform(pos - this.AbsolutePosition, Matrix.CreateRotationZ(-this.AbsoluteAngle));
+                        Vector2 localFireSpot = Vector2.Transform(pos - this.AbsolutePosition, Matrix.CreateRotationZ(-this.AbsoluteAngle));
 
-                        this.mLowHealthFire = new FireEmitter(new TimeSpan(0, 10, 0), 0.25f, vaporPosnsky.X, vaporPosnsky.Y, true);
+                        this.mLowHealthFire = new FireEmitter(new TimeSpan(0, 10, 0), 0.25f, localFireSpot.X, localFireSpot.Y, true);
                         this.AddShortLivedDecalToThis(this.mLowHealthFire, false);
 
-                        Spark burnCharGlow = new Spark(vaporPosnsky, "burninghole", float.MaxValue, Color.White, new Color(255, 180, 0, 0));
+                        Spark burnCharGlow = new Spark(localFireSpot, "burninghole", float.MaxValue, Color.White, new Color(255, 180, 0, 0));
                         burnCharGlow.Physics.Angle = Utility.GetRandomAngle();
                         burnCharGlow.Scale = 1f;
                         burnCharGlow.WanderOn = false;
@@ -6057,11 +6057,11 @@ namespace Bririnia.Gimbal
 
         protected bool RecursiveSpinControllerIsBoundToThis(Component subject)
         {
-            SpinController spinny = subject as SpinController;
+            SpinController spinController = subject as SpinController;
 
-            if (spinny != null)
+            if (spinController != null)
             {
-                foreach (Component bound in spinny.SteeringThrusters)
+                foreach (Component bound in spinController.SteeringThrusters)
                 {
                     if (bound == this)
                     {
@@ -6070,9 +6070,9 @@ namespace Bririnia.Gimbal
                 }
             }
 
-            foreach (Component kiddo in subject.ChildAttachments)
+            foreach (Component childPart in subject.ChildAttachments)
             {
-                if (RecursiveSpinControllerIsBoundToThis(kiddo))
+                if (RecursiveSpinControllerIsBoundToThis(childPart))
                 {
                     return true;
                 }
@@ -6099,14 +6099,14 @@ namespace Bririnia.Gimbal
         protected void EasyAddBlinky(int x, int y)
         {
             Vector2 xx = this.ImagePos(x, y);
-            Blinky bynky = new Blinky(xx.X, xx.Y, "particle");
-            bynky.Scale = 0.15f;
-            bynky.Color = Color.Red;
-            bynky.SetBlinkPeriod(3f);
-            bynky.SetBlinkOnTime(0f);
-            bynky.SetBlinkOffTime(1.3f);
+            Blinky blinky = new Blinky(xx.X, xx.Y, "particle");
+            blinky.Scale = 0.15f;
+            blinky.Color = Color.Red;
+            blinky.SetBlinkPeriod(3f);
+            blinky.SetBlinkOnTime(0f);
+            blinky.SetBlinkOffTime(1.3f);
 
-            this.AddGlowyDecalToThis(bynky);
+            this.AddGlowyDecalToThis(blinky);
         }
 
         public void AddDeltaDataToList(List<ComponentDeltaData> list)

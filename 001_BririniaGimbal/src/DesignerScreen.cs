@@ -1351,16 +1351,16 @@ namespace Bririnia.Gimbal
                         return false;
                     }
                     //currently dragging from the parts bin, let it go and attach.
-                    Vector2 actualMouseBalanceResult = Vector2.Transform(placementWorldPos - mountParent.AbsolutePosition, Matrix.CreateRotationZ(-mountParent.AbsoluteAngle));
+                    Vector2 localMountPos = Vector2.Transform(placementWorldPos - mountParent.AbsolutePosition, Matrix.CreateRotationZ(-mountParent.AbsoluteAngle));
 
                     if (PartsBin.IsSoftware(mountComponent))
                     {
                         // Software always sits at its parent's origin. Its on-screen position
                         // comes from the strip, not from where it was dropped.
-                        actualMouseBalanceResult = Vector2.Zero;
+                        localMountPos = Vector2.Zero;
                     }
 
-                    mountComponent.Physics.Position = actualMouseBalanceResult;
+                    mountComponent.Physics.Position = localMountPos;
                     // The angle is made relative to the parent, so the part keeps its on-screen
                     // heading after attaching to a rotated parent.
                     mountComponent.Physics.Angle -= mountParent.AbsoluteAngle;
@@ -2648,8 +2648,8 @@ namespace Bririnia.Gimbal
 
         private string GetWorldPosString()
         {
-            Vector2 whatever = mMouseWorldCoords + mMouseGrabWorldOffset;
-            return "(" + (int)whatever.X + "," + (int)whatever.Y + ")";
+            Vector2 worldPos = mMouseWorldCoords + mMouseGrabWorldOffset;
+            return "(" + (int)worldPos.X + "," + (int)worldPos.Y + ")";
         }
 
         public void ScreenDraw(GameTime gameTime, SpriteBatch spriteBatch)

@@ -248,12 +248,12 @@ namespace Bririnia.Gimbal {
 				}
 				#endregion
 				#region Player Disconnections
-				Player stinky;
+				Player checkedPlayer;
 				for (int i = Players.Count - 1; i >= 0; i--) {
-					stinky = Players[i];
-					if (stinky.Soul != null && stinky.Soul.Connection != null && stinky.Soul.Connection.Status == NetConnectionStatus.Disconnected) {
-						ChatSay(new ChatMessage(null, stinky.Name + " disconnected.", MessageType.SystemMessage));
-						DropPlayer(stinky);
+					checkedPlayer = Players[i];
+					if (checkedPlayer.Soul != null && checkedPlayer.Soul.Connection != null && checkedPlayer.Soul.Connection.Status == NetConnectionStatus.Disconnected) {
+						ChatSay(new ChatMessage(null, checkedPlayer.Name + " disconnected.", MessageType.SystemMessage));
+						DropPlayer(checkedPlayer);
 					}
 				}
 				#endregion

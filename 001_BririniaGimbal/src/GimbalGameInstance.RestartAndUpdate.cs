@@ -79,12 +79,12 @@ namespace Bririnia.Gimbal
 			// Players whose soul is not fully synced are collected first and dropped after the
 			// loop, because dropping inside the foreach would change the collection being
 			// enumerated.
-			List<Player> crackers = new List<Player>();
+			List<Player> unsyncedPlayers = new List<Player>();
 			foreach (Player p in this.Players)
 				if (p.IsClientPlayer == false && p.Soul != null && p.Soul.SyncState != SoulSynchState.E_FullySynced)
-					crackers.Add(p);
+					unsyncedPlayers.Add(p);
 			
-			foreach (Player p in crackers)
+			foreach (Player p in unsyncedPlayers)
 				DropPlayer(p);
 			
 			Player player = this.World.ClientPlayer;
@@ -462,9 +462,9 @@ namespace Bririnia.Gimbal
 						// Visibility fades linearly from 1 at 1400 units to 0 at 2000 units; e.g.
 						// 1700 units gives (2000-1700)/600 = 0.5, and anything nearer than 1400
 						// clamps to 1.
-						float lerpy = (maxSeeDistance - distance) / 600;
-						lerpy = MathHelper.Clamp(lerpy, 0, 1);
-						veh.Visibility = lerpy;
+						float fadedVisibility = (maxSeeDistance - distance) / 600;
+						fadedVisibility = MathHelper.Clamp(fadedVisibility, 0, 1);
+						veh.Visibility = fadedVisibility;
 					}
 				}
 

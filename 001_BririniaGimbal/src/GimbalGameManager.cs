@@ -17,7 +17,7 @@ namespace Bririnia.Gimbal
     /// </summary>
     public sealed class GimbalGameManager : Game, IDisposable, IServiceProvider
     {
-        private DummyDeviceService mDummmyDeviceService;
+        private DummyDeviceService mDummyDeviceService;
         private static ScreenManager mScreenManager;
         private static ClientOptions mClientOptions;
         private static GameConsole mConsole;
@@ -103,11 +103,11 @@ namespace Bririnia.Gimbal
             if (Headless)
             {
                 Headless = true;
-                mDummmyDeviceService = new DummyDeviceService();
-                mDummmyDeviceService.CreateDevice();
+                mDummyDeviceService = new DummyDeviceService();
+                mDummyDeviceService.CreateDevice();
                 Content = new ContentManager(this, "Content");
                 ContentManager = Content;
-                GraphicsDevice = mDummmyDeviceService.GraphicsDevice;
+                GraphicsDevice = mDummyDeviceService.GraphicsDevice;
             }
             // Created even when headless; the static GraphicsDevice is overwritten from it only in
             // LoadContent when not headless.
@@ -136,11 +136,11 @@ namespace Bririnia.Gimbal
                     {
                         Console.Push("Replacing ContentManager and GraphicsDevice.");
                         Headless = true;
-                        XNAGameInstance.mDummmyDeviceService = new DummyDeviceService();
-                        XNAGameInstance.mDummmyDeviceService.CreateDevice();
+                        XNAGameInstance.mDummyDeviceService = new DummyDeviceService();
+                        XNAGameInstance.mDummyDeviceService.CreateDevice();
                         XNAGameInstance.Content = new ContentManager(XNAGameInstance, "Content");
                         ContentManager = XNAGameInstance.Content;
-                        GraphicsDevice = XNAGameInstance.mDummmyDeviceService.GraphicsDevice;
+                        GraphicsDevice = XNAGameInstance.mDummyDeviceService.GraphicsDevice;
                     }
                 }
                 catch (InvalidOperationException)
@@ -391,7 +391,7 @@ namespace Bririnia.Gimbal
         {
             // Returns the dummy device service for every requested type, and null when not
             // headless.
-            return mDummmyDeviceService;
+            return mDummyDeviceService;
         }
 
 #endregion

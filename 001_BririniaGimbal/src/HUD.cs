@@ -1955,7 +1955,7 @@ namespace Bririnia.Gimbal
                 // trail an ammo change by one frame.
                 int lLineLength0 = Utility.ScreenW - (int)mAmmoConnectorWidth - 26;
 
-                int lBladeWithd = 36;
+                int lBladeWidth = 36;
 
                 Rectangle lLineRect = new Rectangle(mHUDLowerRightTexture.Width + (int)lShiftDown.X, Utility.ScreenH - 31 + (int)lShiftDown.Y, lLineLength0 - mHUDLowerRightTexture.Width, mHUDStretchyThinLineTexture.Height);
 
@@ -1965,11 +1965,11 @@ namespace Bririnia.Gimbal
 
                 spriteBatch.Draw(mHUDLeftRampUpTexture, lRampUpPos0 + lShiftDown, BackdropColor);
 
-                Rectangle lThickLineRectL0 = new Rectangle(lLineLength0 + mHUDLeftRampUpTexture.Width + (int)lShiftDown.X, Utility.ScreenH - 43 + (int)lShiftDown.Y, Utility.ScreenW - lLineLength0 - mHUDLeftRampUpTexture.Width - lBladeWithd, mHUDLeftStretchyThickLineTexture.Height);
+                Rectangle lThickLineRectL0 = new Rectangle(lLineLength0 + mHUDLeftRampUpTexture.Width + (int)lShiftDown.X, Utility.ScreenH - 43 + (int)lShiftDown.Y, Utility.ScreenW - lLineLength0 - mHUDLeftRampUpTexture.Width - lBladeWidth, mHUDLeftStretchyThickLineTexture.Height);
 
                 spriteBatch.Draw(mHUDLeftStretchyThickLineTexture, lThickLineRectL0, BackdropColor);
 
-                Vector2 lLineEnd0 = new Vector2(Utility.ScreenW - lBladeWithd, Utility.ScreenH - 43);
+                Vector2 lLineEnd0 = new Vector2(Utility.ScreenW - lBladeWidth, Utility.ScreenH - 43);
 
                 spriteBatch.Draw(mHUDThickLineEndCapTexture, lLineEnd0 + lShiftDown, BackdropColor);
 
@@ -1995,25 +1995,25 @@ namespace Bririnia.Gimbal
                 float lOffScreenBoundsMult = 1.0f;
 
                 // Scale up the graphic for larger vehicles - we scale down for smaller objects
-                float lBoundingRectDimMax = mVehicle.CoreComponent.BoundingRectangle.Width;
+                float lBoundsWidth = mVehicle.CoreComponent.BoundingRectangle.Width;
 
-                float lBoundingRectDimMay = mVehicle.CoreComponent.BoundingRectangle.Height;
+                float lBoundsHeight = mVehicle.CoreComponent.BoundingRectangle.Height;
 
                 if (mVehicle.HUDOuterBounds != null)
                 {
-                    lBoundingRectDimMax = mVehicle.HUDOuterBounds.Width;
+                    lBoundsWidth = mVehicle.HUDOuterBounds.Width;
 
-                    lBoundingRectDimMay = mVehicle.HUDOuterBounds.Height;
+                    lBoundsHeight = mVehicle.HUDOuterBounds.Height;
                 }
 
-                if (lBoundingRectDimMax * lOffScreenBoundsMult > HUD.MaxStatusGraphicDims.X)
+                if (lBoundsWidth * lOffScreenBoundsMult > HUD.MaxStatusGraphicDims.X)
                 {
-                    lOffScreenBoundsMult *= HUD.MaxStatusGraphicDims.X / (lBoundingRectDimMax * lOffScreenBoundsMult);
+                    lOffScreenBoundsMult *= HUD.MaxStatusGraphicDims.X / (lBoundsWidth * lOffScreenBoundsMult);
                 }
 
-                if (lBoundingRectDimMay * lOffScreenBoundsMult > HUD.MaxStatusGraphicDims.Y)
+                if (lBoundsHeight * lOffScreenBoundsMult > HUD.MaxStatusGraphicDims.Y)
                 {
-                    lOffScreenBoundsMult *= HUD.MaxStatusGraphicDims.Y / (lBoundingRectDimMay * lOffScreenBoundsMult);
+                    lOffScreenBoundsMult *= HUD.MaxStatusGraphicDims.Y / (lBoundsHeight * lOffScreenBoundsMult);
                 }
 
                 // Draw and position a blueprint thats appropriate for the size of the component in box in the corner
@@ -2107,10 +2107,10 @@ namespace Bririnia.Gimbal
                 #region EM
 
                 // Put out our RCS because its fuhn
-                string lMeowSTR = "EM " + mVehicle.CoreComponent.RadarCrossSection.ToString( "0.0" ) + " kW";
+                string lEmReadoutStr = "EM " + mVehicle.CoreComponent.RadarCrossSection.ToString( "0.0" ) + " kW";
 
                 DrawTheTextCenteredInABox(spriteBatch, new Vector2(213, Utility.ScreenH - 44) + lShiftDown,
-                                          new Vector2(95, 2), BackdropColor, lMeowSTR);
+                                          new Vector2(95, 2), BackdropColor, lEmReadoutStr);
 
                 #endregion
 
@@ -2159,15 +2159,15 @@ namespace Bririnia.Gimbal
 
                     // Ten dots are spaced at 15% of the offset on both sides, with the group
                     // shifted outward by half a step.
-                    Vector2 lLittleFrav = (lPosOut - lLoc0) * .15f;
+                    Vector2 lDotStep = (lPosOut - lLoc0) * .15f;
 
-                    lPosOut += lLittleFrav * .5f;
+                    lPosOut += lDotStep * .5f;
 
                     for (int lI = 1; lI <= 5; lI++)
                     {
-                        Vector2 lUp0post = lPosOut + lLittleFrav * lI;
+                        Vector2 lUp0post = lPosOut + lDotStep * lI;
 
-                        Vector2 lDp0post = lPosOut - lLittleFrav * lI;
+                        Vector2 lDp0post = lPosOut - lDotStep * lI;
 
                         spriteBatch.Draw(mDirectionTexture, Utility.Snap(lUp0post), null, lColor0, 0, new Vector2(mDirectionTexture.Width / 2, mDirectionTexture.Height / 2), 1, SpriteEffects.None, 0);
 
@@ -2622,9 +2622,9 @@ namespace Bririnia.Gimbal
         {
             get
             {
-                float lBTCOF0 = 95;
+                float lCornerDistance = 95;
 
-                Vector2 lBaseVal = new Vector2(-lBTCOF0, lBTCOF0) * BestTargetScale;
+                Vector2 lBaseVal = new Vector2(-lCornerDistance, lCornerDistance) * BestTargetScale;
 
                 switch (BestTargetScreenQuadrant)
                 {

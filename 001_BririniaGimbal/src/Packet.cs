@@ -80,8 +80,8 @@ namespace Bririnia.Gimbal {
 			foreach (var item in mStepSpawner.DrawList) {
 				float factor;
 				Spark whole;
-				float speedLol;
-				float angleLol;
+				float driftSpeed;
+				float driftAngle;
 
 				factor = Utility.Random.Next_f(0.3f, 2f);
 				whole = new Spark(
@@ -94,13 +94,13 @@ namespace Bririnia.Gimbal {
 				whole.IsGlowy = true;
 				whole.BlurOn = true;
 
-				speedLol = Utility.Random.Next_f() * 50f;
-				angleLol = Utility.GetRandomAngle();
+				driftSpeed = Utility.Random.Next_f() * 50f;
+				driftAngle = Utility.GetRandomAngle();
 
-				whole.Physics.Velocity = Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(speedLol, 0), Microsoft.Xna.Framework.Matrix.CreateRotationZ(angleLol));
+				whole.Physics.Velocity = Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(driftSpeed, 0), Microsoft.Xna.Framework.Matrix.CreateRotationZ(driftAngle));
 				// The offset uses the same angle as the spark's velocity, so each spark starts 30
 				// units behind the direction it drifts in.
-				whole.Physics.Position += Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(-30f, 0f), Microsoft.Xna.Framework.Matrix.CreateRotationZ(angleLol));
+				whole.Physics.Position += Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(-30f, 0f), Microsoft.Xna.Framework.Matrix.CreateRotationZ(driftAngle));
 				// Inheriting the packet's velocity keeps the trail moving with the packet. The
 				// random 0 to 50 drift is added on top.
 				whole.Physics.Velocity += Physics.Velocity;
@@ -111,7 +111,7 @@ namespace Bririnia.Gimbal {
 
             Microsoft.Xna.Framework.Vector2 deltaPos;
             Microsoft.Xna.Framework.Vector2 closestPos;
-            float BFS;
+            float closestDistanceSquared;
             float angleDiff;
 
             // Homing runs only while the team knows of enemies and the packet is faster than 100,
@@ -121,7 +121,7 @@ namespace Bririnia.Gimbal {
                 closestPos = Microsoft.Xna.Framework.Vector2.Zero;
                 // Starting at float.MaxValue lets the first enemy in range always win the first
                 // comparison.
-                BFS = float.MaxValue;
+                closestDistanceSquared = float.MaxValue;
                 bool foundOne = false;
                 // KnownEnemies is enumerated while holding the sensor data's InstanceLock.
                 lock (Owner.Team.SensorData.InstanceLock) {
@@ -130,9 +130,9 @@ namespace Bririnia.Gimbal {
                         float magSq = deltaPos.LengthSquared();
                         // Squared lengths are compared against a squared limit, so no square root
                         // is needed. Only enemies within 1000 units qualify.
-                        if (magSq < MinAttractionDistanceSquared && magSq < BFS) {
+                        if (magSq < MinAttractionDistanceSquared && magSq < closestDistanceSquared) {
                             foundOne = true;
-                            BFS = magSq;
+                            closestDistanceSquared = magSq;
                             // Holds the offset from the packet, not the enemy's absolute position.
                             closestPos = deltaPos;
                         }
@@ -259,8 +259,8 @@ namespace Bririnia.Gimbal {
 					SpriteProperties firstBit;
 					SpriteProperties secondBit;
 					TransitionSprite whole;
-					float speedLol;
-					float angleLol;
+					float driftSpeed;
+					float driftAngle;
 
 					factor = Utility.Random.Next_f(0.5f, 2f);
 
@@ -281,10 +281,10 @@ namespace Bririnia.Gimbal {
 						);
 					whole.IsGlowy = true;
 
-					speedLol = Utility.Random.Next_f() * 60f * sizeFactor;
-					angleLol = Utility.GetRandomAngle();
+					driftSpeed = Utility.Random.Next_f() * 60f * sizeFactor;
+					driftAngle = Utility.GetRandomAngle();
 
-					whole.Physics.Velocity = Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(speedLol, 0), Microsoft.Xna.Framework.Matrix.CreateRotationZ(angleLol));
+					whole.Physics.Velocity = Microsoft.Xna.Framework.Vector2.Transform(new Microsoft.Xna.Framework.Vector2(driftSpeed, 0), Microsoft.Xna.Framework.Matrix.CreateRotationZ(driftAngle));
 					whole.BlurOn = false;
 					whole.FudgeScaleWithZoomFactor = 0.05f;
 					whole.Physics.AngularVelocity = Utility.GetRandomInterval(-0.7f, 0.7f);
@@ -319,25 +319,25 @@ namespace Bririnia.Gimbal {
 					World.IntroduceNewParticle(whole);
 				}
 
-				SpriteProperties fiist;
-				SpriteProperties seecond;
-				BaseDecal thiiird;
+				SpriteProperties shockwaveStart;
+				SpriteProperties shockwaveEnd;
+				BaseDecal shockwaveSprite;
 
-				fiist = new SpriteProperties();
-				fiist.Color = new Microsoft.Xna.Framework.Graphics.Color(160, 245, 255, 130);
-				fiist.Scale = new Microsoft.Xna.Framework.Vector2(0.3f, 0.3f);
-				seecond = new SpriteProperties();
-				seecond.Color = new Microsoft.Xna.Framework.Graphics.Color(160, 245, 255, 0);
-				seecond.Scale = new Microsoft.Xna.Framework.Vector2(1f, 1f);
-				thiiird = new TransitionSprite(
+				shockwaveStart = new SpriteProperties();
+				shockwaveStart.Color = new Microsoft.Xna.Framework.Graphics.Color(160, 245, 255, 130);
+				shockwaveStart.Scale = new Microsoft.Xna.Framework.Vector2(0.3f, 0.3f);
+				shockwaveEnd = new SpriteProperties();
+				shockwaveEnd.Color = new Microsoft.Xna.Framework.Graphics.Color(160, 245, 255, 0);
+				shockwaveEnd.Scale = new Microsoft.Xna.Framework.Vector2(1f, 1f);
+				shockwaveSprite = new TransitionSprite(
 					worldImpactPosition,
 					"shockwave",
 					0.4f,
-					fiist,
-					seecond
+					shockwaveStart,
+					shockwaveEnd
 					);
-				thiiird.IsGlowy = true;
-				World.IntroduceNewParticle(thiiird);
+				shockwaveSprite.IsGlowy = true;
+				World.IntroduceNewParticle(shockwaveSprite);
 
 				float sizeFactor2;
 

@@ -704,14 +704,14 @@ namespace Bririnia.Gimbal
 				}
 
 				// Drawing origin is the bounds' centre, placed at the tablet centre (36, 36).
-				Vector2 centerONetnexOrigin = -mCurrentPartsTextureBounds[i].CenterPosition;
+				Vector2 thumbnailOrigin = -mCurrentPartsTextureBounds[i].CenterPosition;
 
 				float scale = CalcScaleForThumbnail(mCurrentPartsTextureBounds[i]);
 
 				if (grey)
 				{
 					Color color = new Color(255, 255, 255, 150);
-					spriteBatch.Draw(mCurrentPartsGreyTextures[i], mPosition + PositionForTablet(i) + new Vector2(36, 36), null, color, 0.0f, centerONetnexOrigin, scale, SpriteEffects.None, 0.0f);
+					spriteBatch.Draw(mCurrentPartsGreyTextures[i], mPosition + PositionForTablet(i) + new Vector2(36, 36), null, color, 0.0f, thumbnailOrigin, scale, SpriteEffects.None, 0.0f);
 
 					Vector2 pos = new Vector2(1, 2);
 					Color starColor = new Color(255, 255, 255, 120);
@@ -719,7 +719,7 @@ namespace Bririnia.Gimbal
 				}
 				else
 				{
-					spriteBatch.Draw(mCurrentPartsTextures[i], mPosition + PositionForTablet(i) + new Vector2(36, 36), null, Color.White, 0.0f, centerONetnexOrigin, scale, SpriteEffects.None, 0.0f);
+					spriteBatch.Draw(mCurrentPartsTextures[i], mPosition + PositionForTablet(i) + new Vector2(36, 36), null, Color.White, 0.0f, thumbnailOrigin, scale, SpriteEffects.None, 0.0f);
 				}
 
 				if (mHaveSelection && i == mSelectedIndex)

@@ -111,10 +111,10 @@ namespace Bririnia.Gimbal
                 Vector2 m = new Vector2(mouseState.X, mouseState.Y);
                 // The left hit area reaches 10 pixels into the middle, and the middle area starts
                 // 10 pixels later, so the two never overlap.
-                float lrow = 10f;
+                float leftHitOverlap = 10f;
 
                 // left button clicks
-                if (Utility.PointIsInRect(m, mLeftPos, new Vector2(mLeftTexture.Width + lrow, mLeftTexture.Height)) == true)
+                if (Utility.PointIsInRect(m, mLeftPos, new Vector2(mLeftTexture.Width + leftHitOverlap, mLeftTexture.Height)) == true)
                 {
                     // Only a press edge counts; holding is handled by the repeat in Update.
                     if (mouseState.LeftButton == ButtonState.Pressed &&
@@ -162,8 +162,8 @@ namespace Bririnia.Gimbal
                     mRightDown = false;
                 }
 
-                if (Utility.PointIsInRect(m, mMiddlePos + new Vector2(lrow, 0),
-                        new Vector2(mMiddleSpan - lrow, mLeftTexture.Height)) == true)
+                if (Utility.PointIsInRect(m, mMiddlePos + new Vector2(leftHitOverlap, 0),
+                        new Vector2(mMiddleSpan - leftHitOverlap, mLeftTexture.Height)) == true)
                 {
                     if (mouseState.LeftButton == ButtonState.Pressed &&
                             mLastMouseState.LeftButton == ButtonState.Released)

@@ -477,10 +477,10 @@ namespace Bririnia.Gimbal
             mControls.Add(mResSelector);
 
             {
-                Vector2 customResButd = new Vector2(80f, 10f);
+                Vector2 customResButtonSize = new Vector2(80f, 10f);
                 mCustomResButton = new Button(new Vector2(
                     offsetX + ACCEL_X_Offset + 158f, offsetY + VACCEL + VACCEL + VACCEL - 5f),
-                    customResButd, false, "sharpbutton");
+                    customResButtonSize, false, "sharpbutton");
                 mCustomResButton.OnClick += CustomResButtonCallback;
                 mCustomResButton.Label = "Custom";
                 mCustomResButton.LabelColor = Color.White;

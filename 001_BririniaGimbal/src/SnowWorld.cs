@@ -47,7 +47,7 @@ namespace Bririnia.Gimbal
             float relict_radius = 5000.0f * relictzonescale;
 
             float relict_angle = Utility.GetRandomAngle();
-            Vector2 sharehomeblock = Utility.GetRadialVector(relict_radius, relict_angle);
+            Vector2 relictOffset = Utility.GetRadialVector(relict_radius, relict_angle);
             float variance = MathHelper.PiOver2;
             float lateral_variance = Utility.Random.Next_f(-variance / 2.0f, variance / 2.0f);
 
@@ -57,23 +57,23 @@ namespace Bririnia.Gimbal
 
             // Steps of pi/16 (11.25 degrees) starting at -60 degrees give 11 relicts per fan. The
             // last one is at 52.5 degrees, because 63.75 is past the limit.
-            const float relict_increment_maindish = MathHelper.Pi / 16.0f;
+            const float relictAngleStep = MathHelper.Pi / 16.0f;
 
             if (this.mServerOptions.Relicts)
             {
                 for (
                     float deviation_angle = -max_placement_angle_onradial;
                     deviation_angle <= max_placement_angle_onradial;
-                    deviation_angle += relict_increment_maindish)
+                    deviation_angle += relictAngleStep)
                 {
                     float theta = deviation_angle + relict_angle + lateral_variance;
                     // The extra rotation grows along the fan, from 0 at the first relict to 0.2 *
                     // 10pi/16, about 0.39 rad, at the last.
-                    float henning = (deviation_angle + max_placement_angle_onradial) * 0.20f;
+                    float fanTwist = (deviation_angle + max_placement_angle_onradial) * 0.20f;
                     // Relicts sit on a ring of radius 15000 * 0.75 = 11250, shifted 3750 toward
                     // relict_angle. They are turned a quarter turn plus the extra rotation from
                     // their radial.
-                    this.PlaceRelict(new RelictWing1(), Utility.GetRadialVector(15000.0f * relictzonescale, theta) + sharehomeblock, theta + MathHelper.PiOver2 + henning);
+                    this.PlaceRelict(new RelictWing1(), Utility.GetRadialVector(15000.0f * relictzonescale, theta) + relictOffset, theta + MathHelper.PiOver2 + fanTwist);
                 }
 
                 // The second fan gets its own lateral variance, so the two fans are not exact
@@ -82,18 +82,18 @@ namespace Bririnia.Gimbal
                 for (
                     float deviation_angle = -max_placement_angle_onradial;
                     deviation_angle <= max_placement_angle_onradial;
-                    deviation_angle += relict_increment_maindish)
+                    deviation_angle += relictAngleStep)
                 {
                     // The second fan is turned by pi and its ring shifted the opposite way,
                     // placing it on the far side from the first.
                     float theta = deviation_angle + relict_angle + MathHelper.Pi + lateral_variance;
-                    float henning = (deviation_angle + max_placement_angle_onradial) * 0.20f;
-                    this.PlaceRelict(new RelictWing1(), Utility.GetRadialVector(15000.0f * relictzonescale, theta) - sharehomeblock, theta + MathHelper.PiOver2 + henning);
+                    float fanTwist = (deviation_angle + max_placement_angle_onradial) * 0.20f;
+                    this.PlaceRelict(new RelictWing1(), Utility.GetRadialVector(15000.0f * relictzonescale, theta) - relictOffset, theta + MathHelper.PiOver2 + fanTwist);
                 }
             }
 
-            float motherlandradius = 23000.0f;
-            float motherlandangularvariance = MathHelper.PiOver2 / 4f;
+            float carrierRadius = 23000.0f;
+            float carrierAngleVariance = MathHelper.PiOver2 / 4f;
 
             this.TeamA.CarrierFlightZone = new Polygon("-7776.264,-19289.81|1662.075,-17861.64|9299.679,-14881.11|14826.07,-17551.17|18054.98,-23636.41|8648.905,-29695.13|-7992.377,-34786.86|-22336.17,-30067.7|-31215.66,-23175.22|-27303.72,-18021.39|-21591.04,-14916.67|-15319.51,-17710.92");
             // Team B gets a copy, so each team's zone can be scaled and rotated on its own.
@@ -103,45 +103,45 @@ namespace Bririnia.Gimbal
             {
                 // Without relicts, carriers sit at 11500 instead of 23000, and both zones shrink
                 // to 70% about the origin.
-                motherlandradius *= 0.5f;
+                carrierRadius *= 0.5f;
                 this.TeamA.CarrierFlightZone.Scale(0.7f, Vector2.Zero);
                 this.TeamB.CarrierFlightZone.Scale(0.7f, Vector2.Zero);
             }
 
             // Create us a mothership vehicle
-            Player teamscompleter = new Player(TeamA);
-            WildNamer.SetRandomMothershipName(teamscompleter);
-            teamscompleter.AssignPrimaryVehicle(new Vehicle("Carrier", teamscompleter, ClippingType.ActiveVehicle));
+            Player playerA = new Player(TeamA);
+            WildNamer.SetRandomMothershipName(playerA);
+            playerA.AssignPrimaryVehicle(new Vehicle("Carrier", playerA, ClippingType.ActiveVehicle));
 
-            teamscompleter.PrimaryVehicle.AssignCoreComponent(new Mothership());
-            // Carrier A is placed within plus or minus pi/8 of relict_angle, at motherlandradius.
-            float nowangle = relict_angle + Utility.Random.Next_f(-motherlandangularvariance, motherlandangularvariance);
-            Vector2 nowpos = Utility.GetRadialVector(motherlandradius, nowangle);
-            teamscompleter.PrimaryVehicle.CoreComponent.Physics.Position = nowpos;
+            playerA.PrimaryVehicle.AssignCoreComponent(new Mothership());
+            // Carrier A is placed within plus or minus pi/8 of relict_angle, at carrierRadius.
+            float nowangle = relict_angle + Utility.Random.Next_f(-carrierAngleVariance, carrierAngleVariance);
+            Vector2 nowpos = Utility.GetRadialVector(carrierRadius, nowangle);
+            playerA.PrimaryVehicle.CoreComponent.Physics.Position = nowpos;
             // Adding pi turns the carrier to face back toward the origin.
-            teamscompleter.PrimaryVehicle.CoreComponent.Physics.Angle = nowangle + MathHelper.Pi; // the core component is in charge of drawing the fuckin thing, so we preset it here
+            playerA.PrimaryVehicle.CoreComponent.Physics.Angle = nowangle + MathHelper.Pi; // the core component is in charge of drawing the fuckin thing, so we preset it here
 
             // The zone is rotated about the origin by the carrier's own angle, so it follows the
             // carrier's placement.
             this.TeamA.CarrierFlightZone.Rotate(nowangle, Vector2.Zero);
             // and then allow the players to place it /after/...
-            IntroduceMothershipPlayer(teamscompleter);
+            IntroduceMothershipPlayer(playerA);
 
             // Place the other one
-            Player nexys = new Player(TeamB);
-            WildNamer.SetRandomMothershipName(nexys);
-            nexys.AssignPrimaryVehicle(new Vehicle("Carrier", nexys, ClippingType.ActiveVehicle));
+            Player playerB = new Player(TeamB);
+            WildNamer.SetRandomMothershipName(playerB);
+            playerB.AssignPrimaryVehicle(new Vehicle("Carrier", playerB, ClippingType.ActiveVehicle));
 
-            nexys.PrimaryVehicle.AssignCoreComponent(new Mothership());
+            playerB.PrimaryVehicle.AssignCoreComponent(new Mothership());
             // Carrier B uses the same rule on the opposite side, at relict_angle + pi.
-            nowangle = relict_angle + MathHelper.Pi + Utility.Random.Next_f(-motherlandangularvariance, motherlandangularvariance);
-            nowpos = Utility.GetRadialVector(motherlandradius, nowangle);
-            nexys.PrimaryVehicle.CoreComponent.Physics.Position = nowpos;
-            nexys.PrimaryVehicle.CoreComponent.Physics.Angle = nowangle + MathHelper.Pi; // the core component is in charge of drawing the fuckin thing, so we preset it here
+            nowangle = relict_angle + MathHelper.Pi + Utility.Random.Next_f(-carrierAngleVariance, carrierAngleVariance);
+            nowpos = Utility.GetRadialVector(carrierRadius, nowangle);
+            playerB.PrimaryVehicle.CoreComponent.Physics.Position = nowpos;
+            playerB.PrimaryVehicle.CoreComponent.Physics.Angle = nowangle + MathHelper.Pi; // the core component is in charge of drawing the fuckin thing, so we preset it here
 
             this.TeamB.CarrierFlightZone.Rotate(nowangle, Vector2.Zero);
             // and then allow the players to place it /after/...
-            IntroduceMothershipPlayer(nexys);
+            IntroduceMothershipPlayer(playerB);
         }
 
         public override void LoadContent()

@@ -350,12 +350,12 @@ namespace Bririnia.Gimbal
       emitter3D.DopplerScale = 0;
       emitter3D.Position = emitterPos;
 
-      float wtf = 1f;
+      float cueVolume = 1f;
       // This check is already ruled out by the early return above, so volume is always 1 here.
       if (!GimbalGameManager.ClientOptions.SoundOn)
-        wtf = 0f;
+        cueVolume = 0f;
 
-      return Play3D(name, listener3D, emitter3D, wtf);
+      return Play3D(name, listener3D, emitter3D, cueVolume);
     }
 
     public void Stop(Cue cue)

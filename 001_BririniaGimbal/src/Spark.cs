@@ -62,22 +62,22 @@ namespace Bririnia.Gimbal
 
         public override void Update(GameTime gameTime)
         {
-            float theSTART = (float)gameTime.TotalGameTime.TotalSeconds;
+            float now = (float)gameTime.TotalGameTime.TotalSeconds;
             // The first update starts the clock, so the lifetime counts from the first update, not
             // from construction.
             if (mIsNew)
             {
                 mIsNew = false;
-                mTimeMarker = theSTART;
+                mTimeMarker = now;
             }
 
-            float scalePercent = (theSTART - mTimeMarker) / mDuration;
+            float scalePercent = (now - mTimeMarker) / mDuration;
 
 
 
             // Past its lifetime the spark is switched off and alpha keeps its last value. The
             // percent can still go above 1 for that final frame.
-            if (theSTART > mTimeMarker + mDuration)
+            if (now > mTimeMarker + mDuration)
             {
                 On = false;
                 Alive = false;

@@ -96,8 +96,8 @@ namespace Bririnia.Gimbal
         {
             if (mReadyForInput && !Hide && !GreyOut)
             {
-                var deets = new Vector2(mouseState.X, mouseState.Y);
-                if (Utility.PointIsInRect(deets, mOrigin + mCenteringOffset - new Vector2(mBox.LeftMargin, mBox.TopMargin), mDimensions + new Vector2(mBox.LeftMargin + mBox.RightMargin, mBox.TopMargin + mBox.BottomMargin)))
+                var mousePos = new Vector2(mouseState.X, mouseState.Y);
+                if (Utility.PointIsInRect(mousePos, mOrigin + mCenteringOffset - new Vector2(mBox.LeftMargin, mBox.TopMargin), mDimensions + new Vector2(mBox.LeftMargin + mBox.RightMargin, mBox.TopMargin + mBox.BottomMargin)))
                 {
                     mHover = true;
                     if (mouseState.LeftButton == ButtonState.Pressed && mLastMouseState.LeftButton == ButtonState.Released)

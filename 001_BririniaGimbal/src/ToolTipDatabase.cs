@@ -39,7 +39,7 @@ namespace Bririnia.Gimbal
         /// </summary>
         public static void Save(ToolTipDatabase data)
         {
-            byte[] buffy;
+            byte[] bytes;
 
             lock (FileLock)
             {
@@ -48,13 +48,13 @@ namespace Bririnia.Gimbal
                     using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
                     {
                         ToolTipDatabase.Write(data, stream);
-                        buffy = stream.GetBuffer();
+                        bytes = stream.GetBuffer();
                         stream.Close();
                     }
 
-                    byte[] compressedStuff = Utility.Compress(buffy);
+                    byte[] compressedBytes = Utility.Compress(bytes);
 
-                    Utility.WriteBytesToFile(DefaultFilePath, compressedStuff);
+                    Utility.WriteBytesToFile(DefaultFilePath, compressedBytes);
 
                     System.GC.Collect(); System.GC.Collect();
                 }
@@ -76,13 +76,13 @@ namespace Bririnia.Gimbal
             {
                 try
                 {
-                    byte[] buffy;
+                    byte[] bytes;
 
-                    buffy = Utility.ReadBytesFromFile(DefaultFilePath);
+                    bytes = Utility.ReadBytesFromFile(DefaultFilePath);
 
-                    buffy = Utility.Decompress(buffy);
+                    bytes = Utility.Decompress(bytes);
 
-                    using (System.IO.MemoryStream stream = new System.IO.MemoryStream(buffy))
+                    using (System.IO.MemoryStream stream = new System.IO.MemoryStream(bytes))
                     {
 
                         ToolTipDatabase.Read(data, stream);

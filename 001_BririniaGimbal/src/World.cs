@@ -346,13 +346,13 @@ namespace Bririnia.Gimbal
 
         public void AddPrizeShark()
         {
-            Player fightee = new Player(TeamNature);
-			fightee.Name = "Shark";
-			fightee.AssignPrimaryVehicle(new Vehicle("Shark", fightee, ClippingType.HugeObject));
-			fightee.PrimaryVehicle.AssignCoreComponent(new Shark());
-			fightee.PrimaryVehicle.CoreComponent.Physics.Position = Utility.GetRandomVectorInACircle(BoundsRadius / 4);
-			fightee.PrimaryVehicle.CoreComponent.Physics.Angle = Utility.GetRandomAngle();
-            this.IntroduceNewPlayer(fightee, PlayerType.Insignificant, true);
+            Player shark = new Player(TeamNature);
+			shark.Name = "Shark";
+			shark.AssignPrimaryVehicle(new Vehicle("Shark", shark, ClippingType.HugeObject));
+			shark.PrimaryVehicle.AssignCoreComponent(new Shark());
+			shark.PrimaryVehicle.CoreComponent.Physics.Position = Utility.GetRandomVectorInACircle(BoundsRadius / 4);
+			shark.PrimaryVehicle.CoreComponent.Physics.Angle = Utility.GetRandomAngle();
+            this.IntroduceNewPlayer(shark, PlayerType.Insignificant, true);
         }
 
 
@@ -1475,17 +1475,17 @@ namespace Bririnia.Gimbal
                                     // Standard impulse formula: j = -(1+e)·(v_rel·n) / (1/mA +
                                     // 1/mB + (rA×n)²/IA + (rB×n)²/IB), with e = 0.5.
                                     float worldCollisionNormalDotProduct = Vector2.Dot(elasticity1 * -worldCollisionSum, worldAlwaysCollisionNormalAC);
-                                    float doorMassLocalExplodium = (1 / acClipMass) + (1 / bcClipMass) + Utility.SquareVector2(acWorldPosEx, worldAlwaysCollisionNormalAC) / acClipMoment + Utility.SquareVector2(bcWorldPosEx, worldAlwaysCollisionNormalAC) / bcClipMoment;
+                                    float impulseDenominator = (1 / acClipMass) + (1 / bcClipMass) + Utility.SquareVector2(acWorldPosEx, worldAlwaysCollisionNormalAC) / acClipMoment + Utility.SquareVector2(bcWorldPosEx, worldAlwaysCollisionNormalAC) / bcClipMoment;
 
-                                    float ausserGodBuggivesMeTheScaryMagnitude = worldCollisionNormalDotProduct / doorMassLocalExplodium;
+                                    float impulseMagnitude = worldCollisionNormalDotProduct / impulseDenominator;
                                     // The impulse is clamped below at 20000, so even grazing
                                     // contacts push apart firmly and a separating pair still gets
                                     // a positive shove.
-                                    ausserGodBuggivesMeTheScaryMagnitude = MathHelper.Clamp(ausserGodBuggivesMeTheScaryMagnitude, minImpact, float.MaxValue);
+                                    impulseMagnitude = MathHelper.Clamp(impulseMagnitude, minImpact, float.MaxValue);
                                     
-                                    Vector2 ImpulseAC = ausserGodBuggivesMeTheScaryMagnitude * worldAlwaysCollisionNormalAC;
+                                    Vector2 ImpulseAC = impulseMagnitude * worldAlwaysCollisionNormalAC;
 
-	                                compAcompBCollisionMagnitude = ausserGodBuggivesMeTheScaryMagnitude;
+	                                compAcompBCollisionMagnitude = impulseMagnitude;
 
                                     Vector2 rotatedA = Utility.Rotate(acWorldPosEx, -compA.AbsoluteAngle);
                                     Vector2 rotatedB = Utility.Rotate(bcWorldPosEx, -compB.AbsoluteAngle);
@@ -1566,15 +1566,15 @@ namespace Bririnia.Gimbal
                                             FireEmitter fireEmitter = new FireEmitter(new TimeSpan(0, 0, 1), spreadArea, compAlocalCollisionPos.X, compAlocalCollisionPos.Y, false);
                                             hitComponentA.AddShortLivedDecalToThis(fireEmitter);
 
-                                            VaporEmitter vaponator = new VaporEmitter(spreadArea * 1.3f, 3f, compAlocalCollisionPos.X, compAlocalCollisionPos.Y);
-                                            vaponator.Vapate(new TimeSpan(0, 0, 3), true);
-                                            hitComponentA.AddShortLivedDecalToThis(vaponator);
+                                            VaporEmitter vapor = new VaporEmitter(spreadArea * 1.3f, 3f, compAlocalCollisionPos.X, compAlocalCollisionPos.Y);
+                                            vapor.Vapate(new TimeSpan(0, 0, 3), true);
+                                            hitComponentA.AddShortLivedDecalToThis(vapor);
 
-                                            Spark slagg = new Spark(compAlocalCollisionPos, "slag", 3f, Color.White, new Color(255, 180, 0, 0));
-                                            slagg.Physics.Angle = Utility.GetRandomAngle();
-                                            slagg.Scale = 0.5f;
-                                            slagg.WanderOn = false;
-                                            hitComponentA.AddGlowyShortLivedDecalToThis(slagg);
+                                            Spark slagSprite = new Spark(compAlocalCollisionPos, "slag", 3f, Color.White, new Color(255, 180, 0, 0));
+                                            slagSprite.Physics.Angle = Utility.GetRandomAngle();
+                                            slagSprite.Scale = 0.5f;
+                                            slagSprite.WanderOn = false;
+                                            hitComponentA.AddGlowyShortLivedDecalToThis(slagSprite);
                                         }
 
                                         if (cd * Utility.Random.Next_f() > 2f)
@@ -1583,15 +1583,15 @@ namespace Bririnia.Gimbal
                                             FireEmitter fireEmitter = new FireEmitter(new TimeSpan(0, 0, 1), spreadArea, compBlocalCollisionPos.X, compBlocalCollisionPos.Y, false);
                                             hitComponentB.AddShortLivedDecalToThis(fireEmitter);
 
-                                            VaporEmitter vaponator = new VaporEmitter(spreadArea * 1.3f, 3f, compBlocalCollisionPos.X, compBlocalCollisionPos.Y);
-                                            vaponator.Vapate(new TimeSpan(0, 0, 3), true);
-                                            hitComponentB.AddShortLivedDecalToThis(vaponator);
+                                            VaporEmitter vapor = new VaporEmitter(spreadArea * 1.3f, 3f, compBlocalCollisionPos.X, compBlocalCollisionPos.Y);
+                                            vapor.Vapate(new TimeSpan(0, 0, 3), true);
+                                            hitComponentB.AddShortLivedDecalToThis(vapor);
 
-                                            Spark slagg = new Spark(compBlocalCollisionPos, "slag", 3f, Color.White, new Color(255, 180, 0, 0));
-                                            slagg.Physics.Angle = Utility.GetRandomAngle();
-                                            slagg.Scale = 0.5f;
-                                            slagg.WanderOn = false;
-                                            hitComponentB.AddGlowyShortLivedDecalToThis(slagg);
+                                            Spark slagSprite = new Spark(compBlocalCollisionPos, "slag", 3f, Color.White, new Color(255, 180, 0, 0));
+                                            slagSprite.Physics.Angle = Utility.GetRandomAngle();
+                                            slagSprite.Scale = 0.5f;
+                                            slagSprite.WanderOn = false;
+                                            hitComponentB.AddGlowyShortLivedDecalToThis(slagSprite);
                                         }
                                     }
 								}
@@ -1675,10 +1675,10 @@ namespace Bririnia.Gimbal
                                         SpriteProperties spEnd2 = new SpriteProperties();
                                         spEnd2.Color = new Color(255, 255, 255, 0);
                                         spEnd2.Scale = new Vector2(0.75f, 0.75f);
-                                        TransitionSprite sposplode = new TransitionSprite(position, "shockwave", 0.4f, spStart2, spEnd2);
-                                        sposplode.IsGlowy = true;
-                                        sposplode.FudgeScaleWithZoomFactor = 0.05f;
-                                        IntroduceNewParticle(sposplode);
+                                        TransitionSprite blastShockwave = new TransitionSprite(position, "shockwave", 0.4f, spStart2, spEnd2);
+                                        blastShockwave.IsGlowy = true;
+                                        blastShockwave.FudgeScaleWithZoomFactor = 0.05f;
+                                        IntroduceNewParticle(blastShockwave);
 
                                         AnimatedDecal splode = new AnimatedDecal(position, "splode5", 1f, 64, 64, 5, 25f, 1);
                                         splode.IsGlowy = true;
@@ -1689,15 +1689,15 @@ namespace Bririnia.Gimbal
 
 										// Super explode
 										float ssU = InsertionDamageLimiter;
-										Spark sposplodeFlare = new Spark(position, "flash", 0.03f, new Color(255, 255, 255, 255), new Color(255, 255, 255, 0));
-										sposplodeFlare.IsGlowy = true;
-										sposplodeFlare.Scale = 1.5f * ssU;
-										IntroduceNewParticle(sposplodeFlare);
+										Spark blastFlash = new Spark(position, "flash", 0.03f, new Color(255, 255, 255, 255), new Color(255, 255, 255, 0));
+										blastFlash.IsGlowy = true;
+										blastFlash.Scale = 1.5f * ssU;
+										IntroduceNewParticle(blastFlash);
 
-										Spark sposplodeFlare2 = new Spark(position, "flash", 1.5f, new Color(255, 255, 255, 30), new Color(200, 80, 0, 0));
-										sposplodeFlare2.IsGlowy = true;
-										sposplodeFlare2.Scale = 2 * ssU;
-										IntroduceNewParticle(sposplodeFlare2);
+										Spark blastFlash2 = new Spark(position, "flash", 1.5f, new Color(255, 255, 255, 30), new Color(200, 80, 0, 0));
+										blastFlash2.IsGlowy = true;
+										blastFlash2.Scale = 2 * ssU;
+										IntroduceNewParticle(blastFlash2);
 										// Done
                                     }
                                     int ch2 = (int)(Utility.Random.Next_f() * 150);
@@ -1763,8 +1763,8 @@ namespace Bririnia.Gimbal
 					if (Component.CollisionCheckProjectileFast(c, B, gameTime, out worldCollision, out v))
 					{
 						Vector2 localCollision = worldCollision.GetLocalCoordFromWorld(v);
-						byte idunno;
-						Vector2 worldP = worldCollision.LookupNormal(v, out idunno);
+						byte depthBias;
+						Vector2 worldP = worldCollision.LookupNormal(v, out depthBias);
 
 						B.DoDamage(worldCollision, v);
 						B.DoImpact(worldCollision, v, localCollision, worldP);
@@ -1834,8 +1834,8 @@ namespace Bririnia.Gimbal
 					beam.BreakEffectString(gameTime);
 
 				beam.DoDamage(bestWorldCollision, gameTime);
-				byte idunno;
-				Vector2 ass = bestWorldCollision.LookupNormal(bestHit, out idunno);
+				byte depthBias;
+				Vector2 ass = bestWorldCollision.LookupNormal(bestHit, out depthBias);
 				beam.DoImpact(bestWorldCollision, bestHit, ass, gameTime);
 				beam.BeamEndPoint = bestHit;
 				beam.LastHitComponent = bestWorldCollision;
@@ -2485,58 +2485,58 @@ namespace Bririnia.Gimbal
 
 		public static void StickOnALaserTurret(Component baseComponent, Vector2 pos, float ang, MouseButtons bind)
 		{
-			HeavyLaserGun cock = new HeavyLaserGun(pos, ang);
-			baseComponent.AddAttachmentToThis(cock);
-			cock.BindA(new Binding(bind), true);
+			HeavyLaserGun mountedGun = new HeavyLaserGun(pos, ang);
+			baseComponent.AddAttachmentToThis(mountedGun);
+			mountedGun.BindA(new Binding(bind), true);
 		}
 
 		public static void StickOnALaserTurret(Component baseComponent, Vector2 pos)
 		{
-			HeavyLaserGun cock = new HeavyLaserGun(pos);
-			baseComponent.AddAttachmentToThis(cock);
-			cock.BindA(new Binding(MouseButtons.LeftClick), true);
+			HeavyLaserGun mountedGun = new HeavyLaserGun(pos);
+			baseComponent.AddAttachmentToThis(mountedGun);
+			mountedGun.BindA(new Binding(MouseButtons.LeftClick), true);
 		}
 
 		public static BaseGun StickOnATwinGun(Component baseComponent, Vector2 pos, Keys key)
 		{
 			// The flip41 can't rotate
-			BaseGun cock = new TwinGun(pos);
-			baseComponent.AddAttachmentToThis(cock);
-			cock.BindA(new Binding(key), true);
-			return cock;
+			BaseGun mountedGun = new TwinGun(pos);
+			baseComponent.AddAttachmentToThis(mountedGun);
+			mountedGun.BindA(new Binding(key), true);
+			return mountedGun;
 		}
 
 		public static BaseGun StickOnA50mm(Component baseComponent, Vector2 pos, Keys key)
 		{
-			BaseGun cock = new Cannon50mm(pos);
-			baseComponent.AddAttachmentToThis(cock);
-			cock.BindA(new Binding(key), true);
-			return cock;
+			BaseGun mountedGun = new Cannon50mm(pos);
+			baseComponent.AddAttachmentToThis(mountedGun);
+			mountedGun.BindA(new Binding(key), true);
+			return mountedGun;
 		}
 
 		public static BaseGun StickOnAMiniGun(Component baseComponent, Vector2 pos, MouseButtons button)
 		{
-			BaseGun cock = new MiniGun(pos);
-			baseComponent.AddAttachmentToThis(cock);
-			cock.BindA(new Binding(button), true);
-			return cock;
+			BaseGun mountedGun = new MiniGun(pos);
+			baseComponent.AddAttachmentToThis(mountedGun);
+			mountedGun.BindA(new Binding(button), true);
+			return mountedGun;
 		}
 
 		public static BaseGun StickOnATorpedo(Component baseComponent, Vector2 pos, MouseButtons button)
 		{
-			BaseGun cock = new TorpedoLauncher(pos);
-			baseComponent.AddAttachmentToThis(cock);
-			cock.BindA(new Binding(button), true);
-			cock.BindB(new Binding(MouseButtons.RightClick), true);
-			return cock;
+			BaseGun mountedGun = new TorpedoLauncher(pos);
+			baseComponent.AddAttachmentToThis(mountedGun);
+			mountedGun.BindA(new Binding(button), true);
+			mountedGun.BindB(new Binding(MouseButtons.RightClick), true);
+			return mountedGun;
 		}
 
 		public static BaseGun StickOnAShredder(Component baseComponent, Vector2 pos, Keys key)
 		{
-			BaseGun cock = new ShredderAAA(pos);
-			baseComponent.AddAttachmentToThis(cock);
-			cock.BindA(new Binding(key), true);
-			return cock;
+			BaseGun mountedGun = new ShredderAAA(pos);
+			baseComponent.AddAttachmentToThis(mountedGun);
+			mountedGun.BindA(new Binding(key), true);
+			return mountedGun;
 		}
 
 		public static void StickOnALaserTurretMouse(Component baseComponent, Vector2 pos)
@@ -2571,9 +2571,9 @@ namespace Bririnia.Gimbal
 
 		public static void StickOnAFlareLauncher(Component baseComponent, Vector2 pos, Keys key)
 		{
-			FlareLauncher cock = new FlareLauncher(pos);
-			baseComponent.AddAttachmentToThis(cock);
-			cock.BindB(new Binding(key), true);
+			FlareLauncher mountedGun = new FlareLauncher(pos);
+			baseComponent.AddAttachmentToThis(mountedGun);
+			mountedGun.BindB(new Binding(key), true);
 		}
 
 		public static BaseGun StickOnATwinGunTurretMouse(Component baseComponent, Vector2 pos, MouseButtons button)
@@ -3402,29 +3402,29 @@ namespace Bririnia.Gimbal
 				spEnd.Color = new Color(255, 200, 200, 0);
 				spEnd.Scale = new Vector2(2.5f * scaleActuallyIsMyStartScale, 2.5f * scaleActuallyIsMyStartScale);
 
-				TransitionSprite fwooship = null;
+				TransitionSprite fireballSprite = null;
 				// Next_i bounds are assumed inclusive here. A value outside 0–2 would leave the
 				// sprite null.
 				int sel = Utility.Random.Next_i(0, 2);
 				switch (sel)
 				{
 					case 0: 
-						fwooship = new TransitionSprite(worldImpactPosition, "fireball_a", particleLife, spStart, spEnd);
+						fireballSprite = new TransitionSprite(worldImpactPosition, "fireball_a", particleLife, spStart, spEnd);
 						break;
 					case 1:
-						fwooship = new TransitionSprite(worldImpactPosition, "fireball_b", particleLife, spStart, spEnd);
+						fireballSprite = new TransitionSprite(worldImpactPosition, "fireball_b", particleLife, spStart, spEnd);
 						break;
 					case 2:
-						fwooship = new TransitionSprite(worldImpactPosition, "fireball_c", particleLife, spStart, spEnd);
+						fireballSprite = new TransitionSprite(worldImpactPosition, "fireball_c", particleLife, spStart, spEnd);
 						break;
 				}
 
-				fwooship.BoostCurve = true;
-				fwooship.IsGlowy = true;
-				fwooship.Physics.Velocity = Utility.GetRandomRadialVelocity(60 * scaleActuallyIsMyStartScale);
-				fwooship.Physics.AngularVelocity = Utility.GetRandomInterval(-0.7f, 0.7f);
-				fwooship.Scale = Utility.Random.Next_f() * 0.8f;
-				IntroduceNewParticle(fwooship, true);
+				fireballSprite.BoostCurve = true;
+				fireballSprite.IsGlowy = true;
+				fireballSprite.Physics.Velocity = Utility.GetRandomRadialVelocity(60 * scaleActuallyIsMyStartScale);
+				fireballSprite.Physics.AngularVelocity = Utility.GetRandomInterval(-0.7f, 0.7f);
+				fireballSprite.Scale = Utility.Random.Next_f() * 0.8f;
+				IntroduceNewParticle(fireballSprite, true);
 			}
 
 			// This is the fire glow
@@ -3438,12 +3438,12 @@ namespace Bririnia.Gimbal
 				SpriteProperties spEnd = new SpriteProperties();
 				spEnd.Color = new Color(30, 30, 30, 0);
 				spEnd.Scale = new Vector2(3.5f * scaleActuallyIsMyStartScale, 3.5f * scaleActuallyIsMyStartScale);
-				TransitionSprite fwooship = new TransitionSprite(worldImpactPosition, "fireball", particleLife, spStart, spEnd);
+				TransitionSprite fireballSprite = new TransitionSprite(worldImpactPosition, "fireball", particleLife, spStart, spEnd);
 
-				fwooship.Physics.Velocity = Utility.GetRandomRadialVelocity(6 * scaleActuallyIsMyStartScale);
-				fwooship.Physics.AngularVelocity = Utility.GetRandomInterval(-0.7f, 0.7f);
-				fwooship.Scale = Utility.Random.Next_f() * 0.8f;
-				IntroduceNewParticle(fwooship, true);
+				fireballSprite.Physics.Velocity = Utility.GetRandomRadialVelocity(6 * scaleActuallyIsMyStartScale);
+				fireballSprite.Physics.AngularVelocity = Utility.GetRandomInterval(-0.7f, 0.7f);
+				fireballSprite.Scale = Utility.Random.Next_f() * 0.8f;
+				IntroduceNewParticle(fireballSprite, true);
 			}
 		}
 
@@ -3459,12 +3459,12 @@ namespace Bririnia.Gimbal
 				SpriteProperties spEnd = new SpriteProperties();
 				spEnd.Color = new Color(30, 30, 30, 0);
 				spEnd.Scale = new Vector2(3.5f * scaleActuallyIsMyStartScale, 3.5f * scaleActuallyIsMyStartScale);
-				TransitionSprite fwooship = new TransitionSprite(worldImpactPosition, "fireball", particleLife, spStart, spEnd);
+				TransitionSprite fireballSprite = new TransitionSprite(worldImpactPosition, "fireball", particleLife, spStart, spEnd);
 
-				fwooship.Physics.Velocity = Utility.GetRandomRadialVelocity(6 * scaleActuallyIsMyStartScale);
-				fwooship.Physics.AngularVelocity = Utility.GetRandomInterval(-0.7f, 0.7f);
-				fwooship.Scale = Utility.Random.Next_f() * 0.8f;
-				IntroduceNewParticle(fwooship, true);
+				fireballSprite.Physics.Velocity = Utility.GetRandomRadialVelocity(6 * scaleActuallyIsMyStartScale);
+				fireballSprite.Physics.AngularVelocity = Utility.GetRandomInterval(-0.7f, 0.7f);
+				fireballSprite.Scale = Utility.Random.Next_f() * 0.8f;
+				IntroduceNewParticle(fireballSprite, true);
 			}
 		}
 

@@ -27,8 +27,8 @@ namespace Bririnia.Gimbal.Parts
 			AddGlowyDecalToThis(new Strobe(ImageMir(129, 148), 0.6f, 3.2f, 0.1f, 0.1f));
 
 
-			MachWave csdf = new MachWave(new Vector2(0, 0));
-			AddDecalToThis(csdf);
+			MachWave machWave = new MachWave(new Vector2(0, 0));
+			AddDecalToThis(machWave);
 
 		}
 

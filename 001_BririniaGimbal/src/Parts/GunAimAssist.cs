@@ -125,16 +125,16 @@ namespace Bririnia.Gimbal.Parts
 				suggestedTarget = suggestedTarget / (float)this.mRecentTargets.Count;
 				{
 					float scale = 1;
-					Vector2 cB = Vector2.Transform(this.OwnerVehicle.CurrentBestTarget.AbsolutePosition, camera.GetCameraTransform(0));
+					Vector2 targetScreenPos = Vector2.Transform(this.OwnerVehicle.CurrentBestTarget.AbsolutePosition, camera.GetCameraTransform(0));
 					{
-						Vector2 cC = Vector2.Transform(suggestedTarget, camera.GetCameraTransform(0));
+						Vector2 aimScreenPos = Vector2.Transform(suggestedTarget, camera.GetCameraTransform(0));
 						Color grey = GimbalGameManager.ClientOptions.HUDColor.Brighten(0.5f);
 						// Dots at 25/50/75% between the target and the aim point draw a lead line.
-						spriteBatch.Draw(this.mDotTexture, Utility.Lerp(cB, cC, 0.25f).Snap(), null, grey, 0, new Vector2(this.mDotTexture.Width / 2, this.mDotTexture.Height / 2), scale, SpriteEffects.None, 0);
-						spriteBatch.Draw(this.mDotTexture, Utility.Lerp(cB, cC, 0.50f).Snap(), null, grey, 0, new Vector2(this.mDotTexture.Width / 2, this.mDotTexture.Height / 2), scale, SpriteEffects.None, 0);
-						spriteBatch.Draw(this.mDotTexture, Utility.Lerp(cB, cC, 0.75f).Snap(), null, grey, 0, new Vector2(this.mDotTexture.Width / 2, this.mDotTexture.Height / 2), scale, SpriteEffects.None, 0);
-						spriteBatch.Draw(this.mTargetTexture, cC.Snap(), null, grey, 0, new Vector2(this.mTargetTexture.Width / 2, this.mTargetTexture.Height / 2), scale, SpriteEffects.None, 0);
-						spriteBatch.DrawString(this.mAimerFont, AmmoManager.GetAmmoDisplayName(this.mProjectileType), cC.Snap() + new Vector2(11, 5), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+						spriteBatch.Draw(this.mDotTexture, Utility.Lerp(targetScreenPos, aimScreenPos, 0.25f).Snap(), null, grey, 0, new Vector2(this.mDotTexture.Width / 2, this.mDotTexture.Height / 2), scale, SpriteEffects.None, 0);
+						spriteBatch.Draw(this.mDotTexture, Utility.Lerp(targetScreenPos, aimScreenPos, 0.50f).Snap(), null, grey, 0, new Vector2(this.mDotTexture.Width / 2, this.mDotTexture.Height / 2), scale, SpriteEffects.None, 0);
+						spriteBatch.Draw(this.mDotTexture, Utility.Lerp(targetScreenPos, aimScreenPos, 0.75f).Snap(), null, grey, 0, new Vector2(this.mDotTexture.Width / 2, this.mDotTexture.Height / 2), scale, SpriteEffects.None, 0);
+						spriteBatch.Draw(this.mTargetTexture, aimScreenPos.Snap(), null, grey, 0, new Vector2(this.mTargetTexture.Width / 2, this.mTargetTexture.Height / 2), scale, SpriteEffects.None, 0);
+						spriteBatch.DrawString(this.mAimerFont, AmmoManager.GetAmmoDisplayName(this.mProjectileType), aimScreenPos.Snap() + new Vector2(11, 5), Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
 					}
 				}
 			}

@@ -111,14 +111,14 @@ namespace Bririnia.Gimbal.Parts
 
             // Each beam is re-aimed from the current muzzle and updated here every frame, so the
             // beam sweeps with the gun.
-            foreach (BaseLaserBeam balle in mActiveBeams)
+            foreach (BaseLaserBeam laserBeam in mActiveBeams)
             {
                 float fireAngle = AbsoluteAngle;
                 Vector2 muzzlePos = AbsolutePosition + Vector2.Transform(mMuzzlePoint, Matrix.CreateRotationZ(fireAngle));
                 Vector2 dir = Vector2.Transform(Physics.Forward, Matrix.CreateRotationZ(fireAngle));
-                balle.Physics.Position = muzzlePos;
-                balle.BeamDirection = dir;
-                balle.Update(gameTime);
+                laserBeam.Physics.Position = muzzlePos;
+                laserBeam.BeamDirection = dir;
+                laserBeam.Update(gameTime);
             }
 
             // Dead beams are pruned after the loop, because removing them during the foreach would

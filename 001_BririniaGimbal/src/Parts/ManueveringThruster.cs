@@ -260,16 +260,16 @@ namespace Bririnia.Gimbal.Parts
 
             // The sound level is the sound spooler's output, capped by the thrust spooler while
             // that one is partway between 0 and 1.
-            float deviousForReal = mSoundThrottle.AbsSpoolOutput;
+            float soundLevel = mSoundThrottle.AbsSpoolOutput;
 
             if (mSpooler.AbsSpoolOutput != 0 && mSpooler.AbsSpoolOutput != 1)
             {
-                deviousForReal = Math.Min(deviousForReal, mSpooler.AbsSpoolOutput);
+                soundLevel = Math.Min(soundLevel, mSpooler.AbsSpoolOutput);
             }
 
             // Below 0.01, or when sound is off, the cue is stopped instead of being left playing
             // silently.
-            if (deviousForReal > 0.01f && GimbalGameManager.ClientOptions.SoundOn)
+            if (soundLevel > 0.01f && GimbalGameManager.ClientOptions.SoundOn)
             {
                 // A new cue is started only when none exists or the last one has ended; otherwise
                 // the playing cue is just repositioned.
@@ -282,8 +282,8 @@ namespace Bririnia.Gimbal.Parts
                     mCueThrust.Apply3D(World.Camera.Sound3DListener, SoundEmitter);
                 }
 
-                mCueThrust.SetVariable("pitch", (float)(deviousForReal));
-                mCueThrust.SetVariable("engine_ramp", (float)(deviousForReal));
+                mCueThrust.SetVariable("pitch", (float)(soundLevel));
+                mCueThrust.SetVariable("engine_ramp", (float)(soundLevel));
             }
             //Stop if necessary!
             else

@@ -183,15 +183,15 @@ namespace Bririnia.Gimbal.Parts
 			Vector2 initialVel = Vector2.Transform(this.Physics.Forward, Matrix.CreateRotationZ(absoluteAngle));
 			// The muzzle point is rotated by the spread angle, not the part angle, so the spawn
 			// point follows the deflected shot.
-			Vector2 newMupA = this.AbsolutePosition + Vector2.Transform(this.mMuzzlePoint, Matrix.CreateRotationZ(absoluteAngle));
-			BaseProjectile newProj = new SmallBurst(this.World, newMupA, this.RootParentAttachment.Physics.Velocity, initialVel, this.OwnerPlayer, this);
+			Vector2 muzzlePos = this.AbsolutePosition + Vector2.Transform(this.mMuzzlePoint, Matrix.CreateRotationZ(absoluteAngle));
+			BaseProjectile newProj = new SmallBurst(this.World, muzzlePos, this.RootParentAttachment.Physics.Velocity, initialVel, this.OwnerPlayer, this);
 			newProj.Physics.Angle = absoluteAngle;
 			FireBullet(newProj, gameTime);
 			
 			float sizeMin = 5;
 			float sizeMax = 20;
 			float lifetime = Utility.Random.Next_f() * 5;
-			Spark newSpark = new Spark(newMupA, "smoke", sizeMin, new Color((byte)255, 255, 255, 70), new Color((byte)255, 255, 255, 0), lifetime * 0.2f, lifetime);
+			Spark newSpark = new Spark(muzzlePos, "smoke", sizeMin, new Color((byte)255, 255, 255, 70), new Color((byte)255, 255, 255, 0), lifetime * 0.2f, lifetime);
 			newSpark.On = true;
 			newSpark.Physics.Velocity = RootParentAttachment.Physics.Velocity * 0.3f;
 			// sizeMax here is used as a speed multiplier on the smoke's forward velocity.

@@ -48,11 +48,11 @@ namespace Bririnia.Gimbal.Parts
         /// </summary>
         protected override void FixMyReferences( Component originalComponentFromAnotherTree )
         {
-            PointDefenseController STI = originalComponentFromAnotherTree as PointDefenseController;
-            if ( STI != null )
+            PointDefenseController original = originalComponentFromAnotherTree as PointDefenseController;
+            if ( original != null )
             {
                 // mControlledComponents
-                foreach ( Component component in STI.mControlledComponents )
+                foreach ( Component component in original.mControlledComponents )
                 {
                     Component found = RootParentAttachment.ResolveIDReference( component.ComponentID );
                     if ( found != null )
@@ -65,13 +65,13 @@ namespace Bririnia.Gimbal.Parts
 
         public override void DuplicateSpecialCharacteristics( Component newComponent )
         {
-            PointDefenseController SOTI = newComponent as PointDefenseController;
-            if ( SOTI != null )
+            PointDefenseController copy = newComponent as PointDefenseController;
+            if ( copy != null )
             {
                 // Max range is not copied, so copies get the 1800 default.
-                SOTI.mProjectileType = mProjectileType;
-                SOTI.mProjectileSpeed = mProjectileSpeed;
-                SOTI.mAcceptableAngleDeviation = mAcceptableAngleDeviation;
+                copy.mProjectileType = mProjectileType;
+                copy.mProjectileSpeed = mProjectileSpeed;
+                copy.mAcceptableAngleDeviation = mAcceptableAngleDeviation;
             }
             base.DuplicateSpecialCharacteristics( newComponent );
         }

@@ -129,18 +129,18 @@ namespace Bririnia.Gimbal.Parts
 					startOff = startOff.Rotate(AbsoluteAngle);
 					startOff += AbsolutePosition;
 					Utility.Random.Next_f();
-					FallingSprite Debri = new FallingSprite(startOff, "blood");
-					Debri.Color = c;
-					Debri.IsGlowy = false;
-					Debri.WanderOn = true;
-					Debri.Physics.Angle = Utility.GetRandomAngle();
-					Debri.Physics.AngularVelocity = Utility.Random.Next_f(-6, 6);
+					FallingSprite bloodDrop = new FallingSprite(startOff, "blood");
+					bloodDrop.Color = c;
+					bloodDrop.IsGlowy = false;
+					bloodDrop.WanderOn = true;
+					bloodDrop.Physics.Angle = Utility.GetRandomAngle();
+					bloodDrop.Physics.AngularVelocity = Utility.Random.Next_f(-6, 6);
 					float mag = Utility.Random.Next_f() * 100;
 					float rotAng = Utility.GetRandomAlignedAngle(ang);
-					Debri.Physics.Velocity = new Vector2(Utility.Random.Next_f(0, mag), 0).Rotate(rotAng);
-					Debri.FudgeScaleWithZoomFactor = .3f;
-					Debri.Scale = Utility.Random.Next_f(.2f, 1.4f);
-					World.IntroduceNewParticle(Debri, true);
+					bloodDrop.Physics.Velocity = new Vector2(Utility.Random.Next_f(0, mag), 0).Rotate(rotAng);
+					bloodDrop.FudgeScaleWithZoomFactor = .3f;
+					bloodDrop.Scale = Utility.Random.Next_f(.2f, 1.4f);
+					World.IntroduceNewParticle(bloodDrop, true);
 				}
 			}
 

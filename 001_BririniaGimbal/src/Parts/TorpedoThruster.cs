@@ -138,16 +138,16 @@ namespace Bririnia.Gimbal.Parts
                 return;
             }
 
-            float randy = Utility.Random.Next_f(.5f, 1.0f);
+            float flicker = Utility.Random.Next_f(.5f, 1.0f);
             mForThrust.On = Math.Abs(mSpooler.SpoolOutput) > .9f && Active && ShowThrust;
             mFlareForward.On = mForThrust.On;
-            mForThrust.Alpha = 1.0f * randy;
+            mForThrust.Alpha = 1.0f * flicker;
             mForThrust.Scale = .7f;
 
             // Multiplies the previous frame's scale by a random factor, so the flame flickers in
             // length.
             mForThrust.ScaleV *= new Vector2(Utility.Random.Next_f(1.1f, 1.3f), Utility.Random.Next_f(1.2f, 2f));
-            mFlareForward.Alpha = .16f * randy;
+            mFlareForward.Alpha = .16f * flicker;
 
             if (mPuffRequested)
             {
