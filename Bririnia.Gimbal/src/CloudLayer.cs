@@ -158,10 +158,10 @@ namespace Bririnia.Gimbal
 
             // The screen centre and top-left corner mapped into world space at depth 0 give the
             // centre and radius of the area the tiles must cover.
-            var tr = Vector2.Transform(Utility.ScreenCenter, mCamera.GetInvertedCameraTransform(0.0f));
-            var tl = Vector2.Transform(Vector2.Zero, mCamera.GetInvertedCameraTransform(0.0f));
+            var centerInWorld = Vector2.Transform(Utility.ScreenCenter, mCamera.GetInvertedCameraTransform(0.0f));
+            var cornerInWorld = Vector2.Transform(Vector2.Zero, mCamera.GetInvertedCameraTransform(0.0f));
 
-            var positions = Utility.GetTilesForZone(mTexture, mScale, mScrollOffset, tr, tl, mZ, mCamera.Z);
+            var positions = Utility.GetTilesForZone(mTexture, mScale, mScrollOffset, centerInWorld, cornerInWorld, mZ, mCamera.Z);
 
             foreach (var pos in positions)
             {

@@ -75,7 +75,7 @@ namespace Bririnia.Gimbal
         private void PingServerAsyncJob(Object threadContext)
         {
             ServerEntry entry = (ServerEntry)threadContext;
-            const int NetChannel = 2;
+            const int TimeoutInSeconds = 2;
             CrudeClient netClient = new CrudeClient(
                 GimbalGameManager.GameName,
                 entry.Port);
@@ -94,10 +94,10 @@ namespace Bririnia.Gimbal
                 i++;
                 try
                 {
-                    if (netClient.Connect(entry.IP, NetChannel))
+                    if (netClient.Connect(entry.IP, TimeoutInSeconds))
                     {
                         PingMessageResponseData data =
-                            netClient.SendBlockingRequest(new PingMessageRequest(), NetChannel) as PingMessageResponseData;
+                            netClient.SendBlockingRequest(new PingMessageRequest(), TimeoutInSeconds) as PingMessageResponseData;
 
                         if (data != null)
                         {
