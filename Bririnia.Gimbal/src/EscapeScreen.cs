@@ -55,71 +55,71 @@ namespace Bririnia.Gimbal
 
             // Control positions are relative to the dialog corner, since ScreenDraw passes
             // mPosition to each control.
-            Button c = new Button(new Vector2(w - 53f, h - 5f), buttonSize);
-            c.OnClick += new BasicEventCallback(ExitButtonCallback);
-            c.Label = "Disconnect";
-            mControls.Add(c);
+            Button disconnectButton = new Button(new Vector2(w - 53f, h - 5f), buttonSize);
+            disconnectButton.OnClick += new BasicEventCallback(ExitButtonCallback);
+            disconnectButton.Label = "Disconnect";
+            mControls.Add(disconnectButton);
 
             // The host closes the whole game rather than leaving it, so only the label changes;
             // the same callback handles both.
             if (GimbalGameManager.GimbalInstance.IsGameHost)
             {
-                c.Label = "Shut Down";
+                disconnectButton.Label = "Shut Down";
             }
 
             // Icon buttons sit slightly outside the dialog's left edge and are spaced down its
             // side.
             Vector2 iconOffset = new Vector2(-18f, 2f);
 
-            SimpleImageButton q = new SimpleImageButton(iconOffset + new Vector2(0f, 0f), false,
+            SimpleImageButton resumeButton = new SimpleImageButton(iconOffset + new Vector2(0f, 0f), false,
                 "esc_resume_button", new Color(255, 255, 0));
-            q.OnClick += new BasicEventCallback(ResumeButtonCallback);
-            mControls.Add(q);
+            resumeButton.OnClick += new BasicEventCallback(ResumeButtonCallback);
+            mControls.Add(resumeButton);
 
-            SimpleImageButton b = new SimpleImageButton(iconOffset + new Vector2(0f, 59f), false,
+            SimpleImageButton hangarButton = new SimpleImageButton(iconOffset + new Vector2(0f, 59f), false,
                 "esc_hangar_button", new Color(255, 255, 0));
-            b.OnClick += new BasicEventCallback(HangarButtonCallback);
-            mControls.Add(b);
+            hangarButton.OnClick += new BasicEventCallback(HangarButtonCallback);
+            mControls.Add(hangarButton);
 
-            SimpleImageButton z = new SimpleImageButton(iconOffset + new Vector2(0f, 107f), false,
+            SimpleImageButton controlsButton = new SimpleImageButton(iconOffset + new Vector2(0f, 107f), false,
                 "esc_controls_button", new Color(255, 255, 0));
-            z.OnClick += new BasicEventCallback(ControlsButtonCallback);
-            mControls.Add(z);
+            controlsButton.OnClick += new BasicEventCallback(ControlsButtonCallback);
+            mControls.Add(controlsButton);
 
 
-            SimpleImageButton i = new SimpleImageButton(iconOffset + new Vector2(0f, 155f), false,
+            SimpleImageButton teamButton = new SimpleImageButton(iconOffset + new Vector2(0f, 155f), false,
                 "esc_team_button", new Color(255, 255, 0));
-            i.OnClick += new BasicEventCallback(TeamButtonCallback);
-            mControls.Add(i);
+            teamButton.OnClick += new BasicEventCallback(TeamButtonCallback);
+            mControls.Add(teamButton);
 
-            SimpleImageButton je = new SimpleImageButton(iconOffset + new Vector2(0f, 203f), false,
+            SimpleImageButton spectateButton = new SimpleImageButton(iconOffset + new Vector2(0f, 203f), false,
                 "esc_spectate_button", new Color(255, 255, 0));
-            je.OnClick += new BasicEventCallback(SpectateButtonCallback);
-            mControls.Add(je);
+            spectateButton.OnClick += new BasicEventCallback(SpectateButtonCallback);
+            mControls.Add(spectateButton);
 
 
-            SimpleImageButton ul = new SimpleImageButton(iconOffset + new Vector2(0f, 251f), false,
+            SimpleImageButton detailsButton = new SimpleImageButton(iconOffset + new Vector2(0f, 251f), false,
                 "esc_details_button", new Color(255, 255, 0));
-            ul.OnClick += new BasicEventCallback(DetailsButtonCallback);
-            mControls.Add(ul);
+            detailsButton.OnClick += new BasicEventCallback(DetailsButtonCallback);
+            mControls.Add(detailsButton);
 
             #region Labels
            
-            Label lab = new Label(new Vector2(187f, -27),
+            Label headingLabel = new Label(new Vector2(187f, -27),
                 100f, WrapMode.Unbounded);
-            lab.Color = new Color(180, 180, 180);
-            lab.Text = "You are Gimbaling on...";
-            mControls.Add(lab);
+            headingLabel.Color = new Color(180, 180, 180);
+            headingLabel.Text = "You are Gimbaling on...";
+            mControls.Add(headingLabel);
 
-            Label laba = new Label(new Vector2(185f, -4f),
+            Label serverNameLabel = new Label(new Vector2(185f, -4f),
                 530f, WrapMode.WindowBound, "moirebig", new Color(15, 255, 241));
-            laba.Text = GimbalGameManager.GimbalInstance.ServerOptions.Name;
-            mControls.Add(laba);
+            serverNameLabel.Text = GimbalGameManager.GimbalInstance.ServerOptions.Name;
+            mControls.Add(serverNameLabel);
 
-            Label labb = new Label(new Vector2(187f, 33),
+            Label motdLabel = new Label(new Vector2(187f, 33),
                 530f, WrapMode.MultiLine);
-            labb.Text = GimbalGameManager.GimbalInstance.ServerOptions.MOTD;
-            mControls.Add(labb);
+            motdLabel.Text = GimbalGameManager.GimbalInstance.ServerOptions.MOTD;
+            mControls.Add(motdLabel);
 
 
             mMapLabel = new Label(new Vector2(187f, mDimensions.Y - 44),

@@ -194,8 +194,7 @@ namespace Bririnia.Gimbal
         if (memStream != null)
           memStream.Close();
       }
-      byte[] zoopdedoop = Bririnia.Gimbal.Utility.Compress(bytes);
-      return zoopdedoop;
+      return Bririnia.Gimbal.Utility.Compress(bytes);
     }
 
     public static ServerOptions DerializeFromBytes(byte[] dataBytes)
