@@ -276,8 +276,10 @@ namespace Bririnia.Gimbal
 		/// </summary>
 		internal void FriendMerge(SensorData donorData, bool shareEnemyMissiles, bool shareFriendlyMissiles)
 		{
-			SensorData donorSnapshot = new SensorData(donorData);
+			// The donor's lock is taken inside this instance's, the order Team.ShareSensorData
+			// takes them in (team, then vehicle, then sensor), so its lists are read unchanged.
 			lock (InstanceLock)
+			lock (donorData.InstanceLock)
 			{
 				// Merge the donor's eyes into my face!
 				if (donorData.Me.TargetComponent != null && donorData.Me.TargetComponent != Me.TargetComponent)
@@ -285,17 +287,15 @@ namespace Bririnia.Gimbal
 					MergeSensorReturnIntoCollection(donorData.Me, mKnownFriends);
 				}
 
-				// Only this instance's lock is taken; the donor's lists are read from a copy
-				// taken under the donor's lock.
-				MergeCollectionIntoCollection(donorSnapshot.mKnownFriends, mKnownFriends);
-				MergeCollectionIntoCollection(donorSnapshot.mKnownEnemies, mKnownEnemies);
+				MergeCollectionIntoCollection(donorData.mKnownFriends, mKnownFriends);
+				MergeCollectionIntoCollection(donorData.mKnownEnemies, mKnownEnemies);
 
 				// Missiles are shared only when asked for, while friends and enemies are always
 				// merged.
 				if (shareEnemyMissiles)
-					MergeCollectionIntoCollection(donorSnapshot.mKnownEnemyMissiles, mKnownEnemyMissiles);
+					MergeCollectionIntoCollection(donorData.mKnownEnemyMissiles, mKnownEnemyMissiles);
 				if (shareFriendlyMissiles)
-					MergeCollectionIntoCollection(donorSnapshot.mKnownFriendlyMissiles, mKnownFriendlyMissiles);
+					MergeCollectionIntoCollection(donorData.mKnownFriendlyMissiles, mKnownFriendlyMissiles);
 			}
 		}
 	}
