@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using Microsoft.Xna.Framework;
 using System.Windows.Media.Imaging;
@@ -172,6 +173,7 @@ namespace Bririnia.Gimbal
 			byte[] unCompressedData = Utility.Decompress(dataBytes);
 			MemoryStream ms = new MemoryStream(unCompressedData);
 			BinaryFormatter formatter = new BinaryFormatter();
+			formatter.Binder = new VehicleTypesBinder();
 			Vehicle rv = null;
 			try
 			{
@@ -185,6 +187,45 @@ namespace Bririnia.Gimbal
 				return rv;
 			}
 			throw new Exception("Problem deserializing ship. Might be incompatible vehicle data.");
+		}
+
+		/// <summary>
+		/// Vehicle data comes from image files and from other players, so the formatter may build
+		/// only what a vehicle is made of: the game's and XNA's types, lists and arrays of them,
+		/// and Guids.
+		/// </summary>
+		sealed class VehicleTypesBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName);
+				if (type == null || !IsVehicleType(type))
+				{
+					throw new SerializationException("Not a vehicle type: " + typeName);
+				}
+				return type;
+			}
+
+			static bool IsVehicleType(Type type)
+			{
+				if (type.IsArray)
+				{
+					return IsVehicleType(type.GetElementType());
+				}
+				if (type.IsGenericType)
+				{
+					foreach (Type argument in type.GetGenericArguments())
+					{
+						if (!IsVehicleType(argument))
+						{
+							return false;
+						}
+					}
+					type = type.GetGenericTypeDefinition();
+				}
+				return type.Assembly == typeof(Vehicle).Assembly || type.Assembly == typeof(Vector2).Assembly
+					|| type == typeof(List<>) || type == typeof(Guid) || type.IsPrimitive;
+			}
 		}
 
 		public static byte[] SerializeVehicle2(Vehicle vehicle)
