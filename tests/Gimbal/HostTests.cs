@@ -172,6 +172,12 @@ namespace Bririnia.Tests.Gimbal
                 for (int i = 0; i < bots.Length; i++)
                     Assert.NotEqual(before[i], bots[i].PrimaryVehicle.CoreComponent.AbsolutePosition);
 
+                // A carrier's turrets spray their shots; its ship bytes, as GameRestart sends them, keep that.
+                Func<Vehicle, bool[]> sprays = v => v.FlatComponentList.FindAll(c => c is GimbalTargetController).ConvertAll(c => (bool)ShipYard.Field(c, "mDeviate")).ToArray();
+                Vehicle carrier = match.World.TeamA.Mothership;
+                Assert.Contains(true, sprays(carrier));
+                Assert.Equal(sprays(carrier), sprays(BitmapVehicleSerializer.DeserializeVehicle(BitmapVehicleSerializer.SerializeVehicle(carrier))));
+
                 Player killer = Array.Find(bots, b => b.Team == match.World.TeamA);
                 killer.Money = 1850;
                 match.GameLogicHandler.KillHappened(killer, match.World.TeamB.Mothership.CoreComponent, null, false);

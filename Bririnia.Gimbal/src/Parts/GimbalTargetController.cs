@@ -46,7 +46,7 @@ namespace Bririnia.Gimbal.Parts
         [NonSerialized]
         private bool mCoolingOff;
 
-        [NonSerialized]
+        [System.Runtime.Serialization.OptionalField]
         private bool mDeviate = false;
         [NonSerialized]
         private bool mShotIsClear = true;
