@@ -190,8 +190,8 @@ namespace Bririnia.Gimbal
         public const float SixteenthRotation = (float)(Math.PI * 2.0 / (1.0 / (1.0 / 16.0)));
         public const float TwelvthRotation = (float)(Math.PI * 2.0 / (1.0 / (1.0 / 12.0)));
         public const float EighthRotation = (float)(Math.PI * 2.0 / (1.0 / (1.0 / 8.0)));
-        public const float FifthRotation = (float)(Math.PI * 2.0 / 10.0);
-        public const float SixthRotation = (float)(Math.PI * 2.0 / 10.0);
+        public const float FifthRotation = (float)(Math.PI * 2.0 / 5.0);
+        public const float SixthRotation = (float)(Math.PI * 2.0 / 6.0);
         public const float QuarterRotation = (float)(Math.PI * 2.0 / (1.0 / (1.0 / 4.0)));
         public const float ThirdRotation = (float)(Math.PI * 2.0 / (1.0 / (1.0 / 3.0)));
         public const float HalfRotation = (float)(Math.PI * 2.0 / (1 / (1.0 / 2.0)));
@@ -2150,8 +2150,11 @@ namespace Bririnia.Gimbal
                 {
                     using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                     {
-                        data = new byte[cipherText.Length];
-                        int bytesRead = csDecrypt.Read(data, 0, data.Length);
+                        using (MemoryStream msData = new MemoryStream())
+                        {
+                            csDecrypt.CopyTo(msData);
+                            data = msData.ToArray();
+                        }
                     }
                 }
             }
@@ -2208,8 +2211,11 @@ namespace Bririnia.Gimbal
                     {
                         using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read))
                         {
-                            data = new byte[cipherText.Length];
-                            csDecrypt.Read(data, 0, data.Length);
+                            using (MemoryStream msData = new MemoryStream())
+                            {
+                                csDecrypt.CopyTo(msData);
+                                data = msData.ToArray();
+                            }
                         }
                     }
             }
@@ -2366,7 +2372,7 @@ namespace Bririnia.Gimbal
                     zipStream.Write(inBytes, 0, inBytes.Length);
                     zipStream.Close();
                 }
-                output = outData.GetBuffer();
+                output = outData.ToArray();
                 outData.Close();
             }
             return output;
@@ -3664,7 +3670,7 @@ namespace Bririnia.Gimbal
 
         internal static void StreamWrite(bool[] data, Stream outStream)
         {
-            if (data != null)
+            if (data != null && data.Length != 0)
             {
                 int length = data.Length;
                 StreamWrite(length, outStream);

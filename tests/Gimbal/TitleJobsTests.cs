@@ -317,6 +317,9 @@ namespace Bririnia.Tests.Gimbal
             {
                 GimbalGameManager.ToolTipDatabase.ClearToolTip(GameControlsToolTipID.ToggleConsole);
                 Assert.False(ToolTipDatabase.Load().IsActive(GameControlsToolTipID.ToggleConsole));
+                // The saved file is one gzip stream, which ends with the length it holds.
+                byte[] saved = File.ReadAllBytes(ToolTipDatabase.DefaultFilePath);
+                Assert.Equal(Utility.Decompress(saved).Length, BitConverter.ToInt32(saved, saved.Length - 4));
                 title.SettingsCallback(title, EventArgs.Empty);
             },
             title =>
