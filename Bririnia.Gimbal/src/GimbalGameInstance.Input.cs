@@ -200,8 +200,8 @@ namespace Bririnia.Gimbal {
 			World.ClientPlayer.IsTyping = (mControls.Contains(mGameChatInput) || mControls.Contains(mTeamChatInput));
 			World.ClientPlayer.Soul.InputData = new InputTrio(KeyboardState, BririniaPadState, inputMouseState);
 			World.ClientPlayer.Soul.InputData.IsTyping = World.ClientPlayer.IsTyping;
-			World.ClientPlayer.Soul.MouseOffsetFromVehicleInWorldCoords = worldMousePos - World.ClientPlayer.PrimaryVehicle.CoreComponent.AbsoluteCockpitPosition;
 			if (World.ClientPlayer.PrimaryVehicle != null) {
+				World.ClientPlayer.Soul.MouseOffsetFromVehicleInWorldCoords = worldMousePos - World.ClientPlayer.PrimaryVehicle.CoreComponent.AbsoluteCockpitPosition;
 				if (World.ClientPlayer.PrimaryVehicle.CurrentBestTarget == null) {
 					World.ClientPlayer.Soul.TargetData = new TargetData(true, 0);
 				} else {

@@ -36,9 +36,9 @@ namespace Rensatix.Xna.Input
             Left = ButtonState.Released;
 
             // Each test is a strict range, so a diagonal such as 4500 presses both Up and Right
-            // while 9000 presses only Right. A negative value (including -1) counts as Up here,
-            // since it is below 9000.
-            if (direction > 27000 || direction < 9000)
+            // while 9000 presses only Right. Directions run from 0 to 35999; a centred hat
+            // reports -1 (or 65535), which lies outside every range and presses nothing.
+            if ((27000 < direction && direction < 36000) || (0 <= direction && direction < 9000))
             {
                 Up = ButtonState.Pressed;
             }
@@ -50,9 +50,7 @@ namespace Rensatix.Xna.Input
             {
                 Down = ButtonState.Pressed;
             }
-            // Any value above 18000 sets Left with no upper bound, so 36000 or more would also
-            // press Left together with Up.
-            if (18000 < direction)
+            if (18000 < direction && direction < 36000)
             {
                 Left = ButtonState.Pressed;
             }
